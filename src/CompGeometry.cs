@@ -4,7 +4,7 @@ using System.Linq;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using static Libra.GH_Integration.GH_Converter;
-using static Libra.AlgebraRoutines;
+using static Libra.Core.AlgebraRoutines;
 
 namespace Libra
 {
@@ -58,7 +58,7 @@ namespace Libra
             /// </summary>
             private static Vector3d VecComponent(Vector3d u, Vector3d v)
             {
-                double coefficient = VecDotProd(u, v) / Pow(v.Length, 2);
+                double coefficient = VecDotProd(u, v) / AlgebraRoutines.Pow(v.Length, 2);
                 return coefficient * v;
             }
 
@@ -111,9 +111,9 @@ namespace Libra
             /// </summary>
             internal static bool Equals(this Vector3d vec1, Vector3d vec2)
             {
-                return AlmostEqual(vec1.X, vec2.X)
-                    && AlmostEqual(vec1.Y, vec2.Y)
-                    && AlmostEqual(vec1.Z, vec2.Z);
+                return AlgebraRoutines.AlmostEqual(vec1.X, vec2.X)
+                    && AlgebraRoutines.AlmostEqual(vec1.Y, vec2.Y)
+                    && AlgebraRoutines.AlmostEqual(vec1.Z, vec2.Z);
             }
 
             #endregion
@@ -178,7 +178,7 @@ namespace Libra
                 // Shortest distance from point to plane along ray
                 double D = -(rayDir.X * orig.X + rayDir.Y * orig.Y + rayDir.Z * orig.Z);
                 double dist = (rayDir.X * pt.X + rayDir.Y * pt.Y + rayDir.Z * pt.Z + D) /
-                (Pow(rayDir.X, 2) + Pow(rayDir.Y, 2) + Pow(rayDir.Z, 2));
+                (AlgebraRoutines.Pow(rayDir.X, 2) + AlgebraRoutines.Pow(rayDir.Y, 2) + AlgebraRoutines.Pow(rayDir.Z, 2));
                 return new Point3d(pt.X - dist * rayDir.X, pt.Y - dist * rayDir.Y, pt.Z - dist * rayDir.Z);
             }
 
@@ -210,9 +210,9 @@ namespace Libra
                 {
                     Point3d seg_start = segment.PointAtStart, seg_end = segment.PointAtEnd;
                     Point3d closest_pt_on_line = ClosestPtOnLine(pt, segment);
-                    double lng_sqrd = Pow(seg_start.DistanceTo(seg_end), 2);
-                    double len_st_sqrd = Pow(seg_start.DistanceTo(closest_pt_on_line), 2);
-                    double len_nd_sqrd = Pow(seg_end.DistanceTo(closest_pt_on_line), 2);
+                    double lng_sqrd = AlgebraRoutines.Pow(seg_start.DistanceTo(seg_end), 2);
+                    double len_st_sqrd = AlgebraRoutines.Pow(seg_start.DistanceTo(closest_pt_on_line), 2);
+                    double len_nd_sqrd = AlgebraRoutines.Pow(seg_end.DistanceTo(closest_pt_on_line), 2);
                     if (len_st_sqrd > lng_sqrd || len_nd_sqrd > lng_sqrd)
                     {
                         if (len_st_sqrd < len_nd_sqrd) return seg_start;
@@ -268,7 +268,7 @@ namespace Libra
             /// </summary>
             internal static bool IsPlanar(this Point3d[] pts)
             {
-                double tol_sqrd = Pow(Tolerance, 2);
+                double tol_sqrd = AlgebraRoutines.Pow(Tolerance, 2);
                 int num = pts.Length;
                 if (num < 4) return true;
                 else if (num == 4)
@@ -277,7 +277,7 @@ namespace Libra
                     Vector3d v2 = pts[2] - pts[0];
                     Vector3d v3 = pts[3] - pts[0];
                     double result = VecDotProd(v2, VecCrossProd(v1, v3));
-                    return Pow(result, 2) < tol_sqrd;
+                    return AlgebraRoutines.Pow(result, 2) < tol_sqrd;
                 }
                 else
                 {
@@ -296,7 +296,7 @@ namespace Libra
                         u = v;
                         v = pts[i + 2] - pts[i + 1];
                         Vector3d dotproduct = VecCrossProd(n, VecCrossProd(u, v));
-                        if (Pow(dotproduct.X, 2) > tol_sqrd || Pow(dotproduct.Y, 2) > tol_sqrd || Pow(dotproduct.Z, 2) > tol_sqrd) return false;
+                        if (AlgebraRoutines.Pow(dotproduct.X, 2) > tol_sqrd || AlgebraRoutines.Pow(dotproduct.Y, 2) > tol_sqrd || AlgebraRoutines.Pow(dotproduct.Z, 2) > tol_sqrd) return false;
                     }
                     return true;
                 }
@@ -638,7 +638,7 @@ namespace Libra
                 Vector3d n3 = plane.Normal;
                 Vector3d vec3 = lnPt1 - lnPt0;
                 double dotProd_Normal_Difference = VecDotProd(n3, vec3);
-                if (Abs(dotProd_Normal_Difference) <= Tolerance) return new Tuple<bool, Point3d>(false, new Point3d());
+                if (AlgebraRoutines.Abs(dotProd_Normal_Difference) <= Tolerance) return new Tuple<bool, Point3d>(false, new Point3d());
 
                 Vector3d vec4 = lnPt0 - o3;
                 double fac = -VecDotProd(n3, vec4) / dotProd_Normal_Difference;

@@ -22,6 +22,14 @@ namespace Libra.Core
             return Round(x) == Round(y);
         }
 
+        /// <summary>
+        /// Maps value linearly from [fromMin, fromMax] onto [toMin, toMax].
+        /// </summary>
+        public static double RemapValue(this double value, double fromMin, double fromMax, double toMin, double toMax)
+        {
+            return toMin + (value - fromMin) * (toMax - toMin) / (fromMax - fromMin);
+        }
+
         public static int Pow(this int value, int power)
         {
             // A power of 0 or less gives 1. The product wraps on overflow, since it is not

@@ -21,6 +21,11 @@ namespace Libra.Core
 
     #region Related Methods
 
+    public V OtherEnd(V end) {
+      if (end.Equals(A)) return B;
+      else return A;
+    }
+
     public bool IsSimilar(BasicEdge<V> other) {
       return (A.Equals(other.A) && B.Equals(other.B)) || (A.Equals(other.B) && B.Equals(other.A));
     }

@@ -22,7 +22,7 @@ namespace Libra.Core
     public static T GetInRange<T>(this IEnumerable<T> collection, double value = 0, double minBound = 0, double maxBound = 1) {
       // Maps value linearly onto an index; with 4 items on [0,1], value 0.6 gives Floor(2.4) = 2.
       // Equal bounds divide by zero.
-      var index = (int)(Floor((value - minBound) / (maxBound - minBound) * collection.Count()));
+      var index = (int)(AlgebraRoutines.Floor((value - minBound) / (maxBound - minBound) * collection.Count()));
       // value == maxBound lands one past the end, so it is pulled back onto the last element;
       // values outside the bounds still throw.
       if (index == collection.Count()) index--;
@@ -56,7 +56,7 @@ namespace Libra.Core
     public static IEnumerable<T> CircularShift<T>(this IEnumerable<T> collection, int start) {
       // A negative start counts from the end: with 5 items, -2 gives 5 - 2 = 3. An empty
       // collection divides by zero here.
-      if (start >= 0) start %= collection.Count(); else start = collection.Count() - Abs(start) % collection.Count();
+      if (start >= 0) start %= collection.Count(); else start = collection.Count() - AlgebraRoutines.Abs(start) % collection.Count();
       var current = -1;
       var enu = collection.GetEnumerator();
       // First yields the tail from 'start' on, then restarts to yield the head, so the item at

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Controls;
 using Libra;
 using Libra.GH_Integration;
 using Rhino.Geometry;
-using static Libra.CompGeometry;
+using static Libra.Core.CompGeometry;
 namespace Libra.Core
 {
     public class Domain
@@ -399,7 +398,7 @@ namespace Libra.Core
             }
             catch
             {
-                return SegmentsIn[0].PointAt(param: U);
+                return SegmentsIn[0].PointAtNormalizedLength(U);
             }
         }
 

@@ -88,6 +88,10 @@ namespace Libra.Core
         Peripheral,
         Central,
         AlignedForces,
-        Undefined
+        Undefined,
+        /// <summary>
+        /// Any configuration, for sets that no generator of a single configuration builds.
+        /// </summary>
+        Any
     }
 }

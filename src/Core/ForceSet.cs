@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Controls;
-using static Libra.CompGeometry;
+using static Libra.Core.CompGeometry;
 namespace Libra.Core
 {
     public class ForceSetComparer : IComparer<ForceSet>

@@ -167,9 +167,9 @@ namespace Libra.Core
         public override string ToString()
         {
             string output2 = this.forceSelectionRule.ToString() + " force";
-            // Only Bar2 gets the singular word "force", for example "MaxMagnitude forces [..]
-            // topology: ..".
-            if (this.forceSetType != ForceSetType.Bar2)
+            // Only a monomial set gets the singular word "force", for example "MaxMagnitude forces
+            // [..] topology: ..".
+            if (this.forceSetType != ForceSetType.Monomial)
                 output2 = output2 + "s";//Every forceType containes 2 forces but 2bar
             output2 = output2 + " [" + this.forceSetType.ToString() + "] topology: " + this.topologicalConfiguration.ToString();
             // The seed and the reference point are printed only for the rules that use them. A

@@ -5,7 +5,6 @@ using Grasshopper;
 using Grasshopper.Kernel.Data;
 
 using GalapagosComponents;
-using HelixToolkit.Wpf;
 using System.Runtime;
 
 using Rhino.DocObjects;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
-using Libra.Core.Extensions;
 using System;
 
 namespace Libra.Core

@@ -737,12 +737,12 @@ namespace Libra.Core
             foreach (AlphabeticNode fnode in alphabeticNodes)
             {
                 Edge.WorkWith(typeof(NumericNode));
-                fnode.dualPolygon_nodes = StorageUtil.SortCycle(fnode.incidentEdges);
+                fnode.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(fnode.incidentEdges);
             }
             foreach (NumericNode vnode in numericNodes)
             {
                 Edge.WorkWith(typeof(AlphabeticNode));
-                vnode.dualPolygon_nodes = StorageUtil.SortCycle(vnode.incidentEdges);
+                vnode.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(vnode.incidentEdges);
             }
         }
 
@@ -963,7 +963,7 @@ namespace Libra.Core
             {
                 Edge[][] polygons = new Edge[alphabeticNodes.Count][];
                 int i = 0;
-                foreach (var n in alphabeticNodes)
+                foreach (AlphabeticNode n in alphabeticNodes)
                 {
                     polygons[i] = n.IncidentEdges;
                     i++;
@@ -980,7 +980,7 @@ namespace Libra.Core
             {
                 Edge[][] polygons = new Edge[numericNodes.Count][];
                 int i = 0;
-                foreach (var n in numericNodes)
+                foreach (NumericNode n in numericNodes)
                 {
                     polygons[i] = n.IncidentEdges;
                     i++;
@@ -1431,15 +1431,15 @@ namespace Libra.Core
             // WorkWith must match the side being sorted; the numeric nodes' dual polygons are
             // ordered by alphabetic nodes.
             Edge.WorkWith(typeof(AlphabeticNode));
-            topo_a.dualPolygon_nodes = StorageUtil.SortCycle(topo_a.incidentEdges);
-            topo_b.dualPolygon_nodes = StorageUtil.SortCycle(topo_b.incidentEdges);
+            topo_a.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(topo_a.incidentEdges);
+            topo_b.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(topo_b.incidentEdges);
 
             force_a.incidentEdges.Add(e);
             force_b.incidentEdges.Add(e);
 
             Edge.WorkWith(typeof(NumericNode));
-            force_a.dualPolygon_nodes = StorageUtil.SortCycle(force_a.incidentEdges);
-            force_b.dualPolygon_nodes = StorageUtil.SortCycle(force_b.incidentEdges);
+            force_a.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(force_a.incidentEdges);
+            force_b.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(force_b.incidentEdges);
 
             // alreadyAdjacent to prevent the additional / incorrect a adjacency in case of close polygon without a mapping to the numericNode (tetrahedrals)
             bool alreadyAdjacent = topo_a.adjacentNodes.Contains(topo_b);
@@ -1493,15 +1493,15 @@ namespace Libra.Core
             force_b.incidentEdges.Remove(e);
 
             Edge.WorkWith(typeof(NumericNode));
-            force_a.dualPolygon_nodes = StorageUtil.SortCycle(force_a.incidentEdges);
-            force_b.dualPolygon_nodes = StorageUtil.SortCycle(force_b.incidentEdges);
+            force_a.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(force_a.incidentEdges);
+            force_b.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(force_b.incidentEdges);
             
             topo_a.incidentEdges.Remove(e);
             topo_b.incidentEdges.Remove(e);
 
             Edge.WorkWith(typeof(AlphabeticNode));
-            topo_a.dualPolygon_nodes = StorageUtil.SortCycle(topo_a.incidentEdges);
-            topo_b.dualPolygon_nodes = StorageUtil.SortCycle(topo_b.incidentEdges);
+            topo_a.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(topo_a.incidentEdges);
+            topo_b.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(topo_b.incidentEdges);
 
             model.edges.Remove(o.GetValue<int>("edge_id"));
 
@@ -2119,11 +2119,11 @@ namespace Libra.Core
         {
             Recorder.FlagOperationStart("Core_RemoveAll");
 
-            foreach (var element in numericNodes) Core_Remove((NumericNode)element);
-            foreach (var element in alphabeticNodes) Core_Remove(element);
-            foreach (var element in edges) Core_Remove(element);
-            foreach (var element in forces) Core_Remove(element);
-            foreach (var element in bars) Core_Remove(element);
+            foreach (NumericNode element in numericNodes) Core_Remove((NumericNode)element);
+            foreach (AlphabeticNode element in alphabeticNodes) Core_Remove(element);
+            foreach (Edge element in edges) Core_Remove(element);
+            foreach (Force element in forces) Core_Remove(element);
+            foreach (Bar element in bars) Core_Remove(element);
 
             Recorder.FlagOperationEnd();
         }
@@ -2194,13 +2194,13 @@ namespace Libra.Core
             Force force_formg_0 = Core_CreateForce(form_g, false);
             Force force_forng_0 = Core_CreateForce(form_g, false);
 
-            Edge _1 = Core_CreateEdge(EdgeType.OpenSupport, topo_, form_o, force_ac, force_w, force_formo_3000);
-            Edge _2 = Core_CreateEdge(EdgeType.OpenSupport, topo_r, topo_, force_ab, force_ac, force_forma_0);
-            Edge _3 = Core_CreateEdge(EdgeType.OpenSupport, topo_, form_n, force_aa, force_ab, force_formn_3000);
-            Edge _4 = Core_CreateEdge(EdgeType.OpenSupport, form_i, topo_, force_z, force_aa, force_formi_0);
-            Edge _5 = Core_CreateEdge(EdgeType.OpenSupport, form_m, topo_, force_w, force_x, force_formm_0);
-            Edge _6 = Core_CreateEdge(EdgeType.OpenSupport, form_g, topo_, force_x, force_y, force_formg_0);
-            Edge _7 = Core_CreateEdge(EdgeType.OpenSupport, form_g, topo_, force_y, force_z, force_forng_0);
+            Edge _1 = Core_CreateEdge(EdgeType.Force_Single, topo_, form_o, force_ac, force_w, force_formo_3000);
+            Edge _2 = Core_CreateEdge(EdgeType.Force_Single, topo_r, topo_, force_ab, force_ac, force_forma_0);
+            Edge _3 = Core_CreateEdge(EdgeType.Force_Single, topo_, form_n, force_aa, force_ab, force_formn_3000);
+            Edge _4 = Core_CreateEdge(EdgeType.Force_Single, form_i, topo_, force_z, force_aa, force_formi_0);
+            Edge _5 = Core_CreateEdge(EdgeType.Force_Single, form_m, topo_, force_w, force_x, force_formm_0);
+            Edge _6 = Core_CreateEdge(EdgeType.Force_Single, form_g, topo_, force_x, force_y, force_formg_0);
+            Edge _7 = Core_CreateEdge(EdgeType.Force_Single, form_g, topo_, force_y, force_z, force_forng_0);
 
             Core_ChangeTopoEdgeSide(_1, Side.InBetween_On);
             Core_ChangeTopoEdgeSide(_2, Side.Left_Inside);
@@ -2241,7 +2241,7 @@ namespace Libra.Core
             Edge _3Form = Core_CreateEdge(EdgeType.Bar_Double, form_o, topo_s, force_af, force_ak, form_bar_oi);
             Edge _4Form = Core_CreateEdge(EdgeType.Bar_Double, form_o, form_m, force_ak, force_w, form_bar_om);
             Edge _5Form = Core_CreateEdge(EdgeType.Bar_Double, topo_r, form_n, force_ab, force_ae, form_bar_no);
-            Edge _6Form = Core_CreateEdge(EdgeType.ClosedSupport, topo_r, form_a, force_ae, force_ad, force_forma_0);
+            Edge _6Form = Core_CreateEdge(EdgeType.Force_Double, topo_r, form_a, force_ae, force_ad, force_forma_0);
             Edge _7Form = Core_CreateEdge(EdgeType.Bar_Double, form_n, form_a, force_ag, force_ae, form_bar_an);
             Edge _8Form = Core_CreateEdge(EdgeType.Bar_Double, form_n, topo_t, force_al, force_ag, form_bar_mn);
             Edge _9Form = Core_CreateEdge(EdgeType.Bar_Double, form_n, form_i, force_aa, force_al, form_bar_in);
@@ -2350,8 +2350,8 @@ namespace Libra.Core
                     center_force_B2 = center_force_B;
                 }
 
-                Edge e1 = Core_CreateEdge(EdgeType.OpenSupport, association_forceA_1, association_forceB_1, center_force_A2, center_force_B2);
-                Edge e2 = Core_CreateEdge(EdgeType.OpenSupport, association_forceA_1, association_forceB_1, center_force_A2, center_force_B2);
+                Edge e1 = Core_CreateEdge(EdgeType.Force_Single, association_forceA_1, association_forceB_1, center_force_A2, center_force_B2);
+                Edge e2 = Core_CreateEdge(EdgeType.Force_Single, association_forceA_1, association_forceB_1, center_force_A2, center_force_B2);
             }
 
             // Edges are removed before the bar so no edge stays linked to the removed bar.

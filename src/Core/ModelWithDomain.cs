@@ -108,12 +108,12 @@ namespace Libra.Core
                     Force f2 = forces[1];
                     if (config == TopologicalConfiguration.Inbetween)
                     {
-                        return new ForceSet(f1, f2, Designdomain, forceSetType: TopologicalConfiguration.Inbetween);
+                        return new ForceSet(f1, f2, Designdomain, config: TopologicalConfiguration.Inbetween);
                     }
                     else if (config == TopologicalConfiguration.Central || config == TopologicalConfiguration.Peripheral)
                     {
                         if (Designdomain.IsPtReachable(f1.Anchor.Coord, f2.Anchor.Coord))
-                        { return new ForceSet(f1, f2, Designdomain, forceSetType: TopologicalConfiguration.Peripheral); }
+                        { return new ForceSet(f1, f2, Designdomain, config: TopologicalConfiguration.Peripheral); }
                     }
                     return new ForceSet();
                 case 3:
@@ -123,14 +123,14 @@ namespace Libra.Core
                     if (config == TopologicalConfiguration.Inbetween)
                     {
                         if (Designdomain.IsPtReachable(f4.Anchor.Coord, f5.Anchor.Coord))
-                        { return new ForceSet(f3, f4, f5, Designdomain, forceSetType: TopologicalConfiguration.Inbetween); }
+                        { return new ForceSet(f3, f4, f5, Designdomain, config: TopologicalConfiguration.Inbetween); }
                     }
-                    if (config == TopologicalConfiguration.Central) { return new ForceSet(f3, f4, f5, Designdomain, forceSetType: TopologicalConfiguration.Central); }
+                    if (config == TopologicalConfiguration.Central) { return new ForceSet(f3, f4, f5, Designdomain, config: TopologicalConfiguration.Central); }
                     if (config == TopologicalConfiguration.Peripheral)
                     {
                         Rhino.Geometry.Point3d p2 = f4.Anchor.Coord;
                         if (Designdomain.IsPtReachable(f3.Anchor.Coord, p2) && Designdomain.IsPtReachable(p2, f5.Anchor.Coord))
-                        { return new ForceSet(f3, f4, f5, Designdomain, forceSetType: TopologicalConfiguration.Peripheral); }
+                        { return new ForceSet(f3, f4, f5, Designdomain, config: TopologicalConfiguration.Peripheral); }
                     }
                     return new ForceSet();
                 default:
@@ -437,7 +437,7 @@ namespace Libra.Core
             AlphabeticNode anchor2Node = CreateAlphabeticNode(force);
             Force f = Core_CreateForce(anchor, isPushing);
             Temp.Add(f.Id);
-            Edge forcesEdge = Core_CreateEdge(EdgeType.Tension, anchor, NodeAtInfinity, useless, anchor2Node, f);
+            Edge forcesEdge = Core_CreateEdge(EdgeType.Force_Single, anchor, NodeAtInfinity, useless, anchor2Node, f);
 
             return f;
         }
@@ -453,7 +453,7 @@ namespace Libra.Core
             AlphabeticNode anchor2Node = CreateAlphabeticNode(force);
             Bar b = Core_CreateBar(anchor, anchor2);
             b.isInCompression = !force.IsDirectedLike(GH_Integration.GH_Converter.ToCoord3D(anchor2.Coord) - GH_Integration.GH_Converter.ToCoord3D(anchor.Coord));
-            Edge forcesEdge = Core_CreateEdge(EdgeType.Bar, anchor, anchor2, useless, anchor2Node, b);
+            Edge forcesEdge = Core_CreateEdge(EdgeType.Bar_Double, anchor, anchor2, useless, anchor2Node, b);
 
             return b;
         }
@@ -549,8 +549,8 @@ namespace Libra.Core
             AlphabeticNode anchor2Node = CreateAlphabeticNode(force);
             Force f1 = Core_CreateForce(anchor, isPushing);
             Force f2 = Core_CreateForce(anchor, isPushing);
-            Edge forcesEdge1 = Core_CreateEdge(EdgeType.Tension, anchor, NodeAtInfinity, useless, anchor2Node, f1);
-            Edge forcesEdge2 = Core_CreateEdge(EdgeType.Tension, NodeAtInfinity, anchor, anchor2Node, useless, f2);
+            Edge forcesEdge1 = Core_CreateEdge(EdgeType.Force_Single, anchor, NodeAtInfinity, useless, anchor2Node, f1);
+            Edge forcesEdge2 = Core_CreateEdge(EdgeType.Force_Single, NodeAtInfinity, anchor, anchor2Node, useless, f2);
 
             return new Force[] {f1,f2};
         }

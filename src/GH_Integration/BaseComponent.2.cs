@@ -25,9 +25,9 @@ namespace Libra.GH_Integration
       return new Point3d(array[0], array[1], array[2]);
     }
 
-    internal static Core.Vector DoubleArrayToVector(double[] array)
+    internal static Core.Coord3D DoubleArrayToVector(double[] array)
     {
-      return new Core.Vector(array[0], array[1], array[2]);
+      return new Core.Coord3D(array[0], array[1], array[2]);
     }
 
     internal static double[] Point3dToDoubleArray(Point3d pt)
@@ -40,7 +40,7 @@ namespace Libra.GH_Integration
       return new double[3] { vec.X, vec.Y, vec.Z };
     }
 
-    internal static double[] VectorToDoubleArray(Core.Vector coord)
+    internal static double[] VectorToDoubleArray(Core.Coord3D coord)
     {
       return new double[3] { coord.X, coord.Y, coord.Z };
     }
@@ -80,7 +80,7 @@ namespace Libra.GH_Integration
   /// <summary>
   /// Provides a single button interface that can be toggled On and Off.
   /// </summary>
-  public abstract class OneButtonComponent : ModelDispComponent
+  public abstract class OneButtonComponent : BaseComponent
   {
     private bool _toggleDataSource = false;
 

@@ -20,6 +20,7 @@ namespace Libra.GH_Integration
         /// </summary>
         protected Painter painter;
         private readonly Bitmap icon = null;
+        private readonly GH_Exposure exposure = GH_Exposure.primary;
 
         /// <summary>
         /// Every component lands in the Libra tab, with the subcategory enum name as its panel.
@@ -32,6 +33,17 @@ namespace Libra.GH_Integration
            
         }
 
+        /// <summary>
+        /// As above, with the toolbar exposure the component reports.
+        /// </summary>
+        public BaseComponent(string _componentName, string _nickname, string _description, ComponentCategory _subcategory, GH_Exposure _exposure, Bitmap _icon)
+            : this(_componentName, _nickname, _description, _subcategory, _icon)
+        {
+            exposure = _exposure;
+        }
+
+        public override GH_Exposure Exposure => exposure;
+
         // clears the painter before each solution
         protected override void BeforeSolveInstance()
         {
@@ -41,7 +53,7 @@ namespace Libra.GH_Integration
 
         public override void CreateAttributes()
         {
-            m_attributes = new CustomComponentColor(this);
+            m_attributes = new BaseComponentAttributes(this);
         }
 
         // bounding box including the painter's geometry

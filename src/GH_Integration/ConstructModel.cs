@@ -7,7 +7,6 @@ using Grasshopper.Kernel.Data;
 using Rhino.Geometry;
 
 using Libra.Core;
-using Libra.GH_Integration.UI;
 
 namespace Libra.GH_Integration
 {

@@ -29,7 +29,7 @@ namespace Libra.GH_Integration
         /// </summary>
         bool constrLengths = false;
         public ConstructNodePlacementRule()
-            : base("Construct Node Placement Rule", "NodePRule", "Construct a node placement rule", BaseComponent.ComponentCategory.Transform, Resources.icon_node_placement_rule) {
+            : base("Construct Node Placement Rule", "NodePRule", "Construct a node placement rule", ComponentCategory.Transform, Resources.icon_node_placement_rule) {
 
         }
 

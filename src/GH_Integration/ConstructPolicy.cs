@@ -108,16 +108,16 @@ namespace Libra.GH_Integration
                     }
                     else
                     { //Default Implementation
-                        forceSelections.Add(new ForceSetSelection(forceSelectionRule: ForceSelectionRule.Random, forceSetType: ForceSetType.Static,
-                                                            topologicalConfiguration: TopologicalConfiguration.ParallelOrderIndependent, keepOriginalsFs: false));
+                        forceSelections.Add(new ForceSetSelection(forceSrule: ForceSelectionRule.Random, setType: ForceSetType.Monomial,
+                                                            topConf: TopologicalConfiguration.Inbetween, flip: false));
                     }
                 }
             }
             else
             {
                 //Default Implementation
-                forceSelections.Add(new ForceSetSelection(forceSelectionRule: ForceSelectionRule.Random, forceSetType: ForceSetType.Static,
-                                                    topologicalConfiguration: TopologicalConfiguration.ParallelOrderIndependent, keepOriginalsFs: false));
+                forceSelections.Add(new ForceSetSelection(forceSrule: ForceSelectionRule.Random, setType: ForceSetType.Monomial,
+                                                    topConf: TopologicalConfiguration.Inbetween, flip: false));
             }
 
             List<GH_ObjectWrapper> nP = new List<GH_ObjectWrapper>();

@@ -134,12 +134,12 @@ namespace Libra.GH_Integration
                     nodesPos = new NodePlacement(0.25, rand, seed, Min, Max);
                 else
                 {
-                    nodesPos = new NodePlacement(randMag: 0.25, rand: rand, seed: seed);
+                    nodesPos = new NodePlacement(dist: 0.25, r: rand, seed: seed);
                 }
             }
             else
             {
-                nodesPos = new NodePlacement(randMag: 0.25, rand: rand, seed: seed);
+                nodesPos = new NodePlacement(dist: 0.25, r: rand, seed: seed);
             }
 
             ForceIndeterminacies forceIndeterminacies = new ForceIndeterminacies(
@@ -147,10 +147,10 @@ namespace Libra.GH_Integration
 
             // A single Policy is set on an output registered with list access.
             DA.SetData(0, new Policy(
-                fSS: forceSetSelection,
-                nP: nodesPos,
-                fI: forceIndeterminacies,
-                entR: eR));
+                forceSObj: forceSetSelection,
+                nodePObj: nodesPos,
+                forceIObj: forceIndeterminacies,
+                entropyRate: eR));
         }
         public override GH_Exposure Exposure
         {

@@ -12,8 +12,6 @@ using Rhino.Runtime;
 using Rhino.UI;
 using Rhino;
 using Libra.Core;
-using Libra.Interface.FrontEnd;
-using Libra.GH_Integration.Types;
 using MathNet.Numerics;
 using System.Drawing;
 
@@ -333,13 +331,13 @@ namespace Libra.GH_Integration
                 }
 
                 // baking layers and attributes
-                var oa_forcesE = new ObjectAttributes(), oa_forcesI = new ObjectAttributes();
-                var oa_barsCompre = new ObjectAttributes(), oa_barsTens = new ObjectAttributes();
+                ObjectAttributes oa_forcesE = new ObjectAttributes(), oa_forcesI = new ObjectAttributes();
+                ObjectAttributes oa_barsCompre = new ObjectAttributes(), oa_barsTens = new ObjectAttributes();
                 var oa_node = new ObjectAttributes();
-                var oa_grd_graph = new ObjectAttributes(), oa_axes_graph = new ObjectAttributes();
-                var oa_plys_graph = new ObjectAttributes(), oa_texts = new ObjectAttributes();
-                var oa_bound = new ObjectAttributes(), oa_void = new ObjectAttributes();
-                var oa_add_void_hatch = new ObjectAttributes(), oa_add_void_reg = new ObjectAttributes(), oa_add_void_seg = new ObjectAttributes();
+                ObjectAttributes oa_grd_graph = new ObjectAttributes(), oa_axes_graph = new ObjectAttributes();
+                ObjectAttributes oa_plys_graph = new ObjectAttributes(), oa_texts = new ObjectAttributes();
+                ObjectAttributes oa_bound = new ObjectAttributes(), oa_void = new ObjectAttributes();
+                ObjectAttributes oa_add_void_hatch = new ObjectAttributes(), oa_add_void_reg = new ObjectAttributes(), oa_add_void_seg = new ObjectAttributes();
                 // geometry
                 try
                 {

@@ -48,11 +48,11 @@ namespace Libra.GH_Integration
 
             // The Graph is built once per solve and all four outputs come from it, so they
             // describe the same topology.
-            var graph = new Graph(Model_obj);
-            DA.SetData(0, graph.AdjacencyMatrix());
-            DA.SetData(1, graph.IncidencyMatrix());
-            DA.SetData(2, graph.Adjacency());
-            DA.SetData(3, graph.Incidency());
+            var graph = new Graph(Model_obj.Bars, Model_obj.Forces);
+            DA.SetData(0, graph.AdjacencyList.AdjacencyMatrix());
+            DA.SetData(1, graph.AdjacencyList.IncidencyMatrix());
+            DA.SetData(2, graph.AdjacencyList.AdjacencyMatrix().ToString());
+            DA.SetData(3, graph.AdjacencyList.IncidencyMatrix().ToString());
         }
 
         public override Guid ComponentGuid

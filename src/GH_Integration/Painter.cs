@@ -223,7 +223,7 @@ namespace Libra.GH_Integration
                 {
                     var a = edge.Topo_a.GraphCoord;
                     var b = edge.Topo_b.GraphCoord;
-                    var vec = edge.TopoEdgeSide == Side.Inside ? (b - a).OrthogonalToLeft : (b - a).OrthogonalToRight;
+                    var vec = edge.TopoEdgeSide == Side.Left_Inside ? (b - a).OrthogonalToLeft : (b - a).OrthogonalToRight;
                     // The sag point is the midpoint offset by 0.3 times the perpendicular, which
                     // has the edge's own length, so the bulge scales with the edge: a length-10
                     // edge sags by 3.
@@ -270,7 +270,7 @@ namespace Libra.GH_Integration
                 // 1. get the edge
                 var a = max_edge.Topo_a.GraphCoord;
                 var b = max_edge.Topo_b.GraphCoord;
-                var vec = max_edge.TopoEdgeSide == Side.Inside ? (b - a).OrthogonalToLeft : (b - a).OrthogonalToRight;
+                var vec = max_edge.TopoEdgeSide == Side.Left_Inside ? (b - a).OrthogonalToLeft : (b - a).OrthogonalToRight;
                 // This repeats the sag point of the arc drawn by BuildEdge, so the label lands by
                 // the bulge of the longest edge.
                 var mp = (a + b) / 2 + SagRatio_Topo_Edge * vec;

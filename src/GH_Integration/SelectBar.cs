@@ -8,7 +8,7 @@ namespace Libra.GH_Integration
     /// <summary>
     /// Class that describes the bar selection component
     /// </summary>
-    public class SelectBar : ModelDispComponent
+    public class SelectBar : BaseComponent
     {
 
         /// <summary>

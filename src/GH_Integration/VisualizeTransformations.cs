@@ -14,7 +14,6 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 
 using Libra.Core;
-using Libra.UI;
 
 namespace Libra.GH_Integration {
     /// <summary>

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
+using Rhino.Geometry;
+
+namespace LibraHost
+{
+    /// <summary>
+    /// Does Grasshopper's part for the plug-in: loads it by path, creates its objects, and solves a
+    /// definition on a document of the stand-in.
+    /// </summary>
+    public static class Host
+    {
+        public static string DefaultPluginPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Libra.dll");
+
+        /// <summary>
+        /// The plug-in's assembly info and one instance of every public document object it holds.
+        /// </summary>
+        public static (GH_AssemblyInfo Info, List<IGH_DocumentObject> Objects) LoadPlugin(string path)
+        {
+            Assembly assembly = Assembly.LoadFrom(path);
+            var types = assembly.GetExportedTypes().Where(t => !t.IsAbstract).ToList();
+            var info = (GH_AssemblyInfo)Activator.CreateInstance(types.First(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t)));
+            var objects = types
+                .Where(t => typeof(IGH_DocumentObject).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                .Select(t => (IGH_DocumentObject)Activator.CreateInstance(t))
+                .ToList();
+            return (info, objects);
+        }
+
+        public static IGH_DocumentObject Create(IEnumerable<IGH_DocumentObject> objects, string name) =>
+            (IGH_DocumentObject)Activator.CreateInstance(objects.First(o => o.Name == name).GetType());
+
+        /// <summary>A parameter on the canvas holding the given values, as a user would internalise them.</summary>
+        public static IGH_Param Values<T>(GH_Document doc, T param, params object[] values) where T : GH_PersistentParam<Grasshopper.Kernel.Types.IGH_Goo>
+        {
+            param.SetPersistentData(values);
+            doc.AddObject(param, false);
+            return param;
+        }
+
+        /// <summary>A design domain made with Domain's public constructor from closed regions, as a script component gives it.</summary>
+        public static object MakeDomain(Assembly plugin, params Curve[] regions)
+        {
+            Type domain = plugin.GetType("Libra.Core.Domain");
+            return Activator.CreateInstance(domain, new object[] { new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0], regions, new Curve[0], false });
+        }
+
+        public static Curve Rectangle(double x0, double y0, double x1, double y1) =>
+            new PolylineCurve(new[] { new Point3d(x0, y0, 0), new Point3d(x1, y0, 0), new Point3d(x1, y1, 0), new Point3d(x0, y1, 0), new Point3d(x0, y0, 0) });
+
+        /// <summary>
+        /// Construct Model (three anchored forces in a rectangular domain) and Deconstruct Model.
+        /// </summary>
+        public static GH_Document BuildDefinition(string pluginPath, List<IGH_DocumentObject> objects)
+        {
+            var doc = new GH_Document();
+            Instances.ActiveCanvas.Document = doc;
+            Assembly plugin = Assembly.LoadFrom(pluginPath);
+
+            var points = Values(doc, new Param_GenericObject(), new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0));
+            var vectors = Values(doc, new Param_GenericObject(), new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0));
+            var domain = Values(doc, new Param_GenericObject(), MakeDomain(plugin, Rectangle(-5, -5, 15, 12)));
+
+            var construct = (GH_Component)Create(objects, "Construct Model");
+            doc.AddObject(construct, false);
+            construct.Params.Input[0].AddSource(points);
+            construct.Params.Input[1].AddSource(vectors);
+            construct.Params.Input[2].AddSource(domain);
+
+            var deconstruct = (GH_Component)Create(objects, "Deconstruct Model");
+            doc.AddObject(deconstruct, false);
+            deconstruct.Params.Input[0].AddSource(construct.Params.Output[0]);
+            return doc;
+        }
+
+        public static void Print(GH_Document doc, TextWriter output)
+        {
+            foreach (var component in doc.Objects.OfType<GH_Component>())
+            {
+                output.WriteLine($"== {component.Name}");
+                foreach (var p in component.Params.Output)
+                {
+                    var items = p.VolatileData.Select(g => g?.ToString() ?? "<null>").ToList();
+                    output.WriteLine($"  {p.Name} ({items.Count}):");
+                    foreach (var item in items.Take(12)) output.WriteLine("    " + item.Replace(Environment.NewLine, Environment.NewLine + "    "));
+                    if (items.Count > 12) output.WriteLine($"    ... {items.Count - 12} more");
+                }
+                foreach (GH_RuntimeMessageLevel level in new[] { GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Remark })
+                    foreach (var m in component.RuntimeMessages(level)) output.WriteLine($"  [{level}] {m}");
+            }
+        }
+
+        public static int Main(string[] args)
+        {
+            string path = args.Length > 0 ? args[0] : DefaultPluginPath;
+            var (info, objects) = LoadPlugin(path);
+            Console.WriteLine($"{info.Name}: {info.Description} ({info.Id})");
+            Console.WriteLine($"{objects.Count} objects:");
+            foreach (var o in objects)
+                Console.WriteLine($"  {o.Name} | {o.NickName} | {o.Category} | {o.SubCategory} | {o.Exposure}");
+
+            var doc = BuildDefinition(path, objects);
+            doc.NewSolution(false);
+            Print(doc, Console.Out);
+            return 0;
+        }
+    }
+}
