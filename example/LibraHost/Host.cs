@@ -6,6 +6,7 @@ using System.Reflection;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
+using Libra.Core;
 using Rhino.Geometry;
 
 namespace LibraHost
@@ -44,38 +45,65 @@ namespace LibraHost
             return param;
         }
 
-        /// <summary>A design domain made with Domain's public constructor from closed regions, as a script component gives it.</summary>
-        public static object MakeDomain(Assembly plugin, params Curve[] regions)
-        {
-            Type domain = plugin.GetType("Libra.Core.Domain");
-            return Activator.CreateInstance(domain, new object[] { new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0], regions, new Curve[0], false });
-        }
-
         public static Curve Rectangle(double x0, double y0, double x1, double y1) =>
             new PolylineCurve(new[] { new Point3d(x0, y0, 0), new Point3d(x1, y0, 0), new Point3d(x1, y1, 0), new Point3d(x0, y1, 0), new Point3d(x0, y0, 0) });
 
+        /// <summary>The input of the given nickname, when the component has it.</summary>
+        public static IGH_Param Input(GH_Component component, string nickName) =>
+            component.Params.Input.FirstOrDefault(p => p.NickName == nickName);
+
         /// <summary>
-        /// Construct Model (three anchored forces in a rectangular domain) and Deconstruct Model.
+        /// Construct Model (three anchored forces in a rectangular domain), read back by Deconstruct
+        /// Model and Model Geometry; the four rule components and Construct Transformation Policy;
+        /// Force Set Domains on a force set of the model. Value lists, sliders and toggles are the
+        /// ones the components add themselves; the inputs that a rule adds after its first solve
+        /// get their values on a second solve, as a user would wire them.
         /// </summary>
-        public static GH_Document BuildDefinition(string pluginPath, List<IGH_DocumentObject> objects)
+        public static GH_Document BuildDefinition(List<IGH_DocumentObject> objects)
         {
             var doc = new GH_Document();
             Instances.ActiveCanvas.Document = doc;
-            Assembly plugin = Assembly.LoadFrom(pluginPath);
 
             var points = Values(doc, new Param_GenericObject(), new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0));
             var vectors = Values(doc, new Param_GenericObject(), new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0));
-            var domain = Values(doc, new Param_GenericObject(), MakeDomain(plugin, Rectangle(-5, -5, 15, 12)));
+            var domain = Values(doc, new Param_GenericObject(), new Domain(new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0],
+                new[] { Rectangle(-5, -5, 15, 12) }, new Curve[0]));
 
-            var construct = (GH_Component)Create(objects, "Construct Model");
-            doc.AddObject(construct, false);
-            construct.Params.Input[0].AddSource(points);
-            construct.Params.Input[1].AddSource(vectors);
-            construct.Params.Input[2].AddSource(domain);
+            GH_Component Add(string name, params IGH_Param[] inputs)
+            {
+                var component = (GH_Component)Create(objects, name);
+                doc.AddObject(component, false);
+                for (int i = 0; i < inputs.Length; i++) component.Params.Input[i].AddSource(inputs[i]);
+                return component;
+            }
 
-            var deconstruct = (GH_Component)Create(objects, "Deconstruct Model");
-            doc.AddObject(deconstruct, false);
-            deconstruct.Params.Input[0].AddSource(construct.Params.Output[0]);
+            var construct = Add("Construct Model", points, vectors, domain);
+            var model = construct.Params.Output[0];
+            Add("Deconstruct Model", model);
+            Add("Model Geometry", model);
+            var forceS = Add("Construct Force Selection Rule");
+            var nodeP = Add("Construct Node Placement Rule");
+            var forceI = Add("Construct Force Indeterminacies Rule");
+            Add("Construct Transformation Constraint");
+            var policy = Add("Construct Transformation Policy");
+            policy.Params.Input[1].AddSource(forceS.Params.Output[0]);
+            policy.Params.Input[2].AddSource(nodeP.Params.Output[0]);
+            policy.Params.Input[3].AddSource(forceI.Params.Output[0]);
+            var forceSet = Values(doc, new Param_GenericObject());
+            var domains = Add("Force Set Domains");
+            domains.Params.Input[1].AddSource(model);
+            domains.Params.Input[2].AddSource(forceSet);
+            doc.NewSolution(false);
+
+            // The inputs the random rules asked for, and a monomial force set of the model's first
+            // interim force, as a script component would build it.
+            Input(forceS, "seed").AddSource(Values(doc, new Param_GenericObject(), 7));
+            Input(nodeP, "seed").AddSource(Values(doc, new Param_GenericObject(), 3));
+            Input(forceI, "seed").AddSource(Values(doc, new Param_GenericObject(), 5));
+            Input(forceI, "absolute").AddSource(Values(doc, new Param_GenericObject(), 2.0));
+            model.VolatileData[0].CastTo(out ModelWithDomain m);
+            Force first = m.Forces.First(f => f.Id == m.Temp[0]);
+            ((Param_GenericObject)forceSet).SetPersistentData(new ForceSet(first, m.Designdomain));
             return doc;
         }
 
@@ -105,7 +133,7 @@ namespace LibraHost
             foreach (var o in objects)
                 Console.WriteLine($"  {o.Name} | {o.NickName} | {o.Category} | {o.SubCategory} | {o.Exposure}");
 
-            var doc = BuildDefinition(path, objects);
+            var doc = BuildDefinition(objects);
             doc.NewSolution(false);
             Print(doc, Console.Out);
             return 0;

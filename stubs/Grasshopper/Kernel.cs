@@ -358,26 +358,28 @@ namespace Grasshopper.Kernel
             owner.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {goo.TypeName} to {typeof(T).Name}");
             return false;
         }
+        private List<IGH_Goo> Input(int index) =>
+            index >= 0 && index < owner.Params.Input.Count ? owner.Params.Input[index].VolatileData : new List<IGH_Goo>();
         public bool GetData<T>(int index, ref T destination)
         {
-            var data = owner.Params.Input[index].VolatileData;
+            var data = Input(index);
             if (data.Count == 0 || !Cast(data[0], out T value)) return false;
             destination = value;
             return true;
         }
         public bool GetDataList<T>(int index, List<T> list)
         {
-            var data = owner.Params.Input[index].VolatileData;
+            var data = Input(index);
             foreach (var goo in data) if (Cast(goo, out T value)) list.Add(value);
             return data.Count > 0;
         }
         public bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo
         {
             tree = new GH_Structure<T>();
-            var p = owner.Params.Input[index];
-            if (p.VolatileData.Count == 0) return false;
+            var data = Input(index);
+            if (data.Count == 0) return false;
             var path = new GH_Path(0);
-            foreach (var goo in p.VolatileData) if (Cast(goo, out T value)) tree.Append(value, path);
+            foreach (var goo in data) if (Cast(goo, out T value)) tree.Append(value, path);
             return true;
         }
         public bool SetData(int paramIndex, object data)
