@@ -873,7 +873,16 @@ namespace Libra.Core
                 throw new NotSupportedException("Only monomial and binomial force sets are supported.");
             }
 
-            return new Domain();
+            // The node must lie within the maximum distance of each point it is tied to; the
+            // minimum distance is checked on each point drawn.
+            var constraints = new List<Domain>();
+            foreach (Tuple<Circle, Circle> circles in new[] { minSphere1, minSphere2 })
+            {
+                if (circles == null) continue;
+                constraints.Add(new Domain(new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0],
+                    new Curve[] { circles.Item1.ToNurbsCurve() }, new Curve[0], true));
+            }
+            return FeasibilityDomain(simplifiedDomain, constraints.ToArray());
         }
     }
 }

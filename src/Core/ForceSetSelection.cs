@@ -33,12 +33,16 @@ namespace Libra.Core
             this.forceSet = forceS;
             this.forceSelectionRule = ForceSelectionRule.UserSelectedSet;
         }
+        /// <summary>
+        /// The Random rule draws with seed 0.
+        /// </summary>
         internal ForceSetSelection(ForceSelectionRule forceSrule, ForceSetType setType, TopologicalConfiguration topConf, bool flip = false)
         {
             this.forceSelectionRule = forceSrule;
             this.forceSetType = setType;
             this.topologicalConfiguration = topConf;
             this.flipForces = flip;
+            this.seedNumber = 0;
         }
         internal ForceSetSelection(ForceSelectionRule forceSrule, ForceSetType setType, TopologicalConfiguration topConf, Random r, int seed, bool flip = false)
         {
@@ -101,8 +105,8 @@ namespace Libra.Core
                 switch (forceSelectionRule)
                 {
                     case ForceSelectionRule.Random:
-                        // seedNumber must be set for the Random rule, or .Value throws. Only the
-                        // constructor that takes a Random sets it.
+                        // seedNumber must be set for the Random rule, or .Value throws. The rule
+                        // constructors set it; the parameterless one does not.
                         output = RuleForceSelection.Random(forces, forceSetType, topologicalConfiguration, domain, seedNumber.Value);
                         break;
                     case ForceSelectionRule.MinMagnitude:

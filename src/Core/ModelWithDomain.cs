@@ -73,6 +73,7 @@ namespace Libra.Core
             foreach (var kvp in model_to_copy.ForcesHistory) { ForcesHistory.Add(kvp.Key, kvp.Value); }
             this.Temp = new List<int>();
             foreach (int id in model_to_copy.Temp) { Temp.Add(id); }
+            rhinoBars.AddRange(model_to_copy.rhinoBars);
         }
 
         /// <summary>

@@ -71,13 +71,14 @@ namespace Libra.Core
     }
 
     /// <summary>
-    /// Clearance defaults to the geometric tolerance.
+    /// Clearance defaults to the geometric tolerance, and random placement to seed 0.
     /// </summary>
     internal NodePlacement(NodePlacementRule nodePrule)
     {
       nodePlacementRule = nodePrule;
       clearanceDistance = Tolerance;
       constrLengths = false;
+      randomness = new Random(seedNumber);
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System.Linq;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Libra.Core;
 using Libra.GH_Integration;
@@ -44,6 +45,66 @@ namespace Libra.Tests
             Assert.True(component.Params.Output[index].VolatileData.Count > item, component.Name + " gave no output " + index);
             Assert.True(component.Params.Output[index].VolatileData[item].CastTo(out T value));
             return value;
+        }
+        /// <summary>The largest force left over at a node of the form diagram: its forces plus its bars' forces on it.</summary>
+        public static double MaxImbalance(ModelWithDomain model)
+        {
+            double worst = 0;
+            foreach (RealNumericNode node in model.NodesInFormDiagram)
+            {
+                Vector3d sum = new Vector3d();
+                foreach (Force f in model.Forces.Where(f => f.Anchor.Id == node.Id)) sum += f.Direction * f.Magnitude;
+                foreach (Bar b in model.Bars.Where(b => b.Form_a.Id == node.Id || b.Form_b.Id == node.Id))
+                {
+                    Vector3d away = node.Coord - (b.Form_a.Id == node.Id ? b.Form_b : b.Form_a).Coord;
+                    away.Unitize();
+                    sum += away * (b.IsInCompression ? b.ForceMagnitude : -b.ForceMagnitude);
+                }
+                worst = System.Math.Max(worst, sum.Length);
+            }
+            return worst;
+        }
+
+        /// <summary>
+        /// The rule components and a policy for the given entropy rate (-1, 0, 1), with the inputs
+        /// their rules ask for on the first solve.
+        /// </summary>
+        public static ConstructPolicy Policy(GH_Document doc, int entropy, int forceSelection = 0, int type = 0, int config = 0, int seed = 1,
+            int nodeRule = 0, object nodeValue = null, double clearance = 0.025, int indeterminacies = 0, params double[] magnitudes)
+        {
+            var forceS = Add<ConstructRuleForceSelection>(doc);
+            ((GH_ValueList)forceS.Params.Input[0].Sources[0]).SelectItem(forceSelection);
+            ((GH_ValueList)forceS.Params.Input[1].Sources[0]).SelectItem(type);
+            ((GH_ValueList)forceS.Params.Input[2].Sources[0]).SelectItem(config);
+            var nodeP = Add<ConstructNodePlacementRule>(doc);
+            ((GH_ValueList)nodeP.Params.Input[0].Sources[0]).SelectItem(nodeRule);
+            nodeP.Params.Input[1].Sources.Clear();
+            nodeP.Params.Input[1].AddSource(Values(doc, clearance));
+            var forceI = Add<ConstructRuleForceIndeterminacies>(doc);
+            ((GH_ValueList)forceI.Params.Input[0].Sources[0]).SelectItem(indeterminacies);
+            var policy = Add<ConstructPolicy>(doc, null, forceS.Params.Output[0], nodeP.Params.Output[0], forceI.Params.Output[0]);
+            ((GH_ValueList)policy.Params.Input[0].Sources[0]).SelectItem(entropy + 1);
+            doc.NewSolution(false);
+            if (forceS.Params.Input.Count > 4) forceS.Params.Input[4].AddSource(Values(doc, seed));
+            nodeP.Params.Input[2].AddSource(Values(doc, nodeValue ?? seed));
+            if (indeterminacies == 0)
+            {
+                forceI.Params.Input[1].AddSource(Values(doc, seed));
+                forceI.Params.Input[2].AddSource(Values(doc, 5.0));
+            }
+            else forceI.Params.Input[1].AddSource(Values(doc, magnitudes.Cast<object>().ToArray()));
+            return policy;
+        }
+
+        /// <summary>Apply Transformation on the model with the policies, run on, for the iterations given.</summary>
+        public static ApplyTransformation Apply(GH_Document doc, IGH_Param model, int iterations, params GH_Component[] policies)
+        {
+            var apply = Add<ApplyTransformation>(doc);
+            ((GH_BooleanToggle)apply.Params.Input[0].Sources[0]).Value = true;
+            ((GH_NumberSlider)apply.Params.Input[1].Sources[0]).SetSliderValue(iterations);
+            apply.Params.Input[2].AddSource(model);
+            foreach (var p in policies) apply.Params.Input[3].AddSource(p.Params.Output[0]);
+            return apply;
         }
     }
 }
