@@ -6,7 +6,9 @@ using System.Reflection;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Special;
 using Libra.Core;
+using Rhino.Display;
 using Rhino.Geometry;
 
 namespace LibraHost
@@ -54,10 +56,13 @@ namespace LibraHost
 
         /// <summary>
         /// Construct Model (three anchored forces in a rectangular domain), read back by Deconstruct
-        /// Model and Model Geometry; the four rule components and Construct Transformation Policy;
-        /// Force Set Domains on a force set of the model. Value lists, sliders and toggles are the
-        /// ones the components add themselves; the inputs that a rule adds after its first solve
-        /// get their values on a second solve, as a user would wire them.
+        /// Model and Model Geometry; the four rule components and five transformation policies;
+        /// Force Set Domains on a force set of the model; Apply Transformation Policy growing the
+        /// model by five steps, read back by Model Metrics, Model History, Model Undo and Visualize
+        /// Transformations and Model Metrics (spider graph); the fast policy applied once. Value
+        /// lists, sliders and toggles are the ones the components add themselves; the inputs that
+        /// a rule adds after its first solve get their values on a second solve, as a user would
+        /// wire them.
         /// </summary>
         public static GH_Document BuildDefinition(List<IGH_DocumentObject> objects)
         {
@@ -82,25 +87,54 @@ namespace LibraHost
             Add("Deconstruct Model", model);
             Add("Model Geometry", model);
             var forceS = Add("Construct Force Selection Rule");
+            var forceS2 = Add("Construct Force Selection Rule");
             var nodeP = Add("Construct Node Placement Rule");
             var forceI = Add("Construct Force Indeterminacies Rule");
-            Add("Construct Transformation Constraint");
-            var policy = Add("Construct Transformation Policy");
-            policy.Params.Input[1].AddSource(forceS.Params.Output[0]);
-            policy.Params.Input[2].AddSource(nodeP.Params.Output[0]);
-            policy.Params.Input[3].AddSource(forceI.Params.Output[0]);
+            var constraint = Add("Construct Transformation Constraint");
+            // Binomial sets for the second selection rule; policies converge, stagnate and diverge.
+            ((GH_ValueList)forceS2.Params.Input[1].Sources[0]).SelectItem(1);
+            var policies = new[] { (-1, forceS2), (0, forceS), (1, forceS), (0, forceS2), (1, forceS2) }.Select(p =>
+            {
+                var policy = Add("Construct Transformation Policy");
+                ((GH_ValueList)policy.Params.Input[0].Sources[0]).SelectItem(p.Item1 + 1);
+                policy.Params.Input[1].AddSource(p.Item2.Params.Output[0]);
+                policy.Params.Input[2].AddSource(nodeP.Params.Output[0]);
+                policy.Params.Input[3].AddSource(forceI.Params.Output[0]);
+                return policy;
+            }).ToList();
             var forceSet = Values(doc, new Param_GenericObject());
             var domains = Add("Force Set Domains");
+            ((GH_ValueList)domains.Params.Input[0].Sources[0]).SelectItem(1);
             domains.Params.Input[1].AddSource(model);
             domains.Params.Input[2].AddSource(forceSet);
+
+            var apply = Add("Apply Transformation Policy");
+            ((GH_BooleanToggle)apply.Params.Input[0].Sources[0]).Value = true;
+            ((GH_NumberSlider)apply.Params.Input[1].Sources[0]).SetSliderValue(5);
+            apply.Params.Input[2].AddSource(model);
+            foreach (var policy in policies) apply.Params.Input[3].AddSource(policy.Params.Output[0]);
+            var grown = apply.Params.Output[0];
+            Add("Model Metrics (text)", grown);
+            Add("Model History", grown, Values(doc, new Param_GenericObject(), 2));
+            Add("Model Undo", grown, Values(doc, new Param_GenericObject(), 2));
+            Add("Visualize Transformations", grown);
+            Add("Model Metrics (spider graph)", grown);
+            var fast = Add("Construct Transformation Policy (fast)");
+            ((GH_ValueList)fast.Params.Input[0].Sources[0]).SelectItem(2);
+            var fastApply = Add("Apply Transformation Policy");
+            ((GH_BooleanToggle)fastApply.Params.Input[0].Sources[0]).Value = true;
+            fastApply.Params.Input[2].AddSource(model);
+            fastApply.Params.Input[3].AddSource(fast.Params.Output[0]);
             doc.NewSolution(false);
 
-            // The inputs the random rules asked for, and a monomial force set of the model's first
+            // The inputs the rules asked for, and a monomial force set of the model's first
             // interim force, as a script component would build it.
-            Input(forceS, "seed").AddSource(Values(doc, new Param_GenericObject(), 7));
+            foreach (var rule in new[] { forceS, forceS2 }) Input(rule, "seed").AddSource(Values(doc, new Param_GenericObject(), 7));
             Input(nodeP, "seed").AddSource(Values(doc, new Param_GenericObject(), 3));
             Input(forceI, "seed").AddSource(Values(doc, new Param_GenericObject(), 5));
             Input(forceI, "absolute").AddSource(Values(doc, new Param_GenericObject(), 2.0));
+            constraint.Params.Input[1].AddSource(Values(doc, new Param_GenericObject(), 1.0));
+            constraint.Params.Input[2].AddSource(Values(doc, new Param_GenericObject(), 6.0));
             model.VolatileData[0].CastTo(out ModelWithDomain m);
             Force first = m.Forces.First(f => f.Id == m.Temp[0]);
             ((Param_GenericObject)forceSet).SetPersistentData(new ForceSet(first, m.Designdomain));
@@ -119,6 +153,10 @@ namespace LibraHost
                     foreach (var item in items.Take(12)) output.WriteLine("    " + item.Replace(Environment.NewLine, Environment.NewLine + "    "));
                     if (items.Count > 12) output.WriteLine($"    ... {items.Count - 12} more");
                 }
+                var pipeline = new DisplayPipeline();
+                component.DrawViewportWires(new GH_PreviewArgs(pipeline));
+                if (pipeline.Drawn.Count > 0)
+                    output.WriteLine("  preview: " + string.Join(", ", pipeline.Drawn.GroupBy(d => d.Call).Select(g => $"{g.Count()} {g.Key}")));
                 foreach (GH_RuntimeMessageLevel level in new[] { GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Remark })
                     foreach (var m in component.RuntimeMessages(level)) output.WriteLine($"  [{level}] {m}");
             }
