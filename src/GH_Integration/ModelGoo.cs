@@ -32,7 +32,15 @@ public class ModelGoo : GH_Goo<Model>
     /// </summary>
     public ModelGoo(ModelGoo other_model)
     {
-        this.Value = other_model.Value.Duplicate();
+        this.Value = Copy(other_model.Value);
+    }
+
+    /// <summary>
+    /// A copy through the model's own copy constructor.
+    /// </summary>
+    private static Model Copy(Model model)
+    {
+        return model is ModelWithDomain withDomain ? new ModelWithDomain(withDomain) : new Model(model);
     }
 
     public ModelGoo DuplicateModelWithDomain()
@@ -80,7 +88,7 @@ public class ModelGoo : GH_Goo<Model>
         if (this.Value.IsEmpty())
             return new ModelGoo();
         else
-            return new ModelGoo(this.Value.Duplicate());
+            return new ModelGoo(Copy(this.Value));
     }
 
     public override string ToString()
@@ -106,23 +114,23 @@ public class ModelGoo : GH_Goo<Model>
         Model tmp = source as Model;
         if (tmp != null)
         {
-            this.Value = tmp.Duplicate();
+            this.Value = Copy(tmp);
             return true;
         }
 
         return false;
     }
     /// <summary>
-    /// Any target type a Model can be assigned to receives a duplicate, keeping the held model
-    /// private to this goo.
+    /// Any target type the held model can be assigned to receives a duplicate, keeping the held
+    /// model private to this goo.
     /// </summary>
     public override bool CastTo<TQ>(ref TQ target)
     {
         System.Type type = typeof(TQ);
 
-        if (type.IsAssignableFrom(typeof(Model)))
+        if (type.IsAssignableFrom(this.Value.GetType()))
         {
-            target = (TQ)(object)this.Value.Duplicate();
+            target = (TQ)(object)Copy(this.Value);
             return true;
         }
 
@@ -138,20 +146,21 @@ public class ModelGoo : GH_Goo<Model>
     {
         // An empty model writes no keys at all; Read then falls back to every default and rebuilds
         // an empty model with Id -1.
-        if (!this.Value.IsEmpty())
+        if (this.Value is ModelWithDomain model && !model.IsEmpty())
         {
             //Model basics
-            writer.SetInt32("Model_Id", this.Value.Id);
+            writer.SetInt32("Model_Id", model.Id);
             
             //--Nodes
-            writer.SetInt32("NumericNodesCount", this.Value.Nodes.Length);
+            RealNumericNode[] nodes = model.NodesInFormDiagram;
+            writer.SetInt32("NumericNodesCount", nodes.Length);
             // Keys are indexed by position i, not by the element's Id, so Read walks 0..count-1
             // and relies on the counts written before each loop.
-            if (this.Value.Nodes.Length > 0)
+            if (nodes.Length > 0)
             {
-                for (int i = 0; i < this.Value.Nodes.Length; i++)
+                for (int i = 0; i < nodes.Length; i++)
                 {
-                    Node item = this.Value.Nodes[i];
+                    RealNumericNode item = nodes[i];
                     writer.SetInt32("NumericNode_Id", i, item.Id);
                     writer.SetString("NumericNode_Name", i, item.Name);
                     // Coordinates are stored as a three-value double array because Point3d cannot
@@ -161,12 +170,12 @@ public class ModelGoo : GH_Goo<Model>
             }
 
             //--Bars
-            writer.SetInt32("BarsCount", this.Value.Bars.Length);
-            if (this.Value.Bars.Length > 0)
+            writer.SetInt32("BarsCount", model.Bars.Length);
+            if (model.Bars.Length > 0)
             {
-                for (int i = 0; i < this.Value.Bars.Length; i++)
+                for (int i = 0; i < model.Bars.Length; i++)
                 {
-                    Bar item = this.Value.Bars[i];
+                    Bar item = model.Bars[i];
                     writer.SetInt32("Bar_Id", i, item.Id);
                     writer.SetString("Bar_Name", i, item.Name);
                     writer.SetBoolean("Bar_InCompression", i, item.IsInCompression);
@@ -187,12 +196,12 @@ public class ModelGoo : GH_Goo<Model>
             }
 
             //--Forces
-            writer.SetInt32("ForcesCount", this.Value.Forces.Length);
-            if (this.Value.Forces.Length > 0)
+            writer.SetInt32("ForcesCount", model.Forces.Length);
+            if (model.Forces.Length > 0)
             {
-                for (int i = 0; i < this.Value.Forces.Length; i++)
+                for (int i = 0; i < model.Forces.Length; i++)
                 {
-                    Force item = this.Value.Forces[i];
+                    Force item = model.Forces[i];
                     writer.SetInt32("Force_Id", i, item.Id);
                     writer.SetString("Force_Name", i, item.Name);
                     writer.SetBoolean("Force_IsPushing", i, item.IsPushing);
@@ -204,328 +213,285 @@ public class ModelGoo : GH_Goo<Model>
                         writer.SetString("Force_Anchor_Name", i, item.Anchor.Name);
                         writer.SetDoubleArray("Force_Coord", i, new double[] { item.Anchor.Coord.X, item.Anchor.Coord.Y, item.Anchor.Coord.Z });
                     }
-                    writer.SetDoubleArray("Force_Vector", i, new double[] { item.ForceVec.X, item.ForceVec.Y, item.ForceVec.Z });
+                    writer.SetDoubleArray("Force_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Direction * item.Magnitude));
                 }
             }
 
             //--Boundary conditions
-            if (this.Value.DesignDomain != null)
+            if (model.Designdomain != null)
             {
-                if (this.Value.DesignDomain.PointsIn != null)
+                if (model.Designdomain.PointsIn != null)
                 {
-                    writer.SetInt32("DesignDomain_PointsInCount", this.Value.DesignDomain.PointsIn.Length);
-                    for (int i = 0; i < this.Value.DesignDomain.PointsIn.Length; i++)
+                    writer.SetInt32("DesignDomain_PointsInCount", model.Designdomain.PointsIn.Length);
+                    for (int i = 0; i < model.Designdomain.PointsIn.Length; i++)
                     {
-                        writer.SetDoubleArray("DesignDomain_PointsIn", i, GooUtilities.Point3dToDoubleArray(this.Value.DesignDomain.PointsIn[i]));
+                        writer.SetDoubleArray("DesignDomain_PointsIn", i, GooUtilities.Point3dToDoubleArray(model.Designdomain.PointsIn[i]));
                     }
                 }
 
-                if (this.Value.DesignDomain.PointsOut != null)
+                if (model.Designdomain.PointsOut != null)
                 {
-                    writer.SetInt32("DesignDomain_PointsOutCount", this.Value.DesignDomain.PointsOut.Length);
-                    for (int i = 0; i < this.Value.DesignDomain.PointsOut.Length; i++)
+                    writer.SetInt32("DesignDomain_PointsOutCount", model.Designdomain.PointsOut.Length);
+                    for (int i = 0; i < model.Designdomain.PointsOut.Length; i++)
                     {
-                        writer.SetDoubleArray("DesignDomain_PointsOut", i, GooUtilities.Point3dToDoubleArray(this.Value.DesignDomain.PointsOut[i]));
+                        writer.SetDoubleArray("DesignDomain_PointsOut", i, GooUtilities.Point3dToDoubleArray(model.Designdomain.PointsOut[i]));
                     }
                 }
 
-                if (this.Value.DesignDomain.SegmentsIn != null)
+                if (model.Designdomain.SegmentsIn != null)
                 {
-                    writer.SetInt32("DesignDomain_SegmentsInCount", this.Value.DesignDomain.SegmentsIn.Length);
-                    for (int i = 0; i < this.Value.DesignDomain.SegmentsIn.Length; i++)
+                    writer.SetInt32("DesignDomain_SegmentsInCount", model.Designdomain.SegmentsIn.Length);
+                    for (int i = 0; i < model.Designdomain.SegmentsIn.Length; i++)
                     {
                         // Curves are stored as byte arrays through GH_Convert so that Rhino
                         // geometry round-trips in full rather than as bare coordinates.
-                        writer.SetByteArray("DesignDomain_SegmentsIn", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(this.Value.DesignDomain.SegmentsIn[i]));
+                        writer.SetByteArray("DesignDomain_SegmentsIn", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(model.Designdomain.SegmentsIn[i]));
                     }
                 }
 
-                if (this.Value.DesignDomain.SegmentsOut != null)
+                if (model.Designdomain.SegmentsOut != null)
                 {
-                    writer.SetInt32("DesignDomain_SegmentsOutCount", this.Value.DesignDomain.SegmentsOut.Length);
-                    for (int i = 0; i < this.Value.DesignDomain.SegmentsOut.Length; i++)
+                    writer.SetInt32("DesignDomain_SegmentsOutCount", model.Designdomain.SegmentsOut.Length);
+                    for (int i = 0; i < model.Designdomain.SegmentsOut.Length; i++)
                     {
-                        writer.SetByteArray("DesignDomain_SegmentsOut", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(this.Value.DesignDomain.SegmentsOut[i]));
+                        writer.SetByteArray("DesignDomain_SegmentsOut", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(model.Designdomain.SegmentsOut[i]));
                     }
                 }
 
-                if (this.Value.DesignDomain.FlatRegionsIn != null)
+                if (model.Designdomain.FlatRegionsIn != null)
                 {
-                    writer.SetInt32("DesignDomain_RegionsInCount", this.Value.DesignDomain.FlatRegionsIn.Length);
-                    for (int i = 0; i < this.Value.DesignDomain.FlatRegionsIn.Length; i++)
+                    writer.SetInt32("DesignDomain_RegionsInCount", model.Designdomain.FlatRegionsIn.Length);
+                    for (int i = 0; i < model.Designdomain.FlatRegionsIn.Length; i++)
                     {
-                        writer.SetByteArray("DesignDomain_RegionsIn", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(this.Value.DesignDomain.FlatRegionsIn[i]));
+                        writer.SetByteArray("DesignDomain_RegionsIn", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(model.Designdomain.FlatRegionsIn[i]));
                     }
                 }
 
-                if (this.Value.DesignDomain.FlatRegionsOut != null)
+                if (model.Designdomain.FlatRegionsOut != null)
                 {
-                    writer.SetInt32("DesignDomain_RegionsOutCount", this.Value.DesignDomain.FlatRegionsOut.Length);
-                    for (int i = 0; i < this.Value.DesignDomain.FlatRegionsOut.Length; i++)
+                    writer.SetInt32("DesignDomain_RegionsOutCount", model.Designdomain.FlatRegionsOut.Length);
+                    for (int i = 0; i < model.Designdomain.FlatRegionsOut.Length; i++)
                     {
-                        writer.SetByteArray("DesignDomain_RegionsOut", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(this.Value.DesignDomain.FlatRegionsOut[i]));
+                        writer.SetByteArray("DesignDomain_RegionsOut", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(model.Designdomain.FlatRegionsOut[i]));
                     }
                 }
             }
 
             //--Temp
-            if (this.Value.Temp.Count > 0)
+            if (model.Temp.Count > 0)
             {
-                writer.SetInt32("TempForcesCount", this.Value.Temp.Count);
-                for (int i = 0; i < this.Value.Temp.Count; i++)
+                writer.SetInt32("TempForcesCount", model.Temp.Count);
+                for (int i = 0; i < model.Temp.Count; i++)
                 {
-                    writer.SetInt32("TempForce_Index", i, this.Value.Temp[i]);
+                    writer.SetInt32("TempForce_Index", i, model.Temp[i]);
                 }
             }
 
-            //--InitialForces
-            if (this.Value.InitialForces.Length > 0)
+            //--InitialForces: the interim forces of the initial model, from which Read builds it again
+            List<Force> initialForces = model.InitialModel?.ForceIdToObjects() ?? new List<Force>();
+            if (initialForces.Count > 0)
             {
-                writer.SetInt32("InitialForcesCount", this.Value.InitialForces.Length);
-                for (int i = 0; i < this.Value.InitialForces.Length; i++)
+                writer.SetInt32("InitialForcesCount", initialForces.Count);
+                for (int i = 0; i < initialForces.Count; i++)
                 {
-                    var item = this.Value.InitialForces[i];
+                    var item = initialForces[i];
                     writer.SetInt32("InitialForce_Id", i, item.Id);
                     writer.SetString("InitialForce_Name", i, item.Name);
                     writer.SetBoolean("InitialForce_IsPushing", i, item.IsPushing);
-                    if (this.Value.InitialForces[i].Anchor != null)
+                    if (item.Anchor != null)
                     {
                         writer.SetInt32("InitialForce_Anchor_Id", i, item.Anchor.Id);
                         writer.SetString("InitialForce_Anchor_Name", i, item.Anchor.Name);
                         writer.SetDoubleArray("InitialForce_Coord", i, new double[] { item.Anchor.Coord.X, item.Anchor.Coord.Y, item.Anchor.Coord.Z });
                     }
-                    writer.SetDoubleArray("InitialForce_Vector", i, new double[] { item.ForceVec.X, item.ForceVec.Y, item.ForceVec.Z });
+                    writer.SetDoubleArray("InitialForce_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Direction * item.Magnitude));
                 }
             }
-
-            //--RhinoBars
-            if (this.Value.RhinoBars.Count > 0)
-            {
-                writer.SetInt32("RhinoBarsCount", this.Value.RhinoBars.Count);
-                for (int i = 0; i < this.Value.RhinoBars.Count; i++)
-                {
-                    writer.SetByteArray("RhinoBar", i, GH_Convert.CommonObjectToByteArray<Rhino.Runtime.CommonObject>(this.Value.RhinoBars[i]));
-                }
-            }
-
 
             //--Policies 
-            if (this.Value.PoliciesHistory.Count > 0)
+            if (model.PoliciesHistory.Count > 0)
             {
-                writer.SetInt32("PoliciesHistoryCount", this.Value.PoliciesHistory.Count);
-                for (int i = 0; i < this.Value.PoliciesHistory.Count; i++)
+                writer.SetInt32("PoliciesHistoryCount", model.PoliciesHistory.Count);
+                for (int i = 0; i < model.PoliciesHistory.Count; i++)
                 {
                     // Dictionary entries are written by position via ElementAt; the key itself is
                     // stored alongside so Read restores the mapping whatever order the entries
                     // come back in.
-                    KeyValuePair<int, PolicyHistory> _item = this.Value.PoliciesHistory.ElementAt(i);
+                    var _item = model.PoliciesHistory.ElementAt(i);
                     writer.SetInt32("PoliciesHistoryInt", i, _item.Key);
                     var item = _item.Value;
 
-                    // Null policy entries still get their key written but nothing else, so on load
-                    // they come back as a policy built from all-default values rather than as
-                    // null.
-                    if (!item.IsNull())
+                    // Entries with no policy still get their key written but nothing else.
+                    if (item.Item1 != null)
                     {
                         // POLICY
 
                         //NODEPLACEMENT 
-                        writer.SetInt32("EntropyRate", i, ((int)item.entR) - 1);
-                        writer.SetInt32("NodePlacementRule", i, (int)item.nodeP.nodePlacementRule);
+                        writer.SetInt32("EntropyRate", i, ((int)item.Item6) - 1);
+                        writer.SetInt32("NodePlacementRule", i, (int)item.Item2.nodePlacementRule);
                         // Each optional field sits in its own try so that a field which does not
                         // apply to the current rule, and throws when read, is skipped without
                         // losing the rest of the policy.
                         try
                         {
-                            writer.SetDouble("tParameter", i, item.nodeP.tParam);
+                            writer.SetDouble("tParameter", i, item.Item2.tParam);
                         }
                         catch { }
                         try
                         {
-                            writer.SetDouble("Angle", i, item.nodeP.angle);
+                            writer.SetDoubleArray("NodePlacementReferencedPoint", i, GooUtilities.Point3dToDoubleArray(item.Item2.selectedPoint));
                         }
                         catch { }
                         try
                         {
-                            writer.SetDoubleArray("NodePlacementReferencedPoint", i, GooUtilities.Point3dToDoubleArray(item.nodeP.selectedPoint));
+                            writer.SetDouble("ClearanceDistance", i, item.Item2.clearanceDistance);
                         }
                         catch { }
                         try
                         {
-                            writer.SetDouble("ClearanceDistance", i, item.nodeP.clearanceDistance);
-                        }
-                        catch { }
-                        try
-                        {
-                            writer.SetInt32("NodePlacementSeedNumber", i, item.nodeP.seedNumber);
+                            writer.SetInt32("NodePlacementSeedNumber", i, item.Item2.seedNumber);
                         }
                         catch { }
                         //--FORCESELECTION
-                        writer.SetInt32("ForceSelectionRule", i, (int)item.forceS.forceSelectionRule);
-                        writer.SetInt32("ForcesetType", i, (int)item.forceS.forceSetType);
-                        writer.SetInt32("TopoConfiguration", i, (int)item.forceS.topologicalConfiguration);
+                        writer.SetInt32("ForceSelectionRule", i, (int)item.Item1.forceSelectionRule);
+                        writer.SetInt32("ForcesetType", i, (int)item.Item1.forceSetType);
+                        writer.SetInt32("TopoConfiguration", i, (int)item.Item1.topologicalConfiguration);
                         try
                         {
-                            writer.SetDoubleArray("ForceSelectionReferencedPoint", i, GooUtilities.Point3dToDoubleArray(item.forceS.referencedPoint.Value));
+                            writer.SetDoubleArray("ForceSelectionReferencedPoint", i, GooUtilities.Point3dToDoubleArray(item.Item1.referencedPoint.Value));
                         }
                         catch { }
                         try
                         {
-                            writer.SetBoolean("FlipForces", i, (bool)item.forceS.flipForces);
+                            writer.SetBoolean("FlipForces", i, (bool)item.Item1.flipForces);
                         }
                         catch { }
                         try
                         {
-                            writer.SetInt32("ForceSelectionSeedNumber", i, (int)item.forceS.seedNumber);
+                            writer.SetInt32("ForceSelectionSeedNumber", i, (int)item.Item1.seedNumber);
                         }
                         catch { }
 
                         // The chosen force set is written only for UserSelectedSet; Read looks for
                         // these keys only under the same rule.
-                        if (item.forceS.forceSelectionRule == ForceSelectionRule.UserSelectedSet)
+                        if (item.Item1.forceSelectionRule == ForceSelectionRule.UserSelectedSet)
                         {
-                            writer.SetInt32("ForceSet_Type", i, (int)item.forceS.forceSet.Type);
-                            writer.SetInt32("ForceSet_Configuration", i, (int)item.forceS.forceSet.Configuration);
-                            if (item.forceS.forceSet.Force1 != null)
+                            writer.SetInt32("ForceSet_Type", i, (int)item.Item1.forceSet.Type);
+                            writer.SetInt32("ForceSet_Configuration", i, (int)item.Item1.forceSet.Configuration);
+                            if (item.Item1.forceSet.Force1 != null)
                             {
-                                writer.SetInt32("ForceSet_F1_Id", i, item.forceS.forceSet.Force1.Id);
-                                writer.SetString("ForceSet_F1_Name", i, item.forceS.forceSet.Force1.Name);
-                                writer.SetBoolean("ForceSet_F1_IsPushing", i, item.forceS.forceSet.Force1.IsPushing);
-                                if (item.forceS.forceSet.Force1.Anchor != null)
+                                writer.SetInt32("ForceSet_F1_Id", i, item.Item1.forceSet.Force1.Id);
+                                writer.SetString("ForceSet_F1_Name", i, item.Item1.forceSet.Force1.Name);
+                                writer.SetBoolean("ForceSet_F1_IsPushing", i, item.Item1.forceSet.Force1.IsPushing);
+                                if (item.Item1.forceSet.Force1.Anchor != null)
                                 {
-                                    writer.SetInt32("ForceSet_F1_Anchor_Id", i, item.forceS.forceSet.Force1.Anchor.Id);
-                                    writer.SetString("ForceSet_F1_Anchor_Name", i, item.forceS.forceSet.Force1.Anchor.Name);
-                                    writer.SetDoubleArray("ForceSet_F1_Coord", i, new double[] { item.forceS.forceSet.Force1.Anchor.Coord.X, item.forceS.forceSet.Force1.Anchor.Coord.Y, item.forceS.forceSet.Force1.Anchor.Coord.Z });
+                                    writer.SetInt32("ForceSet_F1_Anchor_Id", i, item.Item1.forceSet.Force1.Anchor.Id);
+                                    writer.SetString("ForceSet_F1_Anchor_Name", i, item.Item1.forceSet.Force1.Anchor.Name);
+                                    writer.SetDoubleArray("ForceSet_F1_Coord", i, new double[] { item.Item1.forceSet.Force1.Anchor.Coord.X, item.Item1.forceSet.Force1.Anchor.Coord.Y, item.Item1.forceSet.Force1.Anchor.Coord.Z });
                                 }
-                                writer.SetDoubleArray("ForceSet_F1_Vector", i, new double[] { item.forceS.forceSet.Force1.ForceVec.X, item.forceS.forceSet.Force1.ForceVec.Y, item.forceS.forceSet.Force1.ForceVec.Z });
+                                writer.SetDoubleArray("ForceSet_F1_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Item1.forceSet.Force1.Direction * item.Item1.forceSet.Force1.Magnitude));
                             }
-                            if (item.forceS.forceSet.Force2 != null)
+                            if (item.Item1.forceSet.Force2 != null)
                             {
-                                writer.SetInt32("ForceSet_F2_Id", i, item.forceS.forceSet.Force2.Id);
-                                writer.SetString("ForceSet_F2_Name", i, item.forceS.forceSet.Force2.Name);
-                                writer.SetBoolean("ForceSet_F2_IsPushing", i, item.forceS.forceSet.Force2.IsPushing);
-                                if (item.forceS.forceSet.Force2.Anchor != null)
+                                writer.SetInt32("ForceSet_F2_Id", i, item.Item1.forceSet.Force2.Id);
+                                writer.SetString("ForceSet_F2_Name", i, item.Item1.forceSet.Force2.Name);
+                                writer.SetBoolean("ForceSet_F2_IsPushing", i, item.Item1.forceSet.Force2.IsPushing);
+                                if (item.Item1.forceSet.Force2.Anchor != null)
                                 {
-                                    writer.SetInt32("ForceSet_F2_Anchor_Id", i, item.forceS.forceSet.Force2.Anchor.Id);
-                                    writer.SetString("ForceSet_F2_Anchor_Name", i, item.forceS.forceSet.Force2.Anchor.Name);
-                                    writer.SetDoubleArray("ForceSet_F2_Coord", i, new double[] { item.forceS.forceSet.Force2.Anchor.Coord.X, item.forceS.forceSet.Force2.Anchor.Coord.Y, item.forceS.forceSet.Force2.Anchor.Coord.Z });
+                                    writer.SetInt32("ForceSet_F2_Anchor_Id", i, item.Item1.forceSet.Force2.Anchor.Id);
+                                    writer.SetString("ForceSet_F2_Anchor_Name", i, item.Item1.forceSet.Force2.Anchor.Name);
+                                    writer.SetDoubleArray("ForceSet_F2_Coord", i, new double[] { item.Item1.forceSet.Force2.Anchor.Coord.X, item.Item1.forceSet.Force2.Anchor.Coord.Y, item.Item1.forceSet.Force2.Anchor.Coord.Z });
                                 }
-                                writer.SetDoubleArray("ForceSet_F2_Vector", i, new double[] { item.forceS.forceSet.Force2.ForceVec.X, item.forceS.forceSet.Force2.ForceVec.Y, item.forceS.forceSet.Force2.ForceVec.Z });
+                                writer.SetDoubleArray("ForceSet_F2_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Item1.forceSet.Force2.Direction * item.Item1.forceSet.Force2.Magnitude));
                             }
-                            if (item.forceS.forceSet.Force3 != null)
+                            if (item.Item1.forceSet.Force3 != null)
                             {
-                                writer.SetInt32("ForceSet_F3_Id", i, item.forceS.forceSet.Force3.Id);
-                                writer.SetString("ForceSet_F3_Name", i, item.forceS.forceSet.Force3.Name);
-                                writer.SetBoolean("ForceSet_F3_IsPushing", i, item.forceS.forceSet.Force3.IsPushing);
-                                if (item.forceS.forceSet.Force3.Anchor != null)
+                                writer.SetInt32("ForceSet_F3_Id", i, item.Item1.forceSet.Force3.Id);
+                                writer.SetString("ForceSet_F3_Name", i, item.Item1.forceSet.Force3.Name);
+                                writer.SetBoolean("ForceSet_F3_IsPushing", i, item.Item1.forceSet.Force3.IsPushing);
+                                if (item.Item1.forceSet.Force3.Anchor != null)
                                 {
-                                    writer.SetInt32("ForceSet_F3_Anchor_Id", i, item.forceS.forceSet.Force3.Anchor.Id);
-                                    writer.SetString("ForceSet_F3_Anchor_Name", i, item.forceS.forceSet.Force3.Anchor.Name);
-                                    writer.SetDoubleArray("ForceSet_F3_Coord", i, new double[] { item.forceS.forceSet.Force3.Anchor.Coord.X, item.forceS.forceSet.Force3.Anchor.Coord.Y, item.forceS.forceSet.Force3.Anchor.Coord.Z });
+                                    writer.SetInt32("ForceSet_F3_Anchor_Id", i, item.Item1.forceSet.Force3.Anchor.Id);
+                                    writer.SetString("ForceSet_F3_Anchor_Name", i, item.Item1.forceSet.Force3.Anchor.Name);
+                                    writer.SetDoubleArray("ForceSet_F3_Coord", i, new double[] { item.Item1.forceSet.Force3.Anchor.Coord.X, item.Item1.forceSet.Force3.Anchor.Coord.Y, item.Item1.forceSet.Force3.Anchor.Coord.Z });
                                 }
-                                writer.SetDoubleArray("ForceSet_F3_Vector", i, new double[] { item.forceS.forceSet.Force3.ForceVec.X, item.forceS.forceSet.Force3.ForceVec.Y, item.forceS.forceSet.Force3.ForceVec.Z });
+                                writer.SetDoubleArray("ForceSet_F3_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Item1.forceSet.Force3.Direction * item.Item1.forceSet.Force3.Magnitude));
                             }
                         }
                         //--FORCEINDETERMINACIES
-                        writer.SetInt32("ForceIndeterminaciesRule", i, (int)item.forceI.forceIndeterminaciesRule);
+                        writer.SetInt32("ForceIndeterminaciesRule", i, (int)item.Item3.forceIndeterminaciesRule);
                         // The magnitudes array is written unguarded, and Read later indexes its
-                        // first two entries, so it needs at least two values here.
-                        writer.SetDoubleArray("ForceIndeterminacies_Magnitudes", i, item.forceI.force_magnitudes);
+                        // three entries.
+                        writer.SetDoubleArray("ForceIndeterminacies_Magnitudes", i, item.Item3.force_magnitudes);
                         try
                         {
-                            writer.SetDouble("ForceIndeterminacies_Bounds", i, item.forceI.bound);
+                            writer.SetDouble("ForceIndeterminacies_Bounds", i, item.Item3.bound);
                         }
                         catch { }
                         try
                         {
-                            writer.SetInt32("ForceIndeterminacies_SeedNumber", i, item.forceI.seedNumber);
+                            writer.SetInt32("ForceIndeterminacies_SeedNumber", i, item.Item3.seedNumber);
                         }
                         catch { }
-                        //--CONSTRAINTS
-                        writer.SetInt32("ConstraintsCount", i, item.constraints.Count);
-                        // Constraints go into a sub-chunk per policy so their own index j cannot
-                        // clash with the policy index i used by every other key.
-                        if(item.constraints.Count > 0)
-                        {
-                            // Read finds this chunk by the same name and index, and reads
-                            // ConstraintsCount first to know how many entries it holds.
-                            var chunkconstraint =  writer.CreateChunk("Constraints", i);
-                            for (int j = 0; j<item.constraints.Count; j++)
-                            {
-                                chunkconstraint.SetInt32("TransformConstraint", j, (int)item.constraints[j].transformationConstraint);
-                                try
-                                {
-                                    chunkconstraint.SetDouble("MinLength", j, item.constraints[j].minimumLength);
-                                }
-                                catch { }
-                                try
-                                {
-                                    chunkconstraint.SetDouble("MaxLength", j, item.constraints[j].maximumLength);
-                                }
-                                catch { }
-                            }
-                        }
-
-
                         //ADDITIONAL VARIABLES
 
-                        writer.SetInt32("Actual_ForceSet_Type", i, (int)item.Forceset.Type);
-                        writer.SetInt32("Actual_ForceSet_Configuration", i, (int)item.Forceset.Configuration);
-                        if (item.Forceset.Force1 != null)
+                        writer.SetInt32("Actual_ForceSet_Type", i, (int)item.Item4.Type);
+                        writer.SetInt32("Actual_ForceSet_Configuration", i, (int)item.Item4.Configuration);
+                        if (item.Item4.Force1 != null)
                         {
-                            writer.SetInt32("Actual_ForceSet_F1_Id", i, item.Forceset.Force1.Id);
-                            writer.SetString("Actual_ForceSet_F1_Name", i, item.Forceset.Force1.Name);
-                            writer.SetBoolean("Actual_ForceSet_F1_IsPushing", i, item.Forceset.Force1.IsPushing);
-                            if (item.Forceset.Force1.Anchor != null)
+                            writer.SetInt32("Actual_ForceSet_F1_Id", i, item.Item4.Force1.Id);
+                            writer.SetString("Actual_ForceSet_F1_Name", i, item.Item4.Force1.Name);
+                            writer.SetBoolean("Actual_ForceSet_F1_IsPushing", i, item.Item4.Force1.IsPushing);
+                            if (item.Item4.Force1.Anchor != null)
                             {
-                                writer.SetInt32("Actual_ForceSet_F1_Anchor_Id", i, item.Forceset.Force1.Anchor.Id);
-                                writer.SetString("Actual_ForceSet_F1_Anchor_Name", i, item.Forceset.Force1.Anchor.Name);
-                                writer.SetDoubleArray("Actual_ForceSet_F1_Coord", i, new double[] { item.Forceset.Force1.Anchor.Coord.X, item.Forceset.Force1.Anchor.Coord.Y, item.Forceset.Force1.Anchor.Coord.Z });
+                                writer.SetInt32("Actual_ForceSet_F1_Anchor_Id", i, item.Item4.Force1.Anchor.Id);
+                                writer.SetString("Actual_ForceSet_F1_Anchor_Name", i, item.Item4.Force1.Anchor.Name);
+                                writer.SetDoubleArray("Actual_ForceSet_F1_Coord", i, new double[] { item.Item4.Force1.Anchor.Coord.X, item.Item4.Force1.Anchor.Coord.Y, item.Item4.Force1.Anchor.Coord.Z });
                             }
-                            writer.SetDoubleArray("Actual_ForceSet_F1_Vector", i, new double[] { item.Forceset.Force1.ForceVec.X, item.Forceset.Force1.ForceVec.Y, item.Forceset.Force1.ForceVec.Z });
+                            writer.SetDoubleArray("Actual_ForceSet_F1_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Item4.Force1.Direction * item.Item4.Force1.Magnitude));
                         }
-                        if (item.Forceset.Force2 != null)
+                        if (item.Item4.Force2 != null)
                         {
-                            writer.SetInt32("Actual_ForceSet_F2_Id", i, item.Forceset.Force2.Id);
-                            writer.SetString("Actual_ForceSet_F2_Name", i, item.Forceset.Force2.Name);
-                            writer.SetBoolean("Actual_ForceSet_F2_IsPushing", i, item.Forceset.Force2.IsPushing);
-                            if (item.Forceset.Force2.Anchor != null)
+                            writer.SetInt32("Actual_ForceSet_F2_Id", i, item.Item4.Force2.Id);
+                            writer.SetString("Actual_ForceSet_F2_Name", i, item.Item4.Force2.Name);
+                            writer.SetBoolean("Actual_ForceSet_F2_IsPushing", i, item.Item4.Force2.IsPushing);
+                            if (item.Item4.Force2.Anchor != null)
                             {
-                                writer.SetInt32("Actual_ForceSet_F2_Anchor_Id", i, item.Forceset.Force2.Anchor.Id);
-                                writer.SetString("Actual_ForceSet_F2_Anchor_Name", i, item.Forceset.Force2.Anchor.Name);
-                                writer.SetDoubleArray("Actual_ForceSet_F2_Coord", i, new double[] { item.Forceset.Force2.Anchor.Coord.X, item.Forceset.Force2.Anchor.Coord.Y, item.Forceset.Force2.Anchor.Coord.Z });
+                                writer.SetInt32("Actual_ForceSet_F2_Anchor_Id", i, item.Item4.Force2.Anchor.Id);
+                                writer.SetString("Actual_ForceSet_F2_Anchor_Name", i, item.Item4.Force2.Anchor.Name);
+                                writer.SetDoubleArray("Actual_ForceSet_F2_Coord", i, new double[] { item.Item4.Force2.Anchor.Coord.X, item.Item4.Force2.Anchor.Coord.Y, item.Item4.Force2.Anchor.Coord.Z });
                             }
-                            writer.SetDoubleArray("Actual_ForceSet_F2_Vector", i, new double[] { item.Forceset.Force2.ForceVec.X, item.Forceset.Force2.ForceVec.Y, item.Forceset.Force2.ForceVec.Z });
+                            writer.SetDoubleArray("Actual_ForceSet_F2_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Item4.Force2.Direction * item.Item4.Force2.Magnitude));
                         }
-                        if (item.Forceset.Force3 != null)
+                        if (item.Item4.Force3 != null)
                         {
-                            writer.SetInt32("Actual_ForceSet_F3_Id", i, item.Forceset.Force3.Id);
-                            writer.SetString("Actual_ForceSet_F3_Name", i, item.Forceset.Force3.Name);
-                            writer.SetBoolean("Actual_ForceSet_F3_IsPushing", i, item.Forceset.Force3.IsPushing);
-                            if (item.Forceset.Force3.Anchor != null)
+                            writer.SetInt32("Actual_ForceSet_F3_Id", i, item.Item4.Force3.Id);
+                            writer.SetString("Actual_ForceSet_F3_Name", i, item.Item4.Force3.Name);
+                            writer.SetBoolean("Actual_ForceSet_F3_IsPushing", i, item.Item4.Force3.IsPushing);
+                            if (item.Item4.Force3.Anchor != null)
                             {
-                                writer.SetInt32("Actual_ForceSet_F3_Anchor_Id", i, item.Forceset.Force3.Anchor.Id);
-                                writer.SetString("Actual_ForceSet_F3_Anchor_Name", i, item.Forceset.Force3.Anchor.Name);
-                                writer.SetDoubleArray("Actual_ForceSet_F3_Coord", i, new double[] { item.Forceset.Force3.Anchor.Coord.X, item.Forceset.Force3.Anchor.Coord.Y, item.Forceset.Force3.Anchor.Coord.Z });
+                                writer.SetInt32("Actual_ForceSet_F3_Anchor_Id", i, item.Item4.Force3.Anchor.Id);
+                                writer.SetString("Actual_ForceSet_F3_Anchor_Name", i, item.Item4.Force3.Anchor.Name);
+                                writer.SetDoubleArray("Actual_ForceSet_F3_Coord", i, new double[] { item.Item4.Force3.Anchor.Coord.X, item.Item4.Force3.Anchor.Coord.Y, item.Item4.Force3.Anchor.Coord.Z });
                             }
-                            writer.SetDoubleArray("Actual_ForceSet_F3_Vector", i, new double[] { item.Forceset.Force3.ForceVec.X, item.Forceset.Force3.ForceVec.Y, item.Forceset.Force3.ForceVec.Z });
+                            writer.SetDoubleArray("Actual_ForceSet_F3_Vector", i, GooUtilities.Vector3dToDoubleArray(item.Item4.Force3.Direction * item.Item4.Force3.Magnitude));
                         }
 
-                        writer.SetDoubleArray("Actual_Point", i, GooUtilities.Point3dToDoubleArray(item.Point));
+                        writer.SetDoubleArray("Actual_Point", i, GooUtilities.Point3dToDoubleArray(item.Item5));
 
 
-                        writer.SetInt32("Actual_EntropyRate", i, ((int)item.EntR_Applied) - 1);
+                        writer.SetInt32("Actual_EntropyRate", i, ((int)item.Item7) - 1);
                     }
                 }
             }
 
             //--Forces history
-            if (this.Value.ForcesHistory.Count > 0)
+            if (model.ForcesHistory.Count > 0)
             {
-                writer.SetInt32("ForcesHistoryCount", this.Value.ForcesHistory.Count);
-                for (int i = 0; i < this.Value.ForcesHistory.Count; i++)
+                writer.SetInt32("ForcesHistoryCount", model.ForcesHistory.Count);
+                for (int i = 0; i < model.ForcesHistory.Count; i++)
                 {
-                    KeyValuePair<int, Vector[]> _item = this.Value.ForcesHistory.ElementAt(i);
+                    KeyValuePair<int, Coord3D[]> _item = model.ForcesHistory.ElementAt(i);
                     writer.SetInt32("ForceHistoryInt", i, _item.Key);
                     var item = _item.Value;
                     var itemcount = item.Length;
@@ -550,12 +516,6 @@ public class ModelGoo : GH_Goo<Model>
         Value = null;
 
         // Initialize local variables
-        int model_Id = -1;
-        // Collections are always created, even when nothing was saved, so the restored model never
-        // holds null for them.
-        Storage<Node> numericNodes = new Storage<Node>();
-        Storage<Bar> bars;
-        Storage<Force> numericForces;
         Domain? designDomain;
         Point3d[]? pointsIn = null;
         Point3d[]? pointsOut = null;
@@ -563,146 +523,13 @@ public class ModelGoo : GH_Goo<Model>
         LineCurve[]? segmentsOut = null;
         Curve[]? regionsIn = null;
         Curve[]? regionsOut = null;
-        List<int> temp;
-        List<Force> initialForces;
-        List<LineCurve> rhinoBars;
-        Dictionary<int, PolicyHistory> policiesHistory;
-        Dictionary<int, Vector[]> forcesHistory;
+        Dictionary<int, Coord3D[]> forcesHistory;
 
-        // Read Model Id
-        if (reader.ItemExists("Model_Id"))
+        // An empty model was written without keys and comes back empty.
+        if (!reader.ItemExists("InitialForcesCount"))
         {
-            model_Id = reader.GetInt32("Model_Id");
-        }
-
-        // Read Nodes
-        if (reader.ItemExists("NumericNodesCount"))
-        {
-            int nodeCount = reader.GetInt32("NumericNodesCount");
-            if (nodeCount > 0)
-            {
-                for (int i = 0; i < nodeCount; i++)
-                {
-                    int nodeId = reader.GetInt32("NumericNode_Id", i);
-                    double[] coord = reader.GetDoubleArray("NumericNode_Coord", i);
-                    Point3d point = GooUtilities.DoubleArrayToPoint3d(coord);
-
-                    Node node = new Node(nodeId, point);
-                    string name = reader.GetString("NumericNode_Name", i);
-                    node.Name = name;
-                    numericNodes.Add(node);
-                }
-            }
-        }
-
-        // Read Bars
-        bars = new Storage<Bar>();
-        if (reader.ItemExists("BarsCount"))
-        {
-            int barCount = reader.GetInt32("BarsCount");
-            if (barCount > 0)
-            {
-                for (int i = 0; i < barCount; i++)
-                {
-                    // Optional bar fields fall back to defaults when missing: Id -1, empty name,
-                    // not in compression, NaN magnitude.
-                    int barId = -1;
-                    if (reader.ItemExists("Bar_Id", i))
-                    {
-                        barId = reader.GetInt32("Bar_Id", i);
-                    }
-                    string _name = string.Empty;
-                    if (reader.ItemExists("Bar_Name", i))
-                    {
-                        _name = reader.GetString("Bar_Name", i);
-                    }
-                    bool inCompression = false;
-                    if (reader.ItemExists("Bar_InCompression", i))
-                    {
-                        inCompression = reader.GetBoolean("Bar_InCompression", i);
-                    }
-                    double magnitude = double.NaN;
-                    if (reader.ItemExists("Bar_Magnitude", i))
-                    {
-                        magnitude = reader.GetDouble("Bar_Magnitude", i);
-                    }
-
-                    // Both end nodes are read without an ItemExists check; Write omits them when
-                    // Form_a or Form_b is null, so such a bar makes this GetInt32 fail on load.
-                    int formAid = reader.GetInt32("Bar_FormA_Id", i);
-                    double[] formAcoord = reader.GetDoubleArray("Bar_FormA_Coord", i);
-                    Node formA = new Node(formAid, GooUtilities.DoubleArrayToPoint3d(formAcoord));
-                    int formBid = reader.GetInt32("Bar_FormB_Id", i);
-                    double[] formBcoord = reader.GetDoubleArray("Bar_FormB_Coord", i);
-                    Node formB = new Node(formBid, GooUtilities.DoubleArrayToPoint3d(formBcoord));
-                    Bar bar = new Bar(barId, formA, formB)
-                    {
-                        Name = _name,
-                        _isInCompression = inCompression,
-                        _magnitude = magnitude
-                    };
-                    bars.Add(bar);
-                }
-            }
-        }
-
-        // Read Force
-        numericForces = new Storage<Force>();
-        if (reader.ItemExists("ForcesCount"))
-        {
-            int forceCount = reader.GetInt32("ForcesCount");
-            if (forceCount > 0)
-            {
-                for (int i = 0; i < forceCount; i++)
-                {
-                    int forceId = -1;
-                    if (reader.ItemExists("Force_Id", i))
-                    {
-                        forceId = reader.GetInt32("Force_Id", i);
-                    }
-                    string forceName = string.Empty;
-                    if (reader.ItemExists("Force_Name", i))
-                    {
-                        forceName = reader.GetString("Force_Name", i);
-                    }
-                    bool forceIsPushing = false;
-                    if (reader.ItemExists("Force_IsPushing", i))
-                    {
-                        forceIsPushing = reader.GetBoolean("Force_IsPushing", i);
-                    }
-                    int anchorId = -1;
-                    if (reader.ItemExists("Force_Anchor_Id", i))
-                    {
-                        anchorId = reader.GetInt32("Force_Anchor_Id", i);
-                    }
-                    string anchorName = string.Empty;
-                    if (reader.ItemExists("Force_Anchor_Name", i))
-                    {
-                        anchorName = reader.GetString("Force_Anchor_Name", i);
-                    }
-
-                    Point3d coord = new Point3d();
-                    if (reader.ItemExists("Force_Coord", i))
-                    {
-                        coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("Force_Coord", i));
-                    }
-                    Vector forceVec = new Vector();
-                    if (reader.ItemExists("Force_Vector", i))
-                    {
-                        forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("Force_Vector", i));
-                    }
-
-                    // Forces are kept only when both their id and anchor id were read; a force
-                    // saved without an anchor (Write skips the anchor keys when Anchor is null) is
-                    // dropped on load, so Forces may come back shorter than it was saved.
-                    if (forceId >= 0 && anchorId >= 0)
-                    {
-                        Force _newForce = new Force(forceId, forceVec, new Node(anchorId, coord) { Name = anchorName }, forceIsPushing);
-                        _newForce.Name = forceName;
-                        numericForces.Add(_newForce);
-                    }
-                }
-            }
+            Value = new Model();
+            return true;
         }
 
         // Read Design Domain
@@ -775,19 +602,13 @@ public class ModelGoo : GH_Goo<Model>
         regionsIn != null && regionsOut != null)
             designDomain = new Domain(pointsIn, pointsOut, segmentsIn, segmentsOut, regionsIn, regionsOut, false);
 
-        // Read Temp Forces
-        temp = new List<int>();
-        if (reader.ItemExists("TempForcesCount"))
-        {
-            int tempCount = reader.GetInt32("TempForcesCount");
-            for (int i = 0; i < tempCount; i++)
-            {
-                temp.Add(reader.GetInt32("TempForce_Index", i));
-            }
-        }
+        // The model is built again by the members that built it: the initial model from its
+        // interim forces, as Construct Model builds it, then every step of the history replayed on a
+        // copy of it, as Model Undo does, so that nodes, bars, forces and ids come back as they were.
+        List<int> temp = new List<int>();
+        ModelWithDomain initial = new ModelWithDomain(new Model(), designDomain ?? new Domain(), temp);
 
         // Read Initial Forces
-        initialForces = new List<Force>();
         if (reader.ItemExists("InitialForcesCount"))
         {
             int initialForceCount = reader.GetInt32("InitialForcesCount");
@@ -797,11 +618,6 @@ public class ModelGoo : GH_Goo<Model>
                 if (reader.ItemExists("InitialForce_Id", i))
                 {
                     forceId = reader.GetInt32("InitialForce_Id", i);
-                }
-                string forceName = string.Empty;
-                if (reader.ItemExists("InitialForce_Name", i))
-                {
-                    forceName = reader.GetString("InitialForce_Name", i);
                 }
                 bool forceIsPushing = false;
                 if (reader.ItemExists("InitialForce_IsPushing", i))
@@ -813,44 +629,54 @@ public class ModelGoo : GH_Goo<Model>
                 {
                     anchorId = reader.GetInt32("InitialForce_Anchor_Id", i);
                 }
-                string anchorName = string.Empty;
-                if (reader.ItemExists("InitialForce_Anchor_Name", i))
-                {
-                    anchorName = reader.GetString("InitialForce_Anchor_Name", i);
-                }
                 Point3d coord = new Point3d();
                 if (reader.ItemExists("InitialForce_Coord", i))
                 {
                     coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("InitialForce_Coord", i));
                 }
-                Vector forceVec = new Vector();
+                Coord3D forceVec = new Coord3D();
                 if (reader.ItemExists("InitialForce_Vector", i))
                 {
                     forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("InitialForce_Vector", i));
                 }
-                // Same filter as for Forces: initial forces without a stored id or anchor are
-                // skipped, so the restored array can be shorter than the saved one.
+                // Initial forces without a stored id or anchor are skipped. Each is added as
+                // Construct Model adds it, so the initial model gets the same nodes and ids.
                 if (forceId >= 0 && anchorId >= 0)
                 {
-                    Force _newForce = new Force(forceId, forceVec, new Node(anchorId, coord) { Name = anchorName }, forceIsPushing);
-                    _newForce.Name = forceName;
-                    initialForces.Add(_newForce);
+                    temp.Add(initial.AddForce(forceVec, new Coord3D(coord.X, coord.Y, coord.Z), forceIsPushing)[0].Id);
+                }
+            }
+        }
+        initial.InitialModel = new ModelWithDomain(initial);
+        ModelWithDomain model = new ModelWithDomain(initial);
+
+        // Read Forces History
+        forcesHistory = new Dictionary<int, Coord3D[]>();
+        if (reader.ItemExists("ForcesHistoryCount"))
+        {
+            int forceHistCount = reader.GetInt32("ForcesHistoryCount");
+            if (forceHistCount > 0)
+            {
+                for (int i = 0; i < forceHistCount; i++)
+                {
+                    // The count and the chunk are looked up by the same index i, so the per-entry
+                    // writes in Write must keep count and chunk under matching indices.
+                    int commitCount = reader.GetInt32("ForceCoord3dTransformationsCount", i);
+                    GH_IReader chunk = reader.FindChunk("ForceCoord3dTransformations", i);
+                    Coord3D[] history = new Coord3D[commitCount];
+                    for (int j = 0; j < commitCount; j++)
+                    {
+                        history[j] = GooUtilities.DoubleArrayToVector(chunk.GetDoubleArray("ForceCoord3d", j));
+                    }
+                    // The history key is read after its vectors; a repeated key overwrites the
+                    // earlier entry instead of throwing, since the indexer is used rather than
+                    // Add.
+                    forcesHistory[reader.GetInt32("ForceHistoryInt", i)] = history;
                 }
             }
         }
 
-        // Read Rhino Bars
-        rhinoBars = new List<LineCurve>();
-        if (reader.ItemExists("RhinoBarsCount"))
-        {
-            int rhinoBarsCount = reader.GetInt32("RhinoBarsCount");
-            for (int i = 0; i < rhinoBarsCount; i++)
-            {
-                rhinoBars.Add(GH_Convert.ByteArrayToCommonObject<LineCurve>(reader.GetByteArray("RhinoBar", i)));
-            }
-        }
         // Read Policies History
-        policiesHistory = new Dictionary<int, PolicyHistory>();
         if (reader.ItemExists("PoliciesHistoryCount"))
         {
             int policiesCount = reader.GetInt32("PoliciesHistoryCount");
@@ -899,7 +725,7 @@ public class ModelGoo : GH_Goo<Model>
                             }
                             // A missing clearance distance reaches this constructor as NaN, and a
                             // missing seed as -1.
-                            nodeP = new NodePlacement((double)clearanceDistance, np_seednumber);
+                            nodeP = new NodePlacement((double)clearanceDistance, new System.Random(np_seednumber), np_seednumber);
                         }
                         else if (nodePlacementRule == NodePlacementRule.UserSelectedParam)
                         {
@@ -908,16 +734,7 @@ public class ModelGoo : GH_Goo<Model>
                             {
                                 np_tparam = reader.GetDouble("tParameter", i);
                             }
-                            nodeP = new NodePlacement((double)clearanceDistance, np_tparam);
-                        }
-                        else if (nodePlacementRule == NodePlacementRule.NoNode)
-                        {
-                            double np_angle = double.NaN;
-                            if (reader.ItemExists("Angle", i))
-                            {
-                                np_angle = reader.GetDouble("Angle", i);
-                            }
-                            nodeP = new(nodePlacementRule, (double)clearanceDistance, np_angle);
+                            nodeP = new NodePlacement(nodePlacementRule, (double)clearanceDistance, np_tparam);
                         }
                         else
                         {
@@ -929,13 +746,13 @@ public class ModelGoo : GH_Goo<Model>
                             }
                             else
                             {
-                                nodeP = new NodePlacement(nodePlacementRule, (double)clearanceDistance);
+                                nodeP = new NodePlacement(nodePlacementRule, (double)clearanceDistance, 0);
                             }
                         }
                     }
 
                     //FORCESELECTION
-                    ForceSelection? forceS = null;
+                    ForceSetSelection? forceS = null;
                     ForceSelectionRule forceSelectionRule = ForceSelectionRule.Undefined;
                     if (reader.ItemExists("ForceSelectionRule", i))
                     {
@@ -982,117 +799,25 @@ public class ModelGoo : GH_Goo<Model>
                         {
                             F1id = reader.GetInt32("ForceSet_F1_Id", i);
                         }
-                        string F1Name = string.Empty;
-                        if (reader.ItemExists("ForceSet_F1_Name", i))
-                        {
-                            F1Name = reader.GetString("ForceSet_F1_Name", i);
-                        }
-                        bool F1IsPushing = false;
-                        if (reader.ItemExists("ForceSet_F1_IsPushing", i))
-                        {
-                            F1IsPushing = reader.GetBoolean("ForceSet_F1_IsPushing", i);
-                        }
-                        int F1AnchorId = -1;
-                        if (reader.ItemExists("ForceSet_F1_Anchor_Id", i))
-                        {
-                            F1AnchorId = reader.GetInt32("ForceSet_F1_Anchor_Id", i);
-                        }
-                        string F1AnchorName = string.Empty;
-                        if (reader.ItemExists("ForceSet_F1_Anchor_Name", i))
-                        {
-                            F1AnchorName = reader.GetString("ForceSet_F1_Anchor_Name", i);
-                        }
-                        Point3d F1coord = new Point3d();
-                        if (reader.ItemExists("ForceSet_F1_Coord", i))
-                        {
-                            F1coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("ForceSet_F1_Coord", i));
-                        }
-                        Vector F1forceVec = new Vector();
-                        if (reader.ItemExists("ForceSet_F1_Vector", i))
-                        {
-                            F1forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("ForceSet_F1_Vector", i));
-                        }
                         int F2id = -1;
                         if (reader.ItemExists("ForceSet_F2_Id", i))
                         {
                             F2id = reader.GetInt32("ForceSet_F2_Id", i);
-                        }
-                        string F2Name = string.Empty;
-                        if (reader.ItemExists("ForceSet_F2_Name", i))
-                        {
-                            F2Name = reader.GetString("ForceSet_F2_Name", i);
-                        }
-                        bool F2IsPushing = false;
-                        if (reader.ItemExists("ForceSet_F2_IsPushing", i))
-                        {
-                            F2IsPushing = reader.GetBoolean("ForceSet_F2_IsPushing", i);
-                        }
-                        int F2AnchorId = -1;
-                        if (reader.ItemExists("ForceSet_F2_Anchor_Id", i))
-                        {
-                            F2AnchorId = reader.GetInt32("ForceSet_F2_Anchor_Id", i);
-                        }
-                        string F2AnchorName = string.Empty;
-                        if (reader.ItemExists("ForceSet_F2_Anchor_Name", i))
-                        {
-                            F2AnchorName = reader.GetString("ForceSet_F2_Anchor_Name", i);
-                        }
-                        Point3d F2coord = new Point3d();
-                        if (reader.ItemExists("ForceSet_F2_Coord", i))
-                        {
-                            F2coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("ForceSet_F2_Coord", i));
-                        }
-                        Vector F2forceVec = new Vector();
-                        if (reader.ItemExists("ForceSet_F2_Vector", i))
-                        {
-                            F2forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("ForceSet_F2_Vector", i));
                         }
                         int F3id = -1;
                         if (reader.ItemExists("ForceSet_F3_Id", i))
                         {
                             F3id = reader.GetInt32("ForceSet_F3_Id", i);
                         }
-                        string F3Name = string.Empty;
-                        if (reader.ItemExists("ForceSet_F3_Name", i))
-                        {
-                            F3Name = reader.GetString("ForceSet_F3_Name", i);
-                        }
-                        bool F3IsPushing = false;
-                        if (reader.ItemExists("ForceSet_F3_IsPushing", i))
-                        {
-                            F3IsPushing = reader.GetBoolean("ForceSet_F3_IsPushing", i);
-                        }
-                        int F3AnchorId = -1;
-                        if (reader.ItemExists("ForceSet_F3_Anchor_Id", i))
-                        {
-                            F3AnchorId = reader.GetInt32("ForceSet_F3_Anchor_Id", i);
-                        }
-                        string F3AnchorName = string.Empty;
-                        if (reader.ItemExists("ForceSet_F3_Anchor_Name", i))
-                        {
-                            F3AnchorName = reader.GetString("ForceSet_F3_Anchor_Name", i);
-                        }
-                        Point3d F3coord = new Point3d();
-                        if (reader.ItemExists("ForceSet_F3_Coord", i))
-                        {
-                            F3coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("ForceSet_F3_Coord", i));
-                        }
-                        Vector F3forceVec = new Vector();
-                        if (reader.ItemExists("ForceSet_F3_Vector", i))
-                        {
-                            F3forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("ForceSet_F3_Vector", i));
-                        }
                         Force? Force1 = null;
                         Force? Force2 = null;
                         Force? Force3 = null;
-                        // Each force of the set is built in its own try so that a force which was
-                        // never written (id and anchor left at -1) is simply left null instead of
-                        // stopping the policy from loading.
+                        // Each force of the set is taken from the model by id in its own try, so that
+                        // a force which was never written (id left at -1) is simply left null instead
+                        // of stopping the policy from loading.
                         try
                         {
-                            Force newF1 = new Force(F1id, F1forceVec, new Node(F1AnchorId, F1coord) { Name = F1AnchorName }, F1IsPushing);
-                            newF1.Name = F1Name;
-                            Force1 = newF1;
+                            Force1 = model.GetForce(F1id);
                         }
                         catch
                         {
@@ -1100,9 +825,7 @@ public class ModelGoo : GH_Goo<Model>
                         }
                         try
                         {
-                            Force newF2 = new Force(F2id, F2forceVec, new Node(F2AnchorId, F2coord) { Name = F2AnchorName }, F2IsPushing);
-                            newF2.Name = F2Name;
-                            Force2 = newF2;
+                            Force2 = model.GetForce(F2id);
                         }
                         catch
                         {
@@ -1110,9 +833,7 @@ public class ModelGoo : GH_Goo<Model>
                         }
                         try
                         {
-                            Force newF3 = new Force(F3id, F3forceVec, new Node(F3AnchorId, F3coord) { Name = F3AnchorName }, F3IsPushing);
-                            newF3.Name = F3Name;
-                            Force3 = newF3;
+                            Force3 = model.GetForce(F3id);
                         }
                         catch
                         {
@@ -1122,15 +843,15 @@ public class ModelGoo : GH_Goo<Model>
                         // with an Undefined type the empty ForceSet created above is kept.
                         if (forceSetTypeInSet == ForceSetType.Monomial)
                         {
-                            forceSet = new ForceSet(Force1);
+                            forceSet = new ForceSet(Force1, model.Designdomain);
                         }
                         else if (forceSetTypeInSet == ForceSetType.Binomial)
                         {
-                            forceSet = new ForceSet(Force1, Force2, Configuration);
+                            forceSet = new ForceSet(Force1, Force2, model.Designdomain, Configuration);
                         }
                         else if (forceSetTypeInSet == ForceSetType.Trinomial)
                         {
-                            forceSet = new ForceSet(Force1, Force2, Force3, Configuration);
+                            forceSet = new ForceSet(Force1, Force2, Force3, model.Designdomain, Configuration);
                         }
                     }
 
@@ -1141,7 +862,7 @@ public class ModelGoo : GH_Goo<Model>
                     {
                         if (forceSelectionRule == ForceSelectionRule.UserSelectedSet)
                         {
-                            forceS = new ForceSelection(forceSet);
+                            forceS = new ForceSetSelection(forceSet);
                         }
                         else if (forceSelectionRule == ForceSelectionRule.ProximityToUserSelectedPoint)
                         {
@@ -1150,15 +871,15 @@ public class ModelGoo : GH_Goo<Model>
                             {
                                 fs_referencepoint = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("ForceSelectionReferencedPoint", i));
                             }
-                            forceS = new ForceSelection(forceSetType, topoConfiguration, fs_referencepoint, flipForces: flipForces);
+                            forceS = new ForceSetSelection(forceSetType, topoConfiguration, fs_referencepoint, flip: flipForces);
                         }
                         else if (forceSelectionRule == ForceSelectionRule.Random)
                         {
-                            forceS = new ForceSelection(forceSelectionRule, forceSetType, topoConfiguration, (int)fs_seednumber, flipForces: flipForces);
+                            forceS = new ForceSetSelection(forceSelectionRule, forceSetType, topoConfiguration, new System.Random(fs_seednumber), fs_seednumber, flip: flipForces);
                         }
                         else
                         {
-                            forceS = new ForceSelection(forceSelectionRule, forceSetType, topoConfiguration, flipForces: flipForces);
+                            forceS = new ForceSetSelection(forceSelectionRule, forceSetType, topoConfiguration, flip: flipForces);
                         }
                     }
 
@@ -1186,10 +907,9 @@ public class ModelGoo : GH_Goo<Model>
                     }
                     if (forceIndeterminaciesRule != ForceIndeterminaciesRule.Undefined && force_magnitudes != null)
                     {
-                        // Only the first two stored magnitudes are used, so the array written by
-                        // Write must hold at least two values; a shorter array throws here and
+                        // The three stored magnitudes are used; a shorter array throws here and
                         // aborts the whole Read.
-                        forceI = new ForceIndeterminacies(force_magnitudes[0], force_magnitudes[1]);
+                        forceI = new ForceIndeterminacies(force_magnitudes[0], force_magnitudes[1], force_magnitudes[2]);
                         forceI.forceIndeterminaciesRule = forceIndeterminaciesRule;
                         // Bound and seed are assigned in separate tries so one failing assignment
                         // does not lose the other or the policy.
@@ -1211,44 +931,6 @@ public class ModelGoo : GH_Goo<Model>
                         }
                     }
 
-                    //CONSTRAINTS
-                    List<TransformationConstraint> constraints = new ();
-                    if (reader.ItemExists("ConstraintsCount", i))
-                    {
-                        int countConstraints = reader.GetInt32("ConstraintsCount", i);
-                        if(countConstraints > 0)
-                        {
-                            // The chunk is only looked up when the count is positive, matching
-                            // Write, which only creates it then.
-                            GH_IReader chunker = reader.FindChunk("Constraints", i);
-                            for (int j = 0; j < countConstraints; j++)
-                            {
-                                Constraint constraint = Constraint.Undefined;
-                                if (chunker.ItemExists("TransformConstraint", j))
-                                {
-                                    constraint = TransformationHelper.RemapTransformationConstraint(chunker.GetInt32("TransformConstraint", j));
-                                }
-                                double mincon = double.NaN;
-                                if (chunker.ItemExists("MinLength", j))
-                                {
-                                    mincon = (double)chunker.GetDouble("MinLength", j);
-                                }
-                                double maxcon = double.NaN;
-                                if (chunker.ItemExists("MaxLength", j))
-                                {
-                                    maxcon = (double)chunker.GetDouble("MaxLength", j);
-                                }
-                                // Constraints whose kind cannot be remapped are dropped; missing
-                                // lengths are passed on as NaN.
-                                if (constraint != Constraint.Undefined)
-                                {
-                                    constraints.Add(new TransformationConstraint(constraint, mincon, maxcon));
-                                }
-                            }
-                        }
-                        
-                    }
-
                     //VARIABLES OF THE TRANSFORMATION
                     ForceSet forceSetIn = new ();
                     ForceSetType forceSetTypeIn = ForceSetType.Undefined;
@@ -1267,105 +949,15 @@ public class ModelGoo : GH_Goo<Model>
                     {
                         F1idIn = reader.GetInt32("Actual_ForceSet_F1_Id", i);
                     }
-                    string F1NameIn = string.Empty;
-                    if (reader.ItemExists("Actual_ForceSet_F1_Name", i))
-                    {
-                        F1NameIn = reader.GetString("Actual_ForceSet_F1_Name", i);
-                    }
-                    bool F1IsPushingIn = false;
-                    if (reader.ItemExists("Actual_ForceSet_F1_IsPushing", i))
-                    {
-                        F1IsPushingIn = reader.GetBoolean("Actual_ForceSet_F1_IsPushing", i);
-                    }
-                    int F1AnchorIdIn = -1;
-                    if (reader.ItemExists("Actual_ForceSet_F1_Anchor_Id", i))
-                    {
-                        F1AnchorIdIn = reader.GetInt32("Actual_ForceSet_F1_Anchor_Id", i);
-                    }
-                    string F1AnchorNameIn = string.Empty;
-                    if (reader.ItemExists("Actual_ForceSet_F1_Anchor_Name", i))
-                    {
-                        F1AnchorNameIn = reader.GetString("Actual_ForceSet_F1_Anchor_Name", i);
-                    }
-                    Point3d F1coordIn = new Point3d();
-                    if (reader.ItemExists("Actual_ForceSet_F1_Coord", i))
-                    {
-                        F1coordIn = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("Actual_ForceSet_F1_Coord", i));
-                    }
-                    Vector F1forceVecIn = new Vector();
-                    if (reader.ItemExists("Actual_ForceSet_F1_Vector", i))
-                    {
-                        F1forceVecIn = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("Actual_ForceSet_F1_Vector", i));
-                    }
                     int F2idIn = -1;
                     if (reader.ItemExists("Actual_ForceSet_F2_Id", i))
                     {
                         F2idIn = reader.GetInt32("Actual_ForceSet_F2_Id", i);
                     }
-                    string F2NameIn = string.Empty;
-                    if (reader.ItemExists("Actual_ForceSet_F2_Name", i))
-                    {
-                        F2NameIn = reader.GetString("Actual_ForceSet_F2_Name", i);
-                    }
-                    bool F2IsPushingIn = false;
-                    if (reader.ItemExists("Actual_ForceSet_F2_IsPushing", i))
-                    {
-                        F2IsPushingIn = reader.GetBoolean("Actual_ForceSet_F2_IsPushing", i);
-                    }
-                    int F2AnchorIdIn = -1;
-                    if (reader.ItemExists("Actual_ForceSet_F2_Anchor_Id", i))
-                    {
-                        F2AnchorIdIn = reader.GetInt32("Actual_ForceSet_F2_Anchor_Id", i);
-                    }
-                    string F2AnchorNameIn = string.Empty;
-                    if (reader.ItemExists("Actual_ForceSet_F2_Anchor_Name", i))
-                    {
-                        F2AnchorNameIn = reader.GetString("Actual_ForceSet_F2_Anchor_Name", i);
-                    }
-                    Point3d F2coordIn = new Point3d();
-                    if (reader.ItemExists("Actual_ForceSet_F2_Coord", i))
-                    {
-                        F2coordIn = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("Actual_ForceSet_F2_Coord", i));
-                    }
-                    Vector F2forceVecIn = new Vector();
-                    if (reader.ItemExists("Actual_ForceSet_F2_Vector", i))
-                    {
-                        F2forceVecIn = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("Actual_ForceSet_F2_Vector", i));
-                    }
                     int F3idIn = -1;
                     if (reader.ItemExists("Actual_ForceSet_F3_Id", i))
                     {
                         F3idIn = reader.GetInt32("Actual_ForceSet_F3_Id", i);
-                    }
-                    string F3NameIn = string.Empty;
-                    if (reader.ItemExists("Actual_ForceSet_F3_Name", i))
-                    {
-                        F3NameIn = reader.GetString("Actual_ForceSet_F3_Name", i);
-                    }
-                    bool F3IsPushingIn = false;
-                    if (reader.ItemExists("Actual_ForceSet_F3_IsPushing", i))
-                    {
-                        F3IsPushingIn = reader.GetBoolean("Actual_ForceSet_F3_IsPushing", i);
-                    }
-                    int F3AnchorIdIn = -1;
-                    if (reader.ItemExists("Actual_ForceSet_F3_Anchor_Id", i))
-                    {
-                        F3AnchorIdIn = reader.GetInt32("Actual_ForceSet_F3_Anchor_Id", i);
-                    }
-                    string F3AnchorNameIn = string.Empty;
-                    if (reader.ItemExists("Actual_ForceSet_F3_Anchor_Name", i))
-                    {
-                        F3AnchorNameIn = reader.GetString("Actual_ForceSet_F3_Anchor_Name", i);
-                    }
-                    Point3d F3coordIn = new Point3d();
-                    if (reader.ItemExists("Actual_ForceSet_F3_Coord", i))
-                    {
-                        F3coordIn = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("Actual_ForceSet_F3_Coord", i));
-                    }
-                    Vector F3forceVecIn = new Vector();
-                    if (reader.ItemExists("Actual_ForceSet_F3_Vector", i))
-                    {
-                        F3forceVecIn = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("Actual_ForceSet_F3_Vector", i));
                     }
                     Force? Force1In = null;
                     Force? Force2In = null;
@@ -1374,9 +966,7 @@ public class ModelGoo : GH_Goo<Model>
                     // and left null if its construction throws.
                     try
                     {
-                        Force newF1 = new Force(F1idIn, F1forceVecIn, new Node(F1AnchorIdIn, F1coordIn) { Name = F1AnchorNameIn }, F1IsPushingIn);
-                        newF1.Name = F1NameIn;
-                        Force1In = newF1;
+                        Force1In = model.GetForce(F1idIn);
                     }
                     catch
                     {
@@ -1384,9 +974,7 @@ public class ModelGoo : GH_Goo<Model>
                     }
                     try
                     {
-                        Force newF2 = new Force(F2idIn, F2forceVecIn, new Node(F2AnchorIdIn, F2coordIn) { Name = F2AnchorNameIn }, F2IsPushingIn);
-                        newF2.Name = F2NameIn;
-                        Force2In = newF2;
+                        Force2In = model.GetForce(F2idIn);
                     }
                     catch
                     {
@@ -1394,9 +982,7 @@ public class ModelGoo : GH_Goo<Model>
                     }
                     try
                     {
-                        Force newF3 = new Force(F3idIn, F3forceVecIn, new Node(F3AnchorIdIn, F3coordIn) { Name = F3AnchorNameIn }, F3IsPushingIn);
-                        newF3.Name = F3NameIn;
-                        Force3In = newF3;
+                        Force3In = model.GetForce(F3idIn);
                     }
                     catch
                     {
@@ -1406,15 +992,15 @@ public class ModelGoo : GH_Goo<Model>
                     // policy's selection rule, because Write saves it for every non-null policy.
                     if (forceSetTypeIn == ForceSetType.Monomial)
                     {
-                        forceSetIn = new ForceSet(Force1In);
+                        forceSetIn = new ForceSet(Force1In, model.Designdomain);
                     }
                     else if (forceSetTypeIn == ForceSetType.Binomial)
                     {
-                        forceSetIn = new ForceSet(Force1In, Force2In, ConfigurationIn);
+                        forceSetIn = new ForceSet(Force1In, Force2In, model.Designdomain, ConfigurationIn);
                     }
                     else if (forceSetTypeIn == ForceSetType.Trinomial)
                     {
-                        forceSetIn = new ForceSet(Force1In, Force2In, Force3In, ConfigurationIn);
+                        forceSetIn = new ForceSet(Force1In, Force2In, Force3In, model.Designdomain, ConfigurationIn);
                     }
                     Point3d pointIn = new Point3d();
                     if (reader.ItemExists("Actual_Point", i))
@@ -1430,55 +1016,17 @@ public class ModelGoo : GH_Goo<Model>
                     }
 
 
-                    // The policy is rebuilt from the pieces read above; any part whose rule came
-                    // back Undefined is passed as null, so a policy saved with an unrecognised
-                    // rule loads with that part missing rather than failing the whole read.
-                    policiesHistory[reader.GetInt32("PoliciesHistoryInt", i)] = new PolicyHistory(new Policy(forceS, nodeP, forceI, entR, constraints), forceSetIn, pointIn, entRIn);
+                    // The step is recorded and replayed on the model as it was applied; any part
+                    // whose rule came back Undefined is recorded as null.
+                    int key = reader.GetInt32("PoliciesHistoryInt", i);
+                    model.UpdatePoliciesHistory(forceS, nodeP, forceI, forceSetIn, pointIn, entR, entRIn);
+                    model.SaveRebuildInfo(forcesHistory[key]);
+                    model.UpdateModel(forcesHistory[key], forceSetIn, pointIn);
                 }
             }
         }
 
-        // Read Forces History
-        forcesHistory = new Dictionary<int, Vector[]>();
-        if (reader.ItemExists("ForcesHistoryCount"))
-        {
-            int forceHistCount = reader.GetInt32("ForcesHistoryCount");
-            if (forceHistCount > 0)
-            {
-                for (int i = 0; i < forceHistCount; i++)
-                {
-                    // The count and the chunk are looked up by the same index i, so the per-entry
-                    // writes in Write must keep count and chunk under matching indices.
-                    int commitCount = reader.GetInt32("ForceCoord3dTransformationsCount", i);
-                    GH_IReader chunk = reader.FindChunk("ForceCoord3dTransformations", i);
-                    Vector[] history = new Vector[commitCount];
-                    for (int j = 0; j < commitCount; j++)
-                    {
-                        history[j] = GooUtilities.DoubleArrayToVector(chunk.GetDoubleArray("ForceCoord3d", j));
-                    }
-                    // The history key is read after its vectors; a repeated key overwrites the
-                    // earlier entry instead of throwing, since the indexer is used rather than
-                    // Add.
-                    forcesHistory[reader.GetInt32("ForceHistoryInt", i)] = history;
-                }
-            }
-        }
-
-        // The model is assembled through its fields directly, so no validation or copying runs on
-        // the restored data.
-        Value = new Model()
-        {
-            _id = model_Id,
-            _nodes = numericNodes,
-            _bars = bars,
-            _forces = numericForces,
-            _designDomain = designDomain,
-            _temp = temp,
-            _initialForces = initialForces.ToArray(),
-            _rhinoBars = rhinoBars,
-            _policiesHistory = policiesHistory,
-            _forcesHistory = forcesHistory
-        };
+        Value = model;
         // Returns true whenever no read threw; entries skipped by the filters above are not
         // reported.
         return true;

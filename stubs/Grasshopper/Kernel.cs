@@ -225,6 +225,26 @@ namespace Grasshopper.Kernel
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {goo.TypeName} to {t.TypeName}");
             return null;
         }
+        /// <summary>The persistent data, one chunk an item, as the document saves it.</summary>
+        public override bool Write(GH_IWriter writer)
+        {
+            var data = writer.CreateChunk("PersistentData", 0);
+            data.SetInt32("Count", PersistentData.Count);
+            for (int i = 0; i < PersistentData.Count; i++) PersistentData[i].Write(data.CreateChunk("Item", i));
+            return base.Write(writer);
+        }
+        public override bool Read(GH_IReader reader)
+        {
+            PersistentData.Clear();
+            var data = reader.FindChunk("PersistentData", 0);
+            for (int i = 0; data != null && i < data.GetInt32("Count"); i++)
+            {
+                var item = (T)Activator.CreateInstance(typeof(T));
+                item.Read(data.FindChunk("Item", i));
+                PersistentData.Add(item);
+            }
+            return base.Read(reader);
+        }
         protected virtual GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
         protected virtual GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
     }

@@ -19,6 +19,8 @@ namespace Grasshopper.Kernel.Types
         bool CastFrom(object source);
         bool CastTo<T>(out T target);
         object ScriptVariable();
+        bool Write(GH_IWriter writer);
+        bool Read(GH_IReader reader);
     }
 
     public abstract class GH_Goo<T> : IGH_Goo

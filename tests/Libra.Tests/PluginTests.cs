@@ -15,7 +15,7 @@ namespace Libra.Tests
         {
             var (info, objects) = Host.LoadPlugin(typeof(ModelWithDomain).Assembly.Location);
             Assert.Equal("Libra", info.Name);
-            Assert.Equal(30, objects.Count);
+            Assert.Equal(31, objects.Count);
             Assert.All(objects, o => Assert.Equal("Libra", o.Category));
         }
 
