@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using GH_IO.Serialization;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Special;
 using Libra.Core;
+using Libra.GH_Integration;
 using Rhino.Display;
 using Rhino.Geometry;
 
@@ -119,6 +121,9 @@ namespace LibraHost
             Add("Model Undo", grown, Values(doc, new Param_GenericObject(), 2));
             Add("Visualize Transformations", grown);
             Add("Model Metrics (spider graph)", grown);
+            var internalize = (ModelParam)Create(objects, "Internalize Model");
+            doc.AddObject(internalize, false);
+            internalize.AddSource(grown);
             var fast = Add("Construct Transformation Policy (fast)");
             ((GH_ValueList)fast.Params.Input[0].Sources[0]).SelectItem(2);
             var fastApply = Add("Apply Transformation Policy");
@@ -174,6 +179,24 @@ namespace LibraHost
             var doc = BuildDefinition(objects);
             doc.NewSolution(false);
             Print(doc, Console.Out);
+
+            // Internalize Model: the grown model saved with the document and read into the
+            // parameter of a document opened anew, then read back by Model Metrics.
+            var internalized = doc.Objects.OfType<ModelParam>().Single();
+            internalized.SetPersistentData(internalized.VolatileData.Cast<object>().ToArray());
+            internalized.Sources.Clear();
+            var saved = new GH_LooseChunk("Definition");
+            internalized.Write(saved);
+            var opened = new GH_Document();
+            var restored = (ModelParam)Create(objects, "Internalize Model");
+            restored.Read(saved);
+            opened.AddObject(restored, false);
+            var metrics = (GH_Component)Create(objects, "Model Metrics (text)");
+            opened.AddObject(metrics, false);
+            metrics.Params.Input[0].AddSource(restored);
+            opened.NewSolution(false);
+            Console.WriteLine("Internalized and restored: " + restored.VolatileData.Single());
+            Print(opened, Console.Out);
             return 0;
         }
     }
