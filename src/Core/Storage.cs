@@ -184,7 +184,7 @@ namespace Libra.Core
                 return output;
             }
             else
-                return null;
+                return new Storage<E>();
         }
 
         public Storage<E> GetByName(string elementName)

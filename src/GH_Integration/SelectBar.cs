@@ -82,7 +82,7 @@ namespace Libra.GH_Integration
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The string identifier input does not correspond to an existing bar in the model");
                         return;
                     }
-                    Bar_obj = Bars_ListOfBar[0];
+                    Bar_obj = Bars_ListOfBar.ToArray()[0];
                 }
                 else
                 {

@@ -32,7 +32,12 @@ namespace Libra.Tests
             var component = new T();
             doc.AddObject(component, false);
             for (int i = 0; i < inputs.Length; i++)
-                if (inputs[i] != null) component.Params.Input[i].AddSource(inputs[i]);
+                if (inputs[i] != null)
+                {
+                    // The wire replaces what the component wired itself when it was added.
+                    component.Params.Input[i].Sources.Clear();
+                    component.Params.Input[i].AddSource(inputs[i]);
+                }
             return component;
         }
 
