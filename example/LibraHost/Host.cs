@@ -10,6 +10,7 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Special;
 using Libra.Core;
 using Libra.GH_Integration;
+using Rhino;
 using Rhino.Display;
 using Rhino.Geometry;
 
@@ -80,7 +81,8 @@ namespace LibraHost
             {
                 var component = (GH_Component)Create(objects, name);
                 doc.AddObject(component, false);
-                for (int i = 0; i < inputs.Length; i++) component.Params.Input[i].AddSource(inputs[i]);
+                for (int i = 0; i < inputs.Length; i++)
+                    if (inputs[i] != null) component.Params.Input[i].AddSource(inputs[i]);
                 return component;
             }
 
@@ -121,6 +123,27 @@ namespace LibraHost
             Add("Model Undo", grown, Values(doc, new Param_GenericObject(), 2));
             Add("Visualize Transformations", grown);
             Add("Model Metrics (spider graph)", grown);
+            // Files, bakes and placements: the tabular exports into a folder of their own, the
+            // exports to Illustrator baked into the Rhino document, and Automatic Placement.
+            string folder = Path.Combine(Path.GetTempPath(), "libra-host");
+            foreach (var name in new[] { "Model History (tabular)", "Model Metrics (tabular)" })
+            {
+                var tabular = Add(name, null, grown, Values(doc, new Param_GenericObject(), folder), Values(doc, new Param_GenericObject(), name.Split(' ')[1].ToLower()));
+                ((GH_BooleanToggle)tabular.Params.Input[0].Sources[0]).Value = true;
+            }
+            foreach (var layer in new[] { "Default_Boundary", "Default_Void", "DefaultGround", "Default_Hatch" }) RhinoDoc.ActiveDoc.Layers.Add(layer, System.Drawing.Color.Black);
+            var illustrator = Add("Model Export to Illustrator", null, grown);
+            ((GH_BooleanToggle)illustrator.Params.Input[0].Sources[0]).Value = true;
+            ((GH_BooleanToggle)illustrator.Params.Input[5].Sources[0]).Value = true;
+            illustrator.Params.Input[6].AddSource(Values(doc, new Param_GenericObject(), folder));
+            illustrator.Params.Input[7].AddSource(Values(doc, new Param_GenericObject(), "diagram"));
+            illustrator.Params.Input[8].AddSource(Values(doc, new Param_GenericObject(), new Plane(new Point3d(0, 30, 0), Vector3d.ZAxis)));
+            var animated = Add("Model Export to Illustrator (animated)", null, grown);
+            ((GH_BooleanToggle)animated.Params.Input[0].Sources[0]).Value = true;
+            ((GH_NumberSlider)animated.Params.Input[2].Sources[0]).SetSliderValue(0.5m);
+            var placement = Add("Automatic Placement");
+            ((GH_ButtonObject)placement.Params.Input[0].Sources[0]).ButtonDown = true;
+
             var internalize = (ModelParam)Create(objects, "Internalize Model");
             doc.AddObject(internalize, false);
             internalize.AddSource(grown);
@@ -131,6 +154,7 @@ namespace LibraHost
             fastApply.Params.Input[2].AddSource(model);
             fastApply.Params.Input[3].AddSource(fast.Params.Output[0]);
             doc.NewSolution(false);
+            ((GH_ButtonObject)placement.Params.Input[0].Sources[0]).ButtonDown = false;
 
             // The inputs the rules asked for, and a monomial force set of the model's first
             // interim force, as a script component would build it.
@@ -179,6 +203,11 @@ namespace LibraHost
             var doc = BuildDefinition(objects);
             doc.NewSolution(false);
             Print(doc, Console.Out);
+            Console.WriteLine("Rhino document: " + string.Join(", ", RhinoDoc.ActiveDoc.Layers.Select(l => $"{l.Name} ({RhinoDoc.ActiveDoc.Objects.FindByLayer(l).Length})").Where(l => !l.EndsWith("(0)"))));
+            foreach (var script in RhinoApp.Scripts) Console.WriteLine("Rhino ran: " + script.Replace("\n", " "));
+            foreach (var file in Directory.GetFiles(Path.Combine(Path.GetTempPath(), "libra-host")))
+                Console.WriteLine(Path.GetFileName(file) + ":" + Environment.NewLine + File.ReadAllText(file));
+            Console.WriteLine("Placed and grouped: " + string.Join(", ", doc.Objects.Where(o => doc.Objects.OfType<GH_Group>().Single().ObjectIDs.Contains(o.InstanceGuid)).Select(o => o.NickName)));
 
             // Internalize Model: the grown model saved with the document and read into the
             // parameter of a document opened anew, then read back by Model Metrics.

@@ -130,12 +130,12 @@ namespace Libra.GH_Integration
                 Consconstrained_policy.Attributes.Pivot = new PointF(PivotGH.X + 480f, PivotGH.Y + 295);
                 GrasshopperDocument.AddObject(Consconstrained_policy, false);
 
-                // Inputs 1 to 4 of the policy are wired from the four rule outputs in this order;
-                // input 0 is left unconnected.
+                // Inputs 1 to 3 of the policy are wired from the three rule outputs in this order;
+                // input 0 keeps its own value list, and the constraint stays unwired, since no
+                // policy input takes one.
                 Consconstrained_policy.Params.Input[1].AddSource(Cossrule_force_selection.Params.Output[0]);
                 Consconstrained_policy.Params.Input[2].AddSource(Cosrule_nodeplacement.Params.Output[0]);
                 Consconstrained_policy.Params.Input[3].AddSource(Cossrule_forcelocation.Params.Output[0]);
-                Consconstrained_policy.Params.Input[4].AddSource(ConsTransformation.Params.Output[0]);
 
 
                 // Apply transformation 
@@ -144,8 +144,9 @@ namespace Libra.GH_Integration
                 consapplytransformation.Attributes.Pivot = new PointF(PivotGH.X + 850.0f, PivotGH.Y + 275);
                 GrasshopperDocument.AddObject(consapplytransformation, false);
 
-                // Only input 2 of ApplyTransformation is wired; it is also not added to the group.
-                consapplytransformation.Params.Input[2].AddSource(
+                // Only the policy input (3) of ApplyTransformation is wired; it is also not added
+                // to the group.
+                consapplytransformation.Params.Input[3].AddSource(
                     Consconstrained_policy.Params.Output[0]);
 
                 // GH Group

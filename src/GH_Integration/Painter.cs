@@ -2,6 +2,7 @@ using System;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Display;
+using Rhino.DocObjects;
 using Rhino.Geometry;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,9 +112,23 @@ namespace Libra.GH_Integration
             }
 
         }
+        /// <summary>
+        /// Adds what the painter holds to the document, each piece in its colour; an arrowhead is
+        /// the decoration of the line that ends at its tip. The new ids are appended to obj_ids.
+        /// </summary>
         public void Bake(RhinoDoc doc, List<Guid> obj_ids)
         {
+            ObjectAttributes Coloured(Color colour) => new ObjectAttributes { ObjectColor = colour, ColorSource = ObjectColorSource.ColorFromObject };
 
+            foreach (var t in Faces) obj_ids.Add(doc.Objects.AddMesh(t.Item1, Coloured(t.Item2)));
+            foreach (var t in Lines)
+            {
+                var attributes = Coloured(t.Item2);
+                if (Arrows.Any(a => a.Item1 == t.Item1.To)) attributes.ObjectDecoration = ObjectDecoration.EndArrowhead;
+                obj_ids.Add(doc.Objects.AddLine(t.Item1, attributes));
+            }
+            foreach (var t in Arcs) obj_ids.Add(doc.Objects.AddArc(t.Item1, Coloured(t.Item2)));
+            foreach (var t in Labels) obj_ids.Add(doc.Objects.AddTextDot(t.Item1, Coloured(t.Item2)));
         }
         #endregion Drawing/Baking
 

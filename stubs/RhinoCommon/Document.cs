@@ -39,11 +39,17 @@ namespace Rhino
 
 namespace Rhino.DocObjects
 {
+    public enum ObjectColorSource { ColorFromLayer, ColorFromObject, ColorFromMaterial, ColorFromParent }
+    public enum ObjectDecoration { None, StartArrowhead, EndArrowhead, BothArrowhead }
+
     public class ObjectAttributes
     {
         public int LayerIndex { get; set; }
         public string Name { get; set; }
         public Color ObjectColor { get; set; }
+        public ObjectColorSource ColorSource { get; set; }
+        public ObjectDecoration ObjectDecoration { get; set; }
+        internal ObjectAttributes Duplicate() => (ObjectAttributes)MemberwiseClone();
     }
 
     public class RhinoObject
@@ -87,20 +93,18 @@ namespace Rhino.DocObjects.Tables
         private readonly List<RhinoObject> objects = new List<RhinoObject>();
         private Guid Add(object geometry, ObjectAttributes attributes)
         {
-            var obj = new RhinoObject { Geometry = geometry, Attributes = attributes ?? new ObjectAttributes() };
+            var obj = new RhinoObject { Geometry = geometry, Attributes = attributes?.Duplicate() ?? new ObjectAttributes() };
             objects.Add(obj);
             return obj.Id;
         }
         public Guid AddCircle(Circle circle, ObjectAttributes attributes) => Add(circle, attributes);
         public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
-        public Guid AddCurve(Curve curve) => Add(curve, null);
         public Guid AddLine(Point3d from, Point3d to, ObjectAttributes attributes) => Add(new Line(from, to), attributes);
-        public Guid AddLine(Line line) => Add(line, null);
+        public Guid AddLine(Line line, ObjectAttributes attributes) => Add(line, attributes);
         public Guid AddPolyline(IEnumerable<Point3d> points, ObjectAttributes attributes) => Add(new Polyline(points), attributes);
-        public Guid AddPoint(Point3d point) => Add(point, null);
-        public Guid AddTextDot(TextDot dot) => Add(dot, null);
-        public Guid AddArc(Arc arc) => Add(arc, null);
-        public Guid AddMesh(Mesh mesh) => Add(mesh, null);
+        public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
+        public Guid AddArc(Arc arc, ObjectAttributes attributes) => Add(arc, attributes);
+        public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
         public RhinoObject[] FindByLayer(Layer layer) => objects.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();
         public bool Delete(RhinoObject obj, bool quiet, bool ignoreModes) => objects.Remove(obj);
         public int Count => objects.Count;
