@@ -58,14 +58,14 @@ namespace LibraHost
             component.Params.Input.FirstOrDefault(p => p.NickName == nickName);
 
         /// <summary>
-        /// Construct Model (three anchored forces in a rectangular domain), read back by Deconstruct
-        /// Model and Model Geometry; the four rule components and five transformation policies;
-        /// Force Set Domains on a force set of the model; Apply Transformation Policy growing the
-        /// model by five steps, read back by Model Metrics, Model History, Model Undo and Visualize
-        /// Transformations and Model Metrics (spider graph); the fast policy applied once. Value
-        /// lists, sliders and toggles are the ones the components add themselves; the inputs that
-        /// a rule adds after its first solve get their values on a second solve, as a user would
-        /// wire them.
+        /// Construct Model (three anchored forces in a rectangular domain), read back by the
+        /// components that deconstruct, select and show it; the four rule components and five
+        /// transformation policies; Force Set Domains, Deconstruct and Visualize Force Set on a
+        /// force set of the model; Apply Transformation Policy growing the model by five steps, read
+        /// back by the metrics, history, undo, topology, visualization and export components and
+        /// internalized; the fast policy applied once; Automatic Placement. Value lists, sliders,
+        /// toggles and buttons are the ones the components add themselves; the inputs that a rule
+        /// adds after its first solve get their values on a second solve, as a user would wire them.
         /// </summary>
         public static GH_Document BuildDefinition(List<IGH_DocumentObject> objects)
         {
@@ -118,6 +118,19 @@ namespace LibraHost
             apply.Params.Input[2].AddSource(model);
             foreach (var policy in policies) apply.Params.Input[3].AddSource(policy.Params.Output[0]);
             var grown = apply.Params.Output[0];
+            Add("Deconstruct Force Set", forceSet);
+            Add("Visualize Force Set", forceSet);
+            Add("Select Force", model, Values(doc, new Param_GenericObject(), 0.5));
+            Add("Select Bar", grown, Values(doc, new Param_GenericObject(), 0.0));
+            foreach (var topology in objects.Where(o => o.Name == "Model Topology"))
+            {
+                var component = (GH_Component)Activator.CreateInstance(topology.GetType());
+                doc.AddObject(component, false);
+                component.Params.Input[0].AddSource(grown);
+            }
+            Add("Convex Hull in 2D", points);
+            Add("Extract a graph connectivity from a set of segments", Values(doc, new Param_GenericObject(),
+                new Line(new Point3d(0, 0, 0), new Point3d(4, 0, 0)), new Line(new Point3d(4, 0, 0), new Point3d(2, 3, 0)), new Line(new Point3d(2, 3, 0), new Point3d(0, 0, 0))));
             Add("Model Metrics (text)", grown);
             Add("Model History", grown, Values(doc, new Param_GenericObject(), 2));
             Add("Model Undo", grown, Values(doc, new Param_GenericObject(), 2));
