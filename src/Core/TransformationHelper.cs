@@ -123,7 +123,7 @@ namespace Libra.Core
             // The node as point 3; a node on one of the set's points is that point.
             int setPoints = points.Count;
             int nodeIndex = points.FindIndex(pt => pt.DistanceTo(node) < CompGeometry.Tolerance);
-            while (points.Count < 3) points.Add(Point3d.Unset);
+            while (points.Count < 3) points.Add(new Point3d());
             points.Add(node);
             int q = nodeIndex >= 0 ? nodeIndex : 3;
 

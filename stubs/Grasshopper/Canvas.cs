@@ -128,7 +128,6 @@ namespace Grasshopper.Kernel.Special
     {
         public GH_NumberSlider() : base(new GH_InstanceDescription("Number Slider", "Slider", "Numeric slider for single values", "Params", "Input")) { }
         public GH_SliderBase Slider { get; } = new GH_SliderBase();
-        public decimal CurrentValue => Slider.Value;
         public bool SetSliderValue(decimal val)
         {
             Slider.Value = Math.Round(Math.Max(Slider.Minimum, Math.Min(Slider.Maximum, val)), Slider.DecimalPlaces);

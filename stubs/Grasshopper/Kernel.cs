@@ -79,7 +79,6 @@ namespace Grasshopper.Kernel
         GH_Exposure Exposure { get; }
         void CreateAttributes();
         void AddedToDocument(GH_Document document);
-        GH_Document OnPingDocument();
         void ExpireSolution(bool recompute);
     }
 
@@ -105,8 +104,6 @@ namespace Grasshopper.Kernel
         void AddSource(IGH_Param source);
         /// <summary>The data the last solution left in this parameter, as goo.</summary>
         List<IGH_Goo> VolatileData { get; }
-        /// <summary>The tree the last solution set, when it set one.</summary>
-        IGH_DataTree VolatileTree { get; set; }
         /// <summary>Fills <see cref="VolatileData"/> from the sources, or from the parameter's own value.</summary>
         void CollectData();
     }
@@ -152,10 +149,8 @@ namespace Grasshopper.Kernel
         public abstract Guid ComponentGuid { get; }
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         protected virtual Bitmap Icon => null;
-        public Bitmap Icon_24x24 => Icon;
         public virtual void CreateAttributes() { m_attributes = new GH_PlainAttributes(this); }
         public virtual void AddedToDocument(GH_Document document) { }
-        public GH_Document OnPingDocument() => document;
         public virtual void ExpireSolution(bool recompute)
         {
             if (recompute) document?.NewSolution(false);
@@ -174,7 +169,7 @@ namespace Grasshopper.Kernel
         public bool Locked { get; set; }
         public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text) => messages.Add((level, text));
         public IList<string> RuntimeMessages(GH_RuntimeMessageLevel level) => messages.Where(m => m.Level == level).Select(m => m.Text).ToList();
-        public void ClearRuntimeMessages() => messages.Clear();
+        internal void ClearRuntimeMessages() => messages.Clear();
     }
 
     public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param where T : class, IGH_Goo
@@ -189,12 +184,10 @@ namespace Grasshopper.Kernel
         public int SourceCount => Sources.Count;
         public void AddSource(IGH_Param source) { if (!Sources.Contains(source)) Sources.Add(source); }
         public List<IGH_Goo> VolatileData { get; } = new List<IGH_Goo>();
-        public IGH_DataTree VolatileTree { get; set; }
         public override Guid ComponentGuid => GetType().GUID;
         public virtual void CollectData()
         {
             VolatileData.Clear();
-            VolatileTree = null;
             foreach (var s in Sources) VolatileData.AddRange(s.VolatileData.Select(Convert).Where(g => g != null));
         }
         /// <summary>Casts source data to this parameter's type where it is a typed one.</summary>
@@ -281,7 +274,6 @@ namespace Grasshopper.Kernel
         protected virtual void AfterSolveInstance() { }
         public virtual BoundingBox ClippingBox => BoundingBox.Empty;
         public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
-        public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
         public virtual void BakeGeometry(RhinoDoc doc, List<Guid> obj_ids) { }
 
         /// <summary>One solution: collects the inputs, solves once with the whole input, as the document asks.</summary>
@@ -289,7 +281,7 @@ namespace Grasshopper.Kernel
         {
             ClearRuntimeMessages();
             foreach (var p in Params.Input) p.CollectData();
-            foreach (var p in Params.Output) { p.VolatileData.Clear(); p.VolatileTree = null; }
+            foreach (var p in Params.Output) p.VolatileData.Clear();
             foreach (var p in Params.Input)
                 if (!p.Optional && p.VolatileData.Count == 0)
                 {
@@ -313,7 +305,6 @@ namespace Grasshopper.Kernel
                 owner.Params.Input.Add(p);
                 return owner.Params.Input.Count - 1;
             }
-            public int AddParameter(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access) => Add(p, name, nickname, description, access);
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_Boolean(), name, nickname, description, access);
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(new Parameters.Param_Boolean(), name, nickname, description, access, @default);
             public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_GenericObject(), name, nickname, description, access);
@@ -421,7 +412,6 @@ namespace Grasshopper.Kernel
             var p = owner.Params.Output[paramIndex];
             p.VolatileData.Clear();
             foreach (var d in tree.AllData()) p.VolatileData.Add(GH_Convert.ToGoo(d));
-            p.VolatileTree = tree;
             return true;
         }
     }
@@ -444,14 +434,6 @@ namespace Grasshopper.Kernel
             obj.AddedToDocument(this);
             return true;
         }
-        public bool RemoveObject(IGH_DocumentObject obj, bool update)
-        {
-            foreach (var p in AllParams()) p.Sources.Remove(obj as IGH_Param);
-            return objects.Remove(obj);
-        }
-
-        private IEnumerable<IGH_Param> AllParams() =>
-            objects.SelectMany(o => o is IGH_Component c ? c.Params.Input.Concat(c.Params.Output) : o is IGH_Param p ? new[] { p } : Enumerable.Empty<IGH_Param>());
 
         private IEnumerable<IGH_Param> Inputs(IGH_DocumentObject o) =>
             o is IGH_Component c ? c.Params.Input : o is IGH_Param p ? new[] { p } : Enumerable.Empty<IGH_Param>();

@@ -25,16 +25,13 @@ namespace GH_IO.Serialization
         GH_IReader FindChunk(string name, int index);
         bool ItemExists(string name);
         bool ItemExists(string name, int index);
-        bool GetBoolean(string item_name);
         bool GetBoolean(string item_name, int item_index);
         bool TryGetBoolean(string item_name, ref bool value);
         byte[] GetByteArray(string item_name, int item_index);
-        double GetDouble(string item_name);
         double GetDouble(string item_name, int item_index);
         double[] GetDoubleArray(string item_name, int item_index);
         int GetInt32(string item_name);
         int GetInt32(string item_name, int item_index);
-        string GetString(string item_name);
         string GetString(string item_name, int item_index);
     }
 
@@ -44,7 +41,6 @@ namespace GH_IO.Serialization
         private readonly Dictionary<(string, int), GH_LooseChunk> chunks = new Dictionary<(string, int), GH_LooseChunk>();
         public GH_LooseChunk(string name) { Name = name; }
         public string Name { get; }
-        public int ItemCount => items.Count;
 
         private void Set(string name, int index, object value) => items[(name, index)] = value;
         private T Get<T>(string name, int index)
@@ -69,21 +65,18 @@ namespace GH_IO.Serialization
         public void SetString(string item_name, string item_value) => Set(item_name, -1, item_value);
         public void SetString(string item_name, int item_index, string item_value) => Set(item_name, item_index, item_value);
 
-        public bool GetBoolean(string item_name) => Get<bool>(item_name, -1);
         public bool GetBoolean(string item_name, int item_index) => Get<bool>(item_name, item_index);
         public bool TryGetBoolean(string item_name, ref bool value)
         {
             if (!ItemExists(item_name)) return false;
-            value = GetBoolean(item_name);
+            value = Get<bool>(item_name, -1);
             return true;
         }
         public byte[] GetByteArray(string item_name, int item_index) => Get<byte[]>(item_name, item_index);
-        public double GetDouble(string item_name) => Get<double>(item_name, -1);
         public double GetDouble(string item_name, int item_index) => Get<double>(item_name, item_index);
         public double[] GetDoubleArray(string item_name, int item_index) => Get<double[]>(item_name, item_index);
         public int GetInt32(string item_name) => Get<int>(item_name, -1);
         public int GetInt32(string item_name, int item_index) => Get<int>(item_name, item_index);
-        public string GetString(string item_name) => Get<string>(item_name, -1);
         public string GetString(string item_name, int item_index) => Get<string>(item_name, item_index);
     }
 }

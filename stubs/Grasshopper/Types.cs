@@ -126,7 +126,6 @@ namespace Grasshopper.Kernel.Data
 
     public interface IGH_DataTree
     {
-        IEnumerable<GH_Path> Paths { get; }
         IEnumerable<object> AllData();
     }
 
@@ -142,7 +141,6 @@ namespace Grasshopper.Kernel.Data
                 branches[kv.Key] = kv.Value.Select(x => shallowCopy || x == null ? x : (T)x.Duplicate()).ToList();
         }
         public IList<List<T>> Branches => branches.Values.ToList();
-        public IEnumerable<GH_Path> Paths => branches.Keys;
         public List<T> get_DataList(int index) => branches.Values.ElementAt(index);
         public void Append(T data, GH_Path path)
         {
@@ -159,12 +157,9 @@ namespace Grasshopper
     {
         private readonly SortedDictionary<GH_Path, List<T>> branches = new SortedDictionary<GH_Path, List<T>>();
         public IList<List<T>> Branches => branches.Values.ToList();
-        public IEnumerable<GH_Path> Paths => branches.Keys;
-        public int BranchCount => branches.Count;
-        public List<T> Branch(GH_Path path) => branches[path];
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
-        public List<T> EnsurePath(GH_Path path)
+        private List<T> EnsurePath(GH_Path path)
         {
             if (!branches.TryGetValue(path, out var b)) branches[path] = b = new List<T>();
             return b;

@@ -411,9 +411,8 @@ namespace Rhino.Geometry
     public class Hatch : GeometryBase
     {
         public Curve Boundary { get; private set; }
-        public int PatternIndex { get; private set; }
         public static Hatch[] Create(Curve curve, int hatchPatternIndex, double rotationRadians, double scale, double tolerance) =>
-            new[] { new Hatch { Boundary = curve, PatternIndex = hatchPatternIndex } };
+            new[] { new Hatch { Boundary = curve } };
         /// <summary>The hatch's boundary; pattern lines are not rebuilt.</summary>
         public GeometryBase[] Explode() => new GeometryBase[] { Boundary.DuplicateCurve() };
     }
@@ -452,9 +451,6 @@ namespace Rhino.Geometry.Intersect
         public Point3d PointA { get; internal set; }
         public Point3d PointB { get; internal set; }
         public double ParameterA { get; internal set; }
-        public double ParameterB { get; internal set; }
-        public bool IsOverlap { get; internal set; }
-        public bool IsPoint => !IsOverlap;
     }
 
     public class CurveIntersections : List<IntersectionEvent> { }
@@ -479,14 +475,12 @@ namespace Rhino.Geometry.Intersect
                 for (int j = 1; j < b.Points.Count; j++)
                 {
                     var sb = new Line(b.Points[j - 1], b.Points[j]);
-                    foreach (var (ta, tb, overlap) in SegmentSegment(sa, sb, bInfinite, tol))
+                    foreach (var (ta, tb) in SegmentSegment(sa, sb, bInfinite, tol))
                     {
                         var ev = new IntersectionEvent
                         {
-                            PointA = sa.PointAt(ta), PointB = bInfinite ? sb.PointAt(tb) : sb.PointAt(tb),
+                            PointA = sa.PointAt(ta), PointB = sb.PointAt(tb),
                             ParameterA = a.Domain.ParameterAt((la + ta * sa.Length) / a.GetLength()),
-                            ParameterB = bInfinite ? tb : b.Domain.ParameterAt((lb + tb * sb.Length) / b.GetLength()),
-                            IsOverlap = overlap,
                         };
                         if (!result.Any(e => e.PointA.DistanceTo(ev.PointA) <= tol)) result.Add(ev);
                     }
@@ -497,7 +491,7 @@ namespace Rhino.Geometry.Intersect
             return result;
         }
 
-        private static IEnumerable<(double, double, bool)> SegmentSegment(Line a, Line b, bool bInfinite, double tol)
+        private static IEnumerable<(double, double)> SegmentSegment(Line a, Line b, bool bInfinite, double tol)
         {
             Vector3d u = a.Direction, v = b.Direction, w = a.From - b.From;
             double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w;
@@ -512,7 +506,7 @@ namespace Rhino.Geometry.Intersect
                 double slack = tol / Math.Sqrt(vv);
                 if (lo > hi + slack) yield break;
                 foreach (double tb in hi - lo <= slack ? new[] { (lo + hi) / 2 } : new[] { lo, hi })
-                    yield return (Math.Max(0, Math.Min(1, a.ClosestParameter(b.PointAt(tb)))), tb, hi - lo > slack);
+                    yield return (Math.Max(0, Math.Min(1, a.ClosestParameter(b.PointAt(tb)))), tb);
                 yield break;
             }
             double sa = (uv * vw - vv * uw) / den, sb = (uu * vw - uv * uw) / den;
@@ -520,7 +514,7 @@ namespace Rhino.Geometry.Intersect
             if (sa < -ea || sa > 1 + ea || (!bInfinite && (sb < -eb || sb > 1 + eb))) yield break;
             sa = Math.Max(0, Math.Min(1, sa));
             if (!bInfinite) sb = Math.Max(0, Math.Min(1, sb));
-            if (a.PointAt(sa).DistanceTo(b.PointAt(sb)) <= tol) yield return (sa, sb, false);
+            if (a.PointAt(sa).DistanceTo(b.PointAt(sb)) <= tol) yield return (sa, sb);
         }
     }
 }

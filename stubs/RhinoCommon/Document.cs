@@ -75,8 +75,7 @@ namespace Rhino.DocObjects
     {
         public enum FontWeight { Unset, Thin, Ultralight, Light, Normal, Medium, Semibold, Bold, Ultrabold, Heavy }
         public enum FontStyle { Unset, Upright, Italic, Oblique }
-        public string FamilyName { get; }
-        public Font(string familyName, FontWeight weight, FontStyle style, bool underlined, bool strikethrough) { FamilyName = familyName; }
+        public Font(string familyName, FontWeight weight, FontStyle style, bool underlined, bool strikethrough) { }
     }
 
     public class DimensionStyle

@@ -13,8 +13,6 @@ namespace Rhino.Geometry
         public double Z { get; set; }
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public static Point3d Origin => new Point3d(0, 0, 0);
-        public static Point3d Unset => new Point3d(-1.23432101234321e+308, -1.23432101234321e+308, -1.23432101234321e+308);
-        public bool IsValid => !double.IsNaN(X) && !double.IsNaN(Y) && !double.IsNaN(Z) && X > -1e308;
         public double DistanceTo(Point3d other) => (this - other).Length;
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
@@ -43,10 +41,7 @@ namespace Rhino.Geometry
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
-        public static Vector3d Zero => new Vector3d(0, 0, 0);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public bool IsZero => X == 0 && Y == 0 && Z == 0;
-        public bool IsValid => !double.IsNaN(X) && !double.IsNaN(Y) && !double.IsNaN(Z);
         public bool Unitize()
         {
             double l = Length;
@@ -100,8 +95,6 @@ namespace Rhino.Geometry
         public double T1 { get; set; }
         public Interval(double t0, double t1) { T0 = t0; T1 = t1; }
         public double Length => T1 - T0;
-        public double Min => Math.Min(T0, T1);
-        public double Max => Math.Max(T0, T1);
         public double ParameterAt(double normalizedParameter) => T0 + normalizedParameter * (T1 - T0);
         public double NormalizedParameterAt(double t) => T1 == T0 ? 0 : (t - T0) / (T1 - T0);
         public override string ToString() => FormattableString.Invariant($"{T0},{T1}");
@@ -133,22 +126,15 @@ namespace Rhino.Geometry
         public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin) { }
 
         public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
-        public static Plane Unset => new Plane();
         public bool IsValid => Math.Abs(ZAxis.Length - 1) < 1e-9 && Math.Abs(XAxis.Length - 1) < 1e-9;
 
         public double DistanceTo(Point3d p) => (p - Origin) * ZAxis;
         public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
-        public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
         public bool ClosestParameter(Point3d p, out double s, out double t)
         {
             Vector3d d = p - Origin;
             s = d * XAxis; t = d * YAxis;
             return IsValid;
-        }
-        public Point3d ClosestPoint(Point3d p)
-        {
-            ClosestParameter(p, out double s, out double t);
-            return PointAt(s, t);
         }
         public bool Flip()
         {
@@ -167,7 +153,6 @@ namespace Rhino.Geometry
         public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
         public Vector3d Direction => To - From;
         public double Length => From.DistanceTo(To);
-        public bool IsValid => From != To;
         public BoundingBox BoundingBox => new BoundingBox(new[] { From, To });
         public Point3d PointAt(double t) => From + Direction * t;
         public double ClosestParameter(Point3d p)
@@ -182,7 +167,6 @@ namespace Rhino.Geometry
             if (limitToFiniteSegment) t = Math.Max(0, Math.Min(1, t));
             return PointAt(t);
         }
-        public LineCurve ToNurbsCurve() => new LineCurve(From, To);
         public override string ToString() => $"{From},{To}";
     }
 
@@ -200,8 +184,6 @@ namespace Rhino.Geometry
         }
         public static BoundingBox Empty => new BoundingBox(new Point3d(1, 1, 1), new Point3d(-1, -1, -1));
         public bool IsValid => Min.X <= Max.X && Min.Y <= Max.Y && Min.Z <= Max.Z;
-        public Point3d Center => (Min + Max) / 2;
-        public Vector3d Diagonal => Max - Min;
         public Point3d[] GetCorners()
         {
             Point3d a = Min, b = Max;
@@ -212,7 +194,6 @@ namespace Rhino.Geometry
             };
         }
         public void Union(BoundingBox other) => this = Union(this, other);
-        public void Union(Point3d p) => this = Union(this, new BoundingBox(p, p));
         public static BoundingBox Union(BoundingBox a, BoundingBox b)
         {
             if (!a.IsValid) return b;
@@ -274,9 +255,7 @@ namespace Rhino.Geometry
         public Circle(Plane plane, double radius) { Plane = plane; Radius = radius; }
         public Circle(Plane plane, Point3d center, double radius) { plane.Origin = center; Plane = plane; Radius = radius; }
         public Circle(Point3d center, double radius) : this(new Plane(center, Vector3d.ZAxis), radius) { }
-        public Point3d Center => Plane.Origin;
         public double Length => 2 * Math.PI * Radius;
-        public bool IsValid => Radius > 0 && Plane.IsValid;
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
         /// <summary>A closed polygon of 128 sides, fine enough for the region booleans.</summary>
         public NurbsCurve ToNurbsCurve()

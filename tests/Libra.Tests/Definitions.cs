@@ -15,6 +15,12 @@ namespace Libra.Tests
     /// <summary>Builds definitions on the stand-in document, as a user wires them.</summary>
     internal static class Definitions
     {
+        /// <summary>Three anchors loaded down, down and up, and four with loads in all directions.</summary>
+        public static readonly Point3d[] ThreeAnchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0) };
+        public static readonly Vector3d[] ThreeLoads = { new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0) };
+        public static readonly Point3d[] FourAnchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 8, 0), new Point3d(0, 8, 0) };
+        public static readonly Vector3d[] FourLoads = { new Vector3d(0, -1, 0), new Vector3d(1, -2, 0), new Vector3d(0, 2, 0), new Vector3d(-1, 1, 0) };
+
         public static GH_Document NewDocument()
         {
             var doc = new GH_Document();

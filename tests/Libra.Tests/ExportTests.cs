@@ -15,13 +15,11 @@ namespace Libra.Tests
     /// <summary>The jobs that write files, bake into the Rhino document or place components.</summary>
     public class ExportTests
     {
-        private static readonly Point3d[] Anchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 8, 0), new Point3d(0, 8, 0) };
-        private static readonly Vector3d[] Loads = { new Vector3d(0, -1, 0), new Vector3d(1, -2, 0), new Vector3d(0, 2, 0), new Vector3d(-1, 1, 0) };
 
         private static (GH_Document Doc, ApplyTransformation Apply) Grown(int steps = 3)
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             return (doc, Definitions.Apply(doc, construct.Params.Output[0], steps, Definitions.Policy(doc, -1, type: 1), Definitions.Policy(doc, 0), Definitions.Policy(doc, 1)));
         }
 
@@ -64,7 +62,7 @@ namespace Libra.Tests
         public void ModelHistoryTabularOfAModelWithoutStepsWritesTheHeaderAlone()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             string folder = NewFolder();
             var history = Definitions.Add<ModelHistoryTabular>(doc, Definitions.Values(doc, true), construct.Params.Output[0], Definitions.Values(doc, folder), Definitions.Values(doc, "empty"));
             doc.NewSolution(false);
@@ -151,7 +149,7 @@ namespace Libra.Tests
         public void AutomaticPlacementPlacesAChainThatRunsOnceAModelIsWired()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             var placement = Definitions.Add<AutomaticPlacement>(doc);
             ((GH_ButtonObject)placement.Params.Input[0].Sources[0]).ButtonDown = true;
             doc.NewSolution(false);

@@ -11,14 +11,12 @@ namespace Libra.Tests
     /// <summary>Internalize Model: a model saved with the document and restored when it opens.</summary>
     public class InternalizeTests
     {
-        private static readonly Point3d[] Anchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 8, 0), new Point3d(0, 8, 0) };
-        private static readonly Vector3d[] Loads = { new Vector3d(0, -1, 0), new Vector3d(1, -2, 0), new Vector3d(0, 2, 0), new Vector3d(-1, 1, 0) };
 
         /// <summary>The model wired into Internalize Model, internalised, saved and read into a new parameter.</summary>
         private static (ModelWithDomain Original, ModelWithDomain Restored) RoundTrip(int steps, Domain domain = null)
         {
             var doc = Definitions.NewDocument();
-            GH_Component source = Definitions.ConstructModel(doc, Anchors, Loads, domain);
+            GH_Component source = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads, domain);
             if (steps > 0) source = Definitions.Apply(doc, source.Params.Output[0], steps, Definitions.Policy(doc, 1), Definitions.Policy(doc, 0, type: 1), Definitions.Policy(doc, -1, type: 1));
             var param = new ModelParam();
             doc.AddObject(param, false);

@@ -13,13 +13,11 @@ namespace Libra.Tests
     /// <summary>The components that read, select and show a model, and the rule components.</summary>
     public class JobTests
     {
-        private static readonly Point3d[] Anchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0) };
-        private static readonly Vector3d[] Loads = { new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0) };
 
         private static (GH_Document Doc, IGH_Param Model) Constructed()
         {
             var doc = Definitions.NewDocument();
-            return (doc, Definitions.ConstructModel(doc, Anchors, Loads).Params.Output[0]);
+            return (doc, Definitions.ConstructModel(doc, Definitions.ThreeAnchors, Definitions.ThreeLoads).Params.Output[0]);
         }
 
         private static (GH_Document Doc, IGH_Param Model) Grown()

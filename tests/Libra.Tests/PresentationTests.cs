@@ -15,13 +15,11 @@ namespace Libra.Tests
     /// <summary>The spider graph of a grown model, and the fast policy with its seed slider.</summary>
     public class PresentationTests
     {
-        private static readonly Point3d[] Anchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0) };
-        private static readonly Vector3d[] Loads = { new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0) };
 
         private static (GH_Document, ApplyTransformation) Grown()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.ThreeAnchors, Definitions.ThreeLoads);
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 3, Definitions.Policy(doc, 1));
             return (doc, apply);
         }
@@ -57,7 +55,7 @@ namespace Libra.Tests
         public void FastPolicyIsAppliedAndItsSliderSetsTheSeed()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.ThreeAnchors, Definitions.ThreeLoads);
             var fast = Definitions.Add<FastPolicy>(doc);
             ((GH_ValueList)fast.Params.Input[0].Sources[0]).SelectItem(2);
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, fast);

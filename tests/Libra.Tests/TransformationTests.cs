@@ -12,14 +12,12 @@ namespace Libra.Tests
     /// <summary>Apply Transformation Policy, and the history read back from what it grew.</summary>
     public class TransformationTests
     {
-        private static readonly Point3d[] Anchors = { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 8, 0), new Point3d(0, 8, 0) };
-        private static readonly Vector3d[] Loads = { new Vector3d(0, -1, 0), new Vector3d(1, -2, 0), new Vector3d(0, 2, 0), new Vector3d(-1, 1, 0) };
 
         /// <summary>Five steps: binomial converge, monomial stagnate, monomial diverge, binomial stagnate, binomial diverge.</summary>
         private static (GH_Document Doc, ConstructModel Construct, ApplyTransformation Apply) FiveSteps(int seed = 1)
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             var policies = new[] { (-1, 1), (0, 0), (1, 0), (0, 1), (1, 1) }
                 .Select(p => (GH_Component)Definitions.Policy(doc, p.Item1, type: p.Item2, seed: seed)).ToArray();
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 5, policies);
@@ -75,13 +73,13 @@ namespace Libra.Tests
         public void APolicyThatCannotBePlacedLeavesTheModelUnchanged()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             // No point of the domain is 1000 away from the model's nodes.
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, Definitions.Policy(doc, 1, clearance: 1000));
             doc.NewSolution(false);
             var result = Definitions.Output<ModelWithDomain>(apply, 0);
             Assert.Empty(result.PoliciesHistory);
-            Assert.Equal(Anchors.Length, result.Temp.Count);
+            Assert.Equal(Definitions.FourAnchors.Length, result.Temp.Count);
             Assert.Contains("There is no policy that can be built for the defined rules.", apply.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
         }
 
@@ -89,7 +87,7 @@ namespace Libra.Tests
         public void AUserPointAndUserMagnitudesPlaceTheNodeAndLoadTheBar()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             var policy = Definitions.Policy(doc, 1, nodeRule: 2, nodeValue: new Point3d(3, 3, 0), indeterminacies: 1, magnitudes: new[] { 2.0, 0, 0 });
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, policy);
             doc.NewSolution(false);
@@ -105,7 +103,7 @@ namespace Libra.Tests
         public void ATParameterPlacesTheNodeAlongTheLineOfAStagnatingForce()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, Definitions.Policy(doc, 0, nodeRule: 1, nodeValue: 0.25));
             doc.NewSolution(false);
             var step = Definitions.Output<ModelWithDomain>(apply, 0).PoliciesHistory[1];
@@ -119,7 +117,7 @@ namespace Libra.Tests
         public void RunOffGivesAnEmptyModel()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, Definitions.Policy(doc, 1));
             ((GH_BooleanToggle)apply.Params.Input[0].Sources[0]).Value = false;
             doc.NewSolution(false);
@@ -130,7 +128,7 @@ namespace Libra.Tests
         public void FewerPoliciesThanIterationsRepeatTheFirst()
         {
             var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Anchors, Loads);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
             var apply = Definitions.Apply(doc, construct.Params.Output[0], 3, Definitions.Policy(doc, 1), Definitions.Policy(doc, 0));
             doc.NewSolution(false);
             var grown = Definitions.Output<ModelWithDomain>(apply, 0);
