@@ -144,8 +144,7 @@ public class ModelGoo : GH_Goo<Model>
 
     public override bool Write(GH_IWriter writer)
     {
-        // An empty model writes no keys at all; Read then falls back to every default and rebuilds
-        // an empty model with Id -1.
+        // An empty model writes no keys at all; Read then gives an empty model.
         if (this.Value is ModelWithDomain model && !model.IsEmpty())
         {
             //Model basics
@@ -154,8 +153,8 @@ public class ModelGoo : GH_Goo<Model>
             //--Nodes
             RealNumericNode[] nodes = model.NodesInFormDiagram;
             writer.SetInt32("NumericNodesCount", nodes.Length);
-            // Keys are indexed by position i, not by the element's Id, so Read walks 0..count-1
-            // and relies on the counts written before each loop.
+            // Nodes, bars and forces are written as they stand, indexed by position i. Read builds
+            // them again from the initial forces and the history, so it does not read these keys.
             if (nodes.Length > 0)
             {
                 for (int i = 0; i < nodes.Length; i++)
@@ -180,8 +179,7 @@ public class ModelGoo : GH_Goo<Model>
                     writer.SetString("Bar_Name", i, item.Name);
                     writer.SetBoolean("Bar_InCompression", i, item.IsInCompression);
                     writer.SetDouble("Bar_Magnitude", i, item.ForceMagnitude);
-                    // End nodes are written only when present; Read reads them unconditionally, so
-                    // both ends must be set for the bar to load.
+                    // End nodes are written only when present.
                     if (item.Form_a != null)
                     {
                         writer.SetInt32("Bar_FormA_Id", i, item.Form_a.Id);
@@ -205,8 +203,7 @@ public class ModelGoo : GH_Goo<Model>
                     writer.SetInt32("Force_Id", i, item.Id);
                     writer.SetString("Force_Name", i, item.Name);
                     writer.SetBoolean("Force_IsPushing", i, item.IsPushing);
-                    // Anchor keys are skipped when there is no anchor, and Read then drops the
-                    // force because its anchor id stays -1.
+                    // Anchor keys are skipped when there is no anchor.
                     if (item.Anchor != null)
                     {
                         writer.SetInt32("Force_Anchor_Id", i, item.Anchor.Id);
@@ -315,8 +312,7 @@ public class ModelGoo : GH_Goo<Model>
                 for (int i = 0; i < model.PoliciesHistory.Count; i++)
                 {
                     // Dictionary entries are written by position via ElementAt; the key itself is
-                    // stored alongside so Read restores the mapping whatever order the entries
-                    // come back in.
+                    // stored alongside, and Read finds each step's forces under it.
                     var _item = model.PoliciesHistory.ElementAt(i);
                     writer.SetInt32("PoliciesHistoryInt", i, _item.Key);
                     var item = _item.Value;
