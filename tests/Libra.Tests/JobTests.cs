@@ -164,6 +164,18 @@ namespace Libra.Tests
         }
 
         [Fact]
+        public void AMonomialForceSetCannotConverge()
+        {
+            var (doc, model) = Constructed();
+            doc.NewSolution(false);
+            model.VolatileData[0].CastTo(out ModelWithDomain m);
+            var domains = Definitions.Add<ForceSetDomains>(doc, null, model, Definitions.Values(doc, new ForceSet(m.ForceIdToObjects()[0], m.Designdomain)));
+            doc.NewSolution(false);
+            Assert.False(Definitions.Output<bool>(domains, 0));
+            Assert.Contains("The entropy rate domain for the created force set is empty", domains.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+        }
+
+        [Fact]
         public void ForceSetDomainsRejectsAnEntropyRateOutOfRange()
         {
             var (doc, model) = Constructed();
