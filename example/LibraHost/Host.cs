@@ -43,8 +43,9 @@ namespace LibraHost
             (IGH_DocumentObject)Activator.CreateInstance(objects.First(o => o.Name == name).GetType());
 
         /// <summary>A parameter on the canvas holding the given values, as a user would internalise them.</summary>
-        public static IGH_Param Values<T>(GH_Document doc, T param, params object[] values) where T : GH_PersistentParam<Grasshopper.Kernel.Types.IGH_Goo>
+        public static IGH_Param Values(GH_Document doc, params object[] values)
         {
+            var param = new Param_GenericObject();
             param.SetPersistentData(values);
             doc.AddObject(param, false);
             return param;
@@ -72,9 +73,9 @@ namespace LibraHost
             var doc = new GH_Document();
             Instances.ActiveCanvas.Document = doc;
 
-            var points = Values(doc, new Param_GenericObject(), new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0));
-            var vectors = Values(doc, new Param_GenericObject(), new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0));
-            var domain = Values(doc, new Param_GenericObject(), new Domain(new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0],
+            var points = Values(doc, new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(5, 8, 0));
+            var vectors = Values(doc, new Vector3d(0, -1, 0), new Vector3d(0, -1, 0), new Vector3d(0, 2, 0));
+            var domain = Values(doc, new Domain(new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0],
                 new[] { Rectangle(-5, -5, 15, 12) }, new Curve[0]));
 
             GH_Component Add(string name, params IGH_Param[] inputs)
@@ -106,7 +107,7 @@ namespace LibraHost
                 policy.Params.Input[3].AddSource(forceI.Params.Output[0]);
                 return policy;
             }).ToList();
-            var forceSet = Values(doc, new Param_GenericObject());
+            var forceSet = Values(doc);
             var domains = Add("Force Set Domains");
             ((GH_ValueList)domains.Params.Input[0].Sources[0]).SelectItem(1);
             domains.Params.Input[1].AddSource(model);
@@ -120,8 +121,8 @@ namespace LibraHost
             var grown = apply.Params.Output[0];
             Add("Deconstruct Force Set", forceSet);
             Add("Visualize Force Set", forceSet);
-            Add("Select Force", model, Values(doc, new Param_GenericObject(), 0.5));
-            Add("Select Bar", grown, Values(doc, new Param_GenericObject(), 0.0));
+            Add("Select Force", model, Values(doc, 0.5));
+            Add("Select Bar", grown, Values(doc, 0.0));
             foreach (var topology in objects.Where(o => o.Name == "Model Topology"))
             {
                 var component = (GH_Component)Activator.CreateInstance(topology.GetType());
@@ -129,11 +130,11 @@ namespace LibraHost
                 component.Params.Input[0].AddSource(grown);
             }
             Add("Convex Hull in 2D", points);
-            Add("Extract a graph connectivity from a set of segments", Values(doc, new Param_GenericObject(),
+            Add("Extract a graph connectivity from a set of segments", Values(doc,
                 new Line(new Point3d(0, 0, 0), new Point3d(4, 0, 0)), new Line(new Point3d(4, 0, 0), new Point3d(2, 3, 0)), new Line(new Point3d(2, 3, 0), new Point3d(0, 0, 0))));
             Add("Model Metrics (text)", grown);
-            Add("Model History", grown, Values(doc, new Param_GenericObject(), 2));
-            Add("Model Undo", grown, Values(doc, new Param_GenericObject(), 2));
+            Add("Model History", grown, Values(doc, 2));
+            Add("Model Undo", grown, Values(doc, 2));
             Add("Visualize Transformations", grown);
             Add("Model Metrics (spider graph)", grown);
             // Files, bakes and placements: the tabular exports into a folder of their own, the
@@ -141,16 +142,16 @@ namespace LibraHost
             string folder = Path.Combine(Path.GetTempPath(), "libra-host");
             foreach (var name in new[] { "Model History (tabular)", "Model Metrics (tabular)" })
             {
-                var tabular = Add(name, null, grown, Values(doc, new Param_GenericObject(), folder), Values(doc, new Param_GenericObject(), name.Split(' ')[1].ToLower()));
+                var tabular = Add(name, null, grown, Values(doc, folder), Values(doc, name.Split(' ')[1].ToLower()));
                 ((GH_BooleanToggle)tabular.Params.Input[0].Sources[0]).Value = true;
             }
             foreach (var layer in new[] { "Default_Boundary", "Default_Void", "DefaultGround", "Default_Hatch" }) RhinoDoc.ActiveDoc.Layers.Add(layer, System.Drawing.Color.Black);
             var illustrator = Add("Model Export to Illustrator", null, grown);
             ((GH_BooleanToggle)illustrator.Params.Input[0].Sources[0]).Value = true;
             ((GH_BooleanToggle)illustrator.Params.Input[5].Sources[0]).Value = true;
-            illustrator.Params.Input[6].AddSource(Values(doc, new Param_GenericObject(), folder));
-            illustrator.Params.Input[7].AddSource(Values(doc, new Param_GenericObject(), "diagram"));
-            illustrator.Params.Input[8].AddSource(Values(doc, new Param_GenericObject(), new Plane(new Point3d(0, 30, 0), Vector3d.ZAxis)));
+            illustrator.Params.Input[6].AddSource(Values(doc, folder));
+            illustrator.Params.Input[7].AddSource(Values(doc, "diagram"));
+            illustrator.Params.Input[8].AddSource(Values(doc, new Plane(new Point3d(0, 30, 0), Vector3d.ZAxis)));
             var animated = Add("Model Export to Illustrator (animated)", null, grown);
             ((GH_BooleanToggle)animated.Params.Input[0].Sources[0]).Value = true;
             ((GH_NumberSlider)animated.Params.Input[2].Sources[0]).SetSliderValue(0.5m);
@@ -171,12 +172,12 @@ namespace LibraHost
 
             // The inputs the rules asked for, and a monomial force set of the model's first
             // interim force, as a script component would build it.
-            foreach (var rule in new[] { forceS, forceS2 }) Input(rule, "seed").AddSource(Values(doc, new Param_GenericObject(), 7));
-            Input(nodeP, "seed").AddSource(Values(doc, new Param_GenericObject(), 3));
-            Input(forceI, "seed").AddSource(Values(doc, new Param_GenericObject(), 5));
-            Input(forceI, "absolute").AddSource(Values(doc, new Param_GenericObject(), 2.0));
-            constraint.Params.Input[1].AddSource(Values(doc, new Param_GenericObject(), 1.0));
-            constraint.Params.Input[2].AddSource(Values(doc, new Param_GenericObject(), 6.0));
+            foreach (var rule in new[] { forceS, forceS2 }) Input(rule, "seed").AddSource(Values(doc, 7));
+            Input(nodeP, "seed").AddSource(Values(doc, 3));
+            Input(forceI, "seed").AddSource(Values(doc, 5));
+            Input(forceI, "absolute").AddSource(Values(doc, 2.0));
+            constraint.Params.Input[1].AddSource(Values(doc, 1.0));
+            constraint.Params.Input[2].AddSource(Values(doc, 6.0));
             model.VolatileData[0].CastTo(out ModelWithDomain m);
             Force first = m.Forces.First(f => f.Id == m.Temp[0]);
             ((Param_GenericObject)forceSet).SetPersistentData(new ForceSet(first, m.Designdomain));

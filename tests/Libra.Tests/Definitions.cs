@@ -28,7 +28,7 @@ namespace Libra.Tests
             return doc;
         }
 
-        public static IGH_Param Values(GH_Document doc, params object[] values) => Host.Values(doc, new Param_GenericObject(), values);
+        public static IGH_Param Values(GH_Document doc, params object[] values) => Host.Values(doc, values);
 
         public static Domain Rectangle(double x0, double y0, double x1, double y1) =>
             new Domain(new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0], new[] { Host.Rectangle(x0, y0, x1, y1) }, new Curve[0]);
