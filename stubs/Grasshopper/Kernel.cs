@@ -134,7 +134,6 @@ namespace Grasshopper.Kernel
         protected IGH_Attributes m_attributes;
         internal GH_Document document;
 
-        protected GH_DocumentObject() { }
         protected GH_DocumentObject(string name, string nickname, string description, string category, string subcategory)
             : base(name, nickname, description, category, subcategory) { }
         protected GH_DocumentObject(IGH_InstanceDescription tag)
@@ -162,7 +161,6 @@ namespace Grasshopper.Kernel
     public abstract class GH_ActiveObject : GH_DocumentObject, IGH_ActiveObject
     {
         private readonly List<(GH_RuntimeMessageLevel Level, string Text)> messages = new List<(GH_RuntimeMessageLevel, string)>();
-        protected GH_ActiveObject() { }
         protected GH_ActiveObject(string name, string nickname, string description, string category, string subcategory)
             : base(name, nickname, description, category, subcategory) { }
         protected GH_ActiveObject(IGH_InstanceDescription tag) : base(tag) { }
@@ -175,8 +173,6 @@ namespace Grasshopper.Kernel
     public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param where T : class, IGH_Goo
     {
         protected GH_Param(IGH_InstanceDescription tag) : base(tag) { }
-        protected GH_Param(string name, string nickname, string description, string category, string subcategory, GH_ParamAccess access)
-            : base(name, nickname, description, category, subcategory) { Access = access; }
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
         public GH_ParamWireDisplay WireDisplay { get; set; }
@@ -247,9 +243,7 @@ namespace Grasshopper.Kernel
         public List<IGH_Param> Input { get; } = new List<IGH_Param>();
         public List<IGH_Param> Output { get; } = new List<IGH_Param>();
         public bool RegisterInputParam(IGH_Param newParam) { Input.Add(newParam); return true; }
-        public bool RegisterInputParam(IGH_Param newParam, int index) { Input.Insert(index, newParam); return true; }
         public bool UnregisterInputParameter(IGH_Param param) => Input.Remove(param);
-        public bool UnregisterInputParameter(IGH_Param param, bool isolate) => Input.Remove(param);
         public void OnParametersChanged() { }
     }
 

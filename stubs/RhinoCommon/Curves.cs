@@ -80,7 +80,7 @@ namespace Rhino.Geometry
             return Points.Count > 0;
         }
 
-        public Plane? FitPlane()
+        internal Plane? FitPlane()
         {
             // Newell's normal of the vertices, about their average.
             if (Points.Count < 3) return null;
@@ -410,7 +410,7 @@ namespace Rhino.Geometry
 
     public class Hatch : GeometryBase
     {
-        public Curve Boundary { get; private set; }
+        private Curve Boundary { get; set; }
         public static Hatch[] Create(Curve curve, int hatchPatternIndex, double rotationRadians, double scale, double tolerance) =>
             new[] { new Hatch { Boundary = curve } };
         /// <summary>The hatch's boundary; pattern lines are not rebuilt.</summary>
