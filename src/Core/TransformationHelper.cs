@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Libra.GH_Integration;
 using MathNet.Numerics.LinearAlgebra;
 using Rhino.Geometry;
 
@@ -121,7 +122,6 @@ namespace Libra.Core
                 forces.Add(forceSet.Force3.Direction * forceSet.Force3.Magnitude);
             }
             // The node as point 3; a node on one of the set's points is that point.
-            int setPoints = points.Count;
             int nodeIndex = points.FindIndex(pt => pt.DistanceTo(node) < CompGeometry.Tolerance);
             while (points.Count < 3) points.Add(new Point3d());
             points.Add(node);
@@ -202,16 +202,14 @@ namespace Libra.Core
                 onPoints[bars[k].Item1] += onFirst;
                 onPoints[bars[k].Item2] -= onFirst;
                 int slot = bars[k].Item3;
-                results[4 + slot] = ToCoord3D(onFirst);
+                results[4 + slot] = onFirst.ToCoord3D();
             }
             for (int i = 0; i < forces.Count; i++)
-                if (i != q && !released.Contains(i)) results[i] = ToCoord3D(forces[i] - onPoints[i]);
+                if (i != q && !released.Contains(i)) results[i] = (forces[i] - onPoints[i]).ToCoord3D();
             // The node's interim force balances its bars.
-            results[3] = ToCoord3D(-onPoints[q]);
+            results[3] = (-onPoints[q]).ToCoord3D();
             return results;
         }
-
-        private static Coord3D ToCoord3D(Vector3d v) => new Coord3D(v.X, v.Y, v.Z);
 
         /// <summary>
         /// Picks the transformation to apply: for the preferred entropy rate first and then, when
