@@ -287,6 +287,14 @@ namespace Grasshopper.Kernel
             AfterSolveInstance();
         }
 
+        /// <summary>Names a parameter and appends it to the component's inputs or outputs.</summary>
+        private static int Register(List<IGH_Param> parameters, IGH_Param p, string name, string nickname, string description, GH_ParamAccess access)
+        {
+            p.Name = name; p.NickName = nickname; p.Description = description; p.Access = access;
+            parameters.Add(p);
+            return parameters.Count - 1;
+        }
+
         public class GH_InputParamManager
         {
             private readonly GH_Component owner;
@@ -294,10 +302,8 @@ namespace Grasshopper.Kernel
             public IGH_Param this[int index] => owner.Params.Input[index];
             private int Add(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access, object def = null)
             {
-                p.Name = name; p.NickName = nickname; p.Description = description; p.Access = access;
                 if (def != null) ((IGH_PersistentData)p).SetPersistentData(def);
-                owner.Params.Input.Add(p);
-                return owner.Params.Input.Count - 1;
+                return Register(owner.Params.Input, p, name, nickname, description, access);
             }
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_Boolean(), name, nickname, description, access);
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(new Parameters.Param_Boolean(), name, nickname, description, access, @default);
@@ -319,12 +325,8 @@ namespace Grasshopper.Kernel
             private readonly GH_Component owner;
             internal GH_OutputParamManager(GH_Component owner) { this.owner = owner; }
             public IGH_Param this[int index] => owner.Params.Output[index];
-            private int Add(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access)
-            {
-                p.Name = name; p.NickName = nickname; p.Description = description; p.Access = access;
-                owner.Params.Output.Add(p);
-                return owner.Params.Output.Count - 1;
-            }
+            private int Add(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access) =>
+                Register(owner.Params.Output, p, name, nickname, description, access);
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_Boolean(), name, nickname, description, access);
             public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_Curve(), name, nickname, description, access);
             public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_GenericObject(), name, nickname, description, access);
