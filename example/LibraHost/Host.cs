@@ -64,9 +64,10 @@ namespace LibraHost
         /// transformation policies; Force Set Domains, Deconstruct and Visualize Force Set on a
         /// force set of the model; Apply Transformation Policy growing the model by five steps, read
         /// back by the metrics, history, undo, topology, visualization and export components and
-        /// internalized; the fast policy applied once; Automatic Placement. Value lists, sliders,
-        /// toggles and buttons are the ones the components add themselves; the inputs that a rule
-        /// adds after its first solve get their values on a second solve, as a user would wire them.
+        /// internalized; Rebuild Model on the history file written; the fast policy applied once;
+        /// Automatic Placement. Value lists, sliders, toggles and buttons are the ones the
+        /// components add themselves; the inputs that a rule adds after its first solve get their
+        /// values on a second solve, as a user would wire them.
         /// </summary>
         public static GH_Document BuildDefinition(List<IGH_DocumentObject> objects)
         {
@@ -145,6 +146,7 @@ namespace LibraHost
                 var tabular = Add(name, null, grown, Values(doc, folder), Values(doc, name.Split(' ')[1].ToLower()));
                 ((GH_BooleanToggle)tabular.Params.Input[0].Sources[0]).Value = true;
             }
+            Add("Rebuild Model", Values(doc, folder), Values(doc, "history"));
             foreach (var layer in new[] { "Default_Boundary", "Default_Void", "DefaultGround", "Default_Hatch" }) RhinoDoc.ActiveDoc.Layers.Add(layer, System.Drawing.Color.Black);
             var illustrator = Add("Model Export to Illustrator", null, grown);
             ((GH_BooleanToggle)illustrator.Params.Input[0].Sources[0]).Value = true;

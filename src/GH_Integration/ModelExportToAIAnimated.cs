@@ -206,11 +206,11 @@ namespace Libra.GH_Integration
 
             int nRawSteps = model.PoliciesHistory.Count;
             // The replay position is split into a whole step and a fraction. For example, t = 0.35
-            // over 10 recorded steps gives step = 3.5, integerStep = 3 and fd = 3.5 % 3 = 0.5. The
+            // over 10 recorded steps gives step = 3.5, integerStep = 3 and fd = 3.5 - 3 = 0.5. The
             // fraction drives how far the bars of the next step have grown.
             double step = t_param * nRawSteps;
             int integerStep = (int)step;
-            double fd = step % integerStep;
+            double fd = step - integerStep;
 
             // The whole step and fraction are output before any replay, so they are visible even
             // when drawing is off.

@@ -60,9 +60,7 @@ namespace Libra.GH_Integration
                 DA.SetData(0, tup.Item1);
                 DA.SetData(1, tup.Item2);
                 DA.SetData(2, tup.Item3);
-                // This branch outputs Item6 as the entropy rate, while the all-iterations branch
-                // outputs Item7.
-                DA.SetData(3, tup.Item6);
+                DA.SetData(3, tup.Item7);
                 DA.SetData(4, tup.Item4);
                 DA.SetData(5, tup.Item5);
                 // Magnitudes come from the indeterminacies rule (Item3), and the force vectors

@@ -114,7 +114,8 @@ namespace Libra.GH_Integration
         }
         /// <summary>
         /// Adds what the painter holds to the document, each piece in its colour; an arrowhead is
-        /// the decoration of the line that ends at its tip. The new ids are appended to obj_ids.
+        /// the decoration of the line it was built with, which its vector spans from tail to tip.
+        /// The new ids are appended to obj_ids.
         /// </summary>
         public void Bake(RhinoDoc doc, List<Guid> obj_ids)
         {
@@ -124,7 +125,7 @@ namespace Libra.GH_Integration
             foreach (var t in Lines)
             {
                 var attributes = Coloured(t.Item2);
-                if (Arrows.Any(a => a.Item1 == t.Item1.To)) attributes.ObjectDecoration = ObjectDecoration.EndArrowhead;
+                if (Arrows.Any(a => a.Item1 == t.Item1.To && (a.Item1 - a.Item2).DistanceTo(t.Item1.From) < 1e-9)) attributes.ObjectDecoration = ObjectDecoration.EndArrowhead;
                 obj_ids.Add(doc.Objects.AddLine(t.Item1, attributes));
             }
             foreach (var t in Arcs) obj_ids.Add(doc.Objects.AddArc(t.Item1, Coloured(t.Item2)));

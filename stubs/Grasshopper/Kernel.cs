@@ -283,7 +283,9 @@ namespace Grasshopper.Kernel
                     return;
                 }
             BeforeSolveInstance();
-            SolveInstance(new GH_DataAccess(this));
+            // What a component throws becomes its error, and the solution goes on.
+            try { SolveInstance(new GH_DataAccess(this)); }
+            catch (Exception e) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, e.Message); }
             AfterSolveInstance();
         }
 

@@ -122,6 +122,32 @@ namespace Libra.Tests
         }
 
         [Fact]
+        public void AnimatedExportBeforeTheFirstStepGivesTheFraction()
+        {
+            var (doc, apply) = Grown(4);
+            var animated = Definitions.Add<ModelExportToAIAnimated>(doc, null, apply.Params.Output[0]);
+            ((GH_NumberSlider)animated.Params.Input[2].Sources[0]).SetSliderValue(0.1m);
+            doc.NewSolution(false);
+            Assert.Equal(0, Definitions.Output<int>(animated, 0));
+            Assert.Equal(0.4, Definitions.Output<double>(animated, 1), 9);
+        }
+
+        [Fact]
+        public void BakedBarsCarryNoArrowheadWhileBakedForcesDo()
+        {
+            var doc = Definitions.NewDocument();
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
+            // A peripheral binomial step: a bar ends at a node whose load pushes on it.
+            var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, Definitions.Policy(doc, 1, type: 1, config: 1));
+            doc.NewSolution(false);
+            var ids = new System.Collections.Generic.List<System.Guid>();
+            apply.BakeGeometry(RhinoDoc.ActiveDoc, ids);
+            var lines = RhinoDoc.ActiveDoc.Objects.Where(o => ids.Contains(o.Id) && o.Geometry is Line).ToList();
+            Assert.Contains(lines, o => o.Attributes.ObjectColor != Painter.Force_Color);
+            Assert.All(lines, o => Assert.Equal(o.Attributes.ObjectColor == Painter.Force_Color, o.Attributes.ObjectDecoration == Rhino.DocObjects.ObjectDecoration.EndArrowhead));
+        }
+
+        [Fact]
         public void PreviewAndBakeOfConstructModelApplyAndSelectBar()
         {
             var (doc, apply) = Grown(1);

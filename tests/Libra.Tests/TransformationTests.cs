@@ -149,6 +149,20 @@ namespace Libra.Tests
         }
 
         [Fact]
+        public void ModelHistoryOfOneStepGivesTheAppliedRate()
+        {
+            var doc = Definitions.NewDocument();
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
+            // A monomial set cannot converge: another rate is applied.
+            var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, Definitions.Policy(doc, -1));
+            var one = Definitions.Add<ModelHistory>(doc, apply.Params.Output[0], Definitions.Values(doc, 1));
+            var all = Definitions.Add<ModelHistory>(doc, apply.Params.Output[0]);
+            doc.NewSolution(false);
+            Assert.NotEqual(EntropyRate.Converge, Definitions.Output<EntropyRate>(one, 3));
+            Assert.Equal(Definitions.Output<EntropyRate>(all, 3), Definitions.Output<EntropyRate>(one, 3));
+        }
+
+        [Fact]
         public void VisualizeTransformationsDrawsAStep()
         {
             var (doc, _, apply) = FiveSteps();
