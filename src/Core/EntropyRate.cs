@@ -27,7 +27,8 @@ namespace Libra.Core
         ForcesToBar,
         ConvergeTriangulate,
         /// <summary>
-        /// Undefined comes last here and in the enums below, marking a rule that has not been set.
+        /// Undefined marks a rule that has not been set; it comes last here and in the enums below,
+        /// but for TopologicalConfiguration, where Any follows it.
         /// </summary>
         Undefined
     }

@@ -174,7 +174,7 @@ namespace Libra.Core
             // Only a monomial set gets the singular word "force", for example "MaxMagnitude forces
             // [..] topology: ..".
             if (this.forceSetType != ForceSetType.Monomial)
-                output2 = output2 + "s";//Every forceType containes 2 forces but 2bar
+                output2 = output2 + "s";
             output2 = output2 + " [" + this.forceSetType.ToString() + "] topology: " + this.topologicalConfiguration.ToString();
             // The seed and the reference point are printed only for the rules that use them. A
             // null seed prints as an empty string.

@@ -48,7 +48,7 @@ namespace Libra.Core
             var polygon = axes.Select((a, i) => center + a * (largest > 0 ? radius * weighted[i] / largest : 0)).ToList();
             polygon.Add(polygon[0]);
 
-            var legend = values.Select((v, i) => (i < MetricNames.Length ? MetricNames[i] : "metric " + i) + ": " + v).ToList();
+            var legend = values.Select((v, i) => MetricNames[i] + ": " + v).ToList();
             var texts = axes.Select((a, i) =>
             {
                 double side = Math.Abs(a * plane.YAxis) < 1e-9 ? 0 : Math.Sign(a * plane.YAxis);

@@ -129,27 +129,39 @@ namespace Libra.Core
 
             // Bars as (first end, second end, slot): slots 0..2 are e1..e3, 3..5 are m1..m3.
             var bars = new List<Tuple<int, int, int>>();
-            void Bar(int from, int to, int slot) { if (from != to) bars.Add(Tuple.Create(from, to, slot)); }
+            void AddBar(int from, int to, int slot)
+            {
+                if (from != to)
+                    bars.Add(Tuple.Create(from, to, slot));
+            }
             TopologicalConfiguration config = forceSet.Configuration;
             switch (forceSet.Type)
             {
                 case ForceSetType.Monomial:
-                    Bar(q, 0, 3);
+                    AddBar(q, 0, 3);
                     break;
                 case ForceSetType.Binomial when config == TopologicalConfiguration.Peripheral:
-                    Bar(0, 1, 0); Bar(q, 1, 4);
+                    AddBar(0, 1, 0);
+                    AddBar(q, 1, 4);
                     break;
                 case ForceSetType.Binomial:
-                    Bar(q, 0, 3); Bar(q, 1, 4);
+                    AddBar(q, 0, 3);
+                    AddBar(q, 1, 4);
                     break;
                 case ForceSetType.Trinomial when config == TopologicalConfiguration.Peripheral:
-                    Bar(0, 1, 0); Bar(1, 2, 1); Bar(q, 2, 5);
+                    AddBar(0, 1, 0);
+                    AddBar(1, 2, 1);
+                    AddBar(q, 2, 5);
                     break;
                 case ForceSetType.Trinomial when config == TopologicalConfiguration.Inbetween:
-                    Bar(1, 2, 1); Bar(q, 0, 3); Bar(q, 1, 4);
+                    AddBar(1, 2, 1);
+                    AddBar(q, 0, 3);
+                    AddBar(q, 1, 4);
                     break;
                 case ForceSetType.Trinomial:
-                    Bar(q, 0, 3); Bar(q, 1, 4); Bar(q, 2, 5);
+                    AddBar(q, 0, 3);
+                    AddBar(q, 1, 4);
+                    AddBar(q, 2, 5);
                     break;
             }
 
@@ -182,13 +194,22 @@ namespace Libra.Core
                     Vector3d rest = forces[i];
                     for (int k = 0; k < bars.Count; k++)
                     {
-                        if (bars[k].Item1 != i && bars[k].Item2 != i) continue;
+                        if (bars[k].Item1 != i && bars[k].Item2 != i)
+                            continue;
                         Vector3d onPoint = bars[k].Item1 == i ? Along(bars[k]) : -Along(bars[k]);
                         int c = unknown.IndexOf(k);
-                        if (c < 0) { rest -= onPoint * magnitude[k]; continue; }
-                        A[3 * r, c] = onPoint.X; A[3 * r + 1, c] = onPoint.Y; A[3 * r + 2, c] = onPoint.Z;
+                        if (c < 0)
+                        {
+                            rest -= onPoint * magnitude[k];
+                            continue;
+                        }
+                        A[3 * r, c] = onPoint.X;
+                        A[3 * r + 1, c] = onPoint.Y;
+                        A[3 * r + 2, c] = onPoint.Z;
                     }
-                    b[3 * r] = rest.X; b[3 * r + 1] = rest.Y; b[3 * r + 2] = rest.Z;
+                    b[3 * r] = rest.X;
+                    b[3 * r + 1] = rest.Y;
+                    b[3 * r + 2] = rest.Z;
                 }
                 Vector<double> x = A.QR().Solve(b);
                 for (int c = 0; c < unknown.Count; c++) magnitude[unknown[c]] = x[c];

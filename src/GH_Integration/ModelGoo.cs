@@ -605,42 +605,39 @@ public class ModelGoo : GH_Goo<Model>
         ModelWithDomain initial = new ModelWithDomain(new Model(), designDomain ?? new Domain(), temp);
 
         // Read Initial Forces
-        if (reader.ItemExists("InitialForcesCount"))
+        int initialForceCount = reader.GetInt32("InitialForcesCount");
+        for (int i = 0; i < initialForceCount; i++)
         {
-            int initialForceCount = reader.GetInt32("InitialForcesCount");
-            for (int i = 0; i < initialForceCount; i++)
+            int forceId = -1;
+            if (reader.ItemExists("InitialForce_Id", i))
             {
-                int forceId = -1;
-                if (reader.ItemExists("InitialForce_Id", i))
-                {
-                    forceId = reader.GetInt32("InitialForce_Id", i);
-                }
-                bool forceIsPushing = false;
-                if (reader.ItemExists("InitialForce_IsPushing", i))
-                {
-                    forceIsPushing = reader.GetBoolean("InitialForce_IsPushing", i);
-                }
-                int anchorId = -1;
-                if (reader.ItemExists("InitialForce_Anchor_Id", i))
-                {
-                    anchorId = reader.GetInt32("InitialForce_Anchor_Id", i);
-                }
-                Point3d coord = new Point3d();
-                if (reader.ItemExists("InitialForce_Coord", i))
-                {
-                    coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("InitialForce_Coord", i));
-                }
-                Coord3D forceVec = new Coord3D();
-                if (reader.ItemExists("InitialForce_Vector", i))
-                {
-                    forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("InitialForce_Vector", i));
-                }
-                // Initial forces without a stored id or anchor are skipped. Each is added as
-                // Construct Model adds it, so the initial model gets the same nodes and ids.
-                if (forceId >= 0 && anchorId >= 0)
-                {
-                    temp.Add(initial.AddForce(forceVec, new Coord3D(coord.X, coord.Y, coord.Z), forceIsPushing)[0].Id);
-                }
+                forceId = reader.GetInt32("InitialForce_Id", i);
+            }
+            bool forceIsPushing = false;
+            if (reader.ItemExists("InitialForce_IsPushing", i))
+            {
+                forceIsPushing = reader.GetBoolean("InitialForce_IsPushing", i);
+            }
+            int anchorId = -1;
+            if (reader.ItemExists("InitialForce_Anchor_Id", i))
+            {
+                anchorId = reader.GetInt32("InitialForce_Anchor_Id", i);
+            }
+            Point3d coord = new Point3d();
+            if (reader.ItemExists("InitialForce_Coord", i))
+            {
+                coord = GooUtilities.DoubleArrayToPoint3d(reader.GetDoubleArray("InitialForce_Coord", i));
+            }
+            Coord3D forceVec = new Coord3D();
+            if (reader.ItemExists("InitialForce_Vector", i))
+            {
+                forceVec = GooUtilities.DoubleArrayToVector(reader.GetDoubleArray("InitialForce_Vector", i));
+            }
+            // Initial forces without a stored id or anchor are skipped. Each is added as
+            // Construct Model adds it, so the initial model gets the same nodes and ids.
+            if (forceId >= 0 && anchorId >= 0)
+            {
+                temp.Add(initial.AddForce(forceVec, new Coord3D(coord.X, coord.Y, coord.Z), forceIsPushing)[0].Id);
             }
         }
         initial.InitialModel = new ModelWithDomain(initial);

@@ -15,19 +15,17 @@ namespace Libra.GH_Integration
   internal class SliderUIAttributes : BaseComponentAttributes
   {
     private readonly Action<double> setValue;
-    private readonly Action<double, double> setMinMax;
     private readonly int digits;
     private readonly string label;
+    private readonly double minimum;
+    private readonly double maximum;
     private double value;
-    private double minimum;
-    private double maximum;
     private bool dragging;
 
     public SliderUIAttributes(GH_Component owner, Action<double> setValue, Action<double, double> setMinMax,
       double value, double minimum, double maximum, int digits, string label) : base(owner)
     {
       this.setValue = setValue;
-      this.setMinMax = setMinMax;
       this.value = value;
       this.minimum = minimum;
       this.maximum = maximum;
@@ -106,7 +104,6 @@ namespace Libra.GH_Integration
     {
       double share = Math.Max(0, Math.Min(1, (x - SliderBounds.X) / (double)SliderBounds.Width));
       value = Math.Round(minimum + share * (maximum - minimum), digits);
-      setMinMax(minimum, maximum);
       setValue(value);
       Owner.ExpireSolution(true);
     }

@@ -14,9 +14,9 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.GUI.Canvas
 {
-    public enum GH_CanvasChannel { First, Groups, Wires, Objects, Overlay, Last }
+    public enum GH_CanvasChannel { Wires, Objects }
     public enum GH_ObjectResponse { Ignore, Handled, Capture, Release }
-    public enum GH_Palette { Normal, Hidden, Locked, Warning, Error, White, Grey, Black, Pink, Blue, Brown, Transparent }
+    public enum GH_Palette { Grey, Black }
 
     public class GH_Canvas
     {
@@ -33,10 +33,9 @@ namespace Grasshopper.GUI.Canvas
 
     public class GH_PaletteStyle
     {
-        public GH_PaletteStyle(Color fill, Color edge, Color text) { Fill = fill; Edge = edge; Text = text; }
+        public GH_PaletteStyle(Color fill, Color edge, Color text) { Fill = fill; Edge = edge; }
         public Color Fill { get; }
         public Color Edge { get; }
-        public Color Text { get; }
     }
 
     public static class GH_Skin
@@ -126,7 +125,7 @@ namespace Grasshopper.Kernel.Special
 {
     public class GH_NumberSlider : GH_Param<GH_Number>
     {
-        public GH_NumberSlider() : base(new GH_InstanceDescription("Number Slider", "Slider", "Numeric slider for single values", "Params", "Input")) { }
+        public GH_NumberSlider() : base(new GH_InstanceDescription { NickName = "slider" }) { }
         public GH_SliderBase Slider { get; } = new GH_SliderBase();
         public bool SetSliderValue(decimal val)
         {
@@ -162,7 +161,7 @@ namespace Grasshopper.Kernel.Special
 
     public class GH_ValueList : GH_Param<IGH_Goo>
     {
-        public GH_ValueList() : base(new GH_InstanceDescription("Value List", "List", "Provides a list of preset values to choose from", "Params", "Input")) { }
+        public GH_ValueList() : base(new GH_InstanceDescription()) { }
         public List<GH_ValueListItem> ListItems { get; } = new List<GH_ValueListItem>();
         public List<GH_ValueListItem> SelectedItems
         {
@@ -185,14 +184,14 @@ namespace Grasshopper.Kernel.Special
 
     public class GH_BooleanToggle : GH_Param<GH_Boolean>
     {
-        public GH_BooleanToggle() : base(new GH_InstanceDescription("Boolean Toggle", "Toggle", "Boolean (true/false) toggle", "Params", "Input")) { }
+        public GH_BooleanToggle() : base(new GH_InstanceDescription { NickName = "toggle" }) { }
         public bool Value { get; set; }
         public override void CollectData() { VolatileData.Clear(); VolatileData.Add(new GH_Boolean(Value)); }
     }
 
     public class GH_ButtonObject : GH_Param<GH_Boolean>
     {
-        public GH_ButtonObject() : base(new GH_InstanceDescription("Button", "Button", "Button object with two values", "Params", "Input")) { }
+        public GH_ButtonObject() : base(new GH_InstanceDescription()) { }
         /// <summary>True while the button is held down.</summary>
         public bool ButtonDown { get; set; }
         public override void CollectData() { VolatileData.Clear(); VolatileData.Add(new GH_Boolean(ButtonDown)); }
@@ -200,8 +199,8 @@ namespace Grasshopper.Kernel.Special
 
     public class GH_Group : GH_DocumentObject
     {
-        public GH_Group() : base("Group", "Group", "A group of objects", "Params", "Util") { }
-        public override Guid ComponentGuid => new Guid("c552a431-af5b-46a9-a8a4-0fcbc27ef596");
+        public GH_Group() : base(new GH_InstanceDescription()) { }
+        public override Guid ComponentGuid => GetType().GUID;
         public Color Colour { get; set; }
         public List<Guid> ObjectIDs { get; } = new List<Guid>();
         public void AddObject(Guid id) { if (!ObjectIDs.Contains(id)) ObjectIDs.Add(id); }
@@ -214,7 +213,7 @@ namespace GalapagosComponents
     /// <summary>Galapagos' gene pool: the numbers (genes) that reach it are handed on as a list.</summary>
     public class GalapagosGeneListObject : GH_PersistentParam<GH_Number>
     {
-        public GalapagosGeneListObject() : base(new GH_InstanceDescription("Gene Pool", "Genepool", "A pool of genes", "Params", "Util")) { }
+        public GalapagosGeneListObject() : base(new GH_InstanceDescription()) { }
     }
 }
 

@@ -17,15 +17,10 @@ namespace Grasshopper.Kernel
 {
     public enum GH_ParamAccess { item, list, tree }
     public enum GH_ParamWireDisplay { @default, faint, hidden }
-    public enum GH_RuntimeMessageLevel { Blank, Remark, Warning, Error }
-    public enum GH_ParameterSide { Input, Output }
-    public enum GH_GetterResult { success, cancel, accept }
-    [Flags]
-    public enum GH_Exposure
-    {
-        none = 0, primary = 2, secondary = 4, tertiary = 8, quarternary = 16, quinary = 32, senary = 64, septenary = 128,
-        obscure = 65536, hidden = -1,
-    }
+    public enum GH_RuntimeMessageLevel { Remark, Warning, Error }
+    public enum GH_ParameterSide { Input }
+    public enum GH_GetterResult { cancel, accept }
+    public enum GH_Exposure { primary, secondary, tertiary, quarternary, quinary, hidden }
 
     public abstract class GH_AssemblyInfo
     {
@@ -120,14 +115,7 @@ namespace Grasshopper.Kernel
         public Rhino.Display.DisplayPipeline Display { get; }
     }
 
-    public interface IGH_VariableParameterComponent
-    {
-        bool CanInsertParameter(GH_ParameterSide side, int index);
-        bool CanRemoveParameter(GH_ParameterSide side, int index);
-        IGH_Param CreateParameter(GH_ParameterSide side, int index);
-        bool DestroyParameter(GH_ParameterSide side, int index);
-        void VariableParameterMaintenance();
-    }
+    public interface IGH_VariableParameterComponent { }
 
     public abstract class GH_DocumentObject : GH_InstanceDescription, IGH_DocumentObject
     {
@@ -326,7 +314,6 @@ namespace Grasshopper.Kernel
         {
             private readonly GH_Component owner;
             internal GH_OutputParamManager(GH_Component owner) { this.owner = owner; }
-            public IGH_Param this[int index] => owner.Params.Output[index];
             private int Add(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access) =>
                 Register(owner.Params.Output, p, name, nickname, description, access);
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Parameters.Param_Boolean(), name, nickname, description, access);
@@ -571,42 +558,42 @@ namespace Grasshopper.Kernel.Parameters
 {
     public class Param_GenericObject : GH_PersistentParam<IGH_Goo>
     {
-        public Param_GenericObject() : base(new GH_InstanceDescription("Generic Data", "Generic", "Contains a collection of generic data", "Params", "Primitive")) { }
+        public Param_GenericObject() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Boolean : GH_PersistentParam<GH_Boolean>
     {
-        public Param_Boolean() : base(new GH_InstanceDescription("Boolean", "Bool", "Contains a collection of boolean values", "Params", "Primitive")) { }
+        public Param_Boolean() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Integer : GH_PersistentParam<GH_Integer>
     {
-        public Param_Integer() : base(new GH_InstanceDescription("Integer", "Int", "Contains a collection of integer numbers", "Params", "Primitive")) { }
+        public Param_Integer() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Number : GH_PersistentParam<GH_Number>
     {
-        public Param_Number() : base(new GH_InstanceDescription("Number", "Num", "Contains a collection of floating point numbers", "Params", "Primitive")) { }
+        public Param_Number() : base(new GH_InstanceDescription()) { }
     }
     public class Param_String : GH_PersistentParam<GH_String>
     {
-        public Param_String() : base(new GH_InstanceDescription("Text", "Txt", "Contains a collection of text fragments", "Params", "Primitive")) { }
+        public Param_String() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Point : GH_PersistentParam<GH_Point>
     {
-        public Param_Point() : base(new GH_InstanceDescription("Point", "Pt", "Contains a collection of three-dimensional points", "Params", "Geometry")) { }
+        public Param_Point() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Vector : GH_PersistentParam<GH_Vector>
     {
-        public Param_Vector() : base(new GH_InstanceDescription("Vector", "Vec", "Contains a collection of three-dimensional vectors", "Params", "Geometry")) { }
+        public Param_Vector() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Line : GH_PersistentParam<GH_Line>
     {
-        public Param_Line() : base(new GH_InstanceDescription("Line", "Ln", "Contains a collection of line segments", "Params", "Geometry")) { }
+        public Param_Line() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Curve : GH_PersistentParam<GH_Curve>
     {
-        public Param_Curve() : base(new GH_InstanceDescription("Curve", "Crv", "Contains a collection of generic curves", "Params", "Geometry")) { }
+        public Param_Curve() : base(new GH_InstanceDescription()) { }
     }
     public class Param_Plane : GH_PersistentParam<GH_Plane>
     {
-        public Param_Plane() : base(new GH_InstanceDescription("Plane", "Pln", "Contains a collection of three-dimensional axis-systems", "Params", "Geometry")) { }
+        public Param_Plane() : base(new GH_InstanceDescription()) { }
     }
 }

@@ -32,7 +32,6 @@ namespace GH_IO.Serialization
         double[] GetDoubleArray(string item_name, int item_index);
         int GetInt32(string item_name);
         int GetInt32(string item_name, int item_index);
-        string GetString(string item_name, int item_index);
     }
 
     public class GH_LooseChunk : GH_IWriter, GH_IReader
@@ -77,7 +76,6 @@ namespace GH_IO.Serialization
         public double[] GetDoubleArray(string item_name, int item_index) => Get<double[]>(item_name, item_index);
         public int GetInt32(string item_name) => Get<int>(item_name, -1);
         public int GetInt32(string item_name, int item_index) => Get<int>(item_name, item_index);
-        public string GetString(string item_name, int item_index) => Get<string>(item_name, item_index);
     }
 }
 

@@ -19,7 +19,7 @@ namespace Rhino.Geometry
     public enum PointContainment { Unset, Inside, Outside, Coincident }
     public enum RegionContainment { Disjoint, MutualIntersection, AInsideB, BInsideA }
     public enum PointFaceRelation { Exterior, Interior, Boundary }
-    [Flags] public enum CurveSimplifyOptions { None = 0, SplitAtFullyMultipleKnots = 1, RebuildLines = 2, RebuildArcs = 4, RebuildRationals = 8, AdjustG1 = 16, Merge = 32, All = 63 }
+    public enum CurveSimplifyOptions { All }
 
     public abstract class GeometryBase : Runtime.CommonObject
     {

@@ -39,8 +39,8 @@ namespace Rhino
 
 namespace Rhino.DocObjects
 {
-    public enum ObjectColorSource { ColorFromLayer, ColorFromObject, ColorFromMaterial, ColorFromParent }
-    public enum ObjectDecoration { None, StartArrowhead, EndArrowhead, BothArrowhead }
+    public enum ObjectColorSource { ColorFromObject }
+    public enum ObjectDecoration { None, EndArrowhead }
 
     public class ObjectAttributes
     {
@@ -73,8 +73,8 @@ namespace Rhino.DocObjects
 
     public class Font
     {
-        public enum FontWeight { Unset, Thin, Ultralight, Light, Normal, Medium, Semibold, Bold, Ultrabold, Heavy }
-        public enum FontStyle { Unset, Upright, Italic, Oblique }
+        public enum FontWeight { Light }
+        public enum FontStyle { Unset, Italic }
         public Font(string familyName, FontWeight weight, FontStyle style, bool underlined, bool strikethrough) { }
     }
 
@@ -106,7 +106,6 @@ namespace Rhino.DocObjects.Tables
         public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
         public RhinoObject[] FindByLayer(Layer layer) => objects.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();
         public bool Delete(RhinoObject obj, bool quiet, bool ignoreModes) => objects.Remove(obj);
-        public int Count => objects.Count;
         public IEnumerator<RhinoObject> GetEnumerator() => objects.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -136,7 +135,7 @@ namespace Rhino.DocObjects.Tables
 
     public class HatchPatternTable
     {
-        private readonly List<string> names = new List<string> { "Solid", "Hatch1", "Hatch2", "Hatch3" };
+        private readonly List<string> names = new List<string> { "Hatch1" };
         public int Find(string name, bool ignoreDeleted) => names.IndexOf(name);
     }
 
@@ -148,7 +147,7 @@ namespace Rhino.DocObjects.Tables
 
 namespace Rhino.Display
 {
-    public enum DepthMode { Neutral, AlwaysInFront, AlwaysInBack }
+    public enum DepthMode { AlwaysInFront, AlwaysInBack }
 
     public class RhinoView
     {

@@ -18,12 +18,9 @@ namespace Rhino.Geometry
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3d operator *(Point3d p, double t) => new Point3d(p.X * t, p.Y * t, p.Z * t);
-        public static Point3d operator *(double t, Point3d p) => p * t;
         public static Point3d operator /(Point3d p, double t) => new Point3d(p.X / t, p.Y / t, p.Z / t);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
-        public static implicit operator Vector3d(Point3d p) => new Vector3d(p.X, p.Y, p.Z);
         public bool Equals(Point3d other) => this == other;
         public override bool Equals(object obj) => obj is Point3d p && this == p;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
@@ -71,7 +68,6 @@ namespace Rhino.Geometry
         public static Vector3d operator *(Vector3d v, double t) => new Vector3d(v.X * t, v.Y * t, v.Z * t);
         public static Vector3d operator *(double t, Vector3d v) => v * t;
         public static double operator *(Vector3d a, Vector3d b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
-        public static Vector3d operator /(Vector3d v, double t) => new Vector3d(v.X / t, v.Y / t, v.Z / t);
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
         public bool Equals(Vector3d other) => this == other;
@@ -255,7 +251,6 @@ namespace Rhino.Geometry
         public Circle(Plane plane, double radius) { Plane = plane; Radius = radius; }
         public Circle(Plane plane, Point3d center, double radius) { plane.Origin = center; Plane = plane; Radius = radius; }
         public Circle(Point3d center, double radius) : this(new Plane(center, Vector3d.ZAxis), radius) { }
-        public double Length => 2 * Math.PI * Radius;
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
         /// <summary>A closed polygon of 128 sides, fine enough for the region booleans.</summary>
         public NurbsCurve ToNurbsCurve()
@@ -279,17 +274,12 @@ namespace Rhino.Geometry
 
     public struct Sphere
     {
-        public Point3d Center { get; }
-        public double Radius { get; }
-        public Sphere(Point3d center, double radius) { Center = center; Radius = radius; }
+        public Sphere(Point3d center, double radius) { }
     }
 
     public struct Rectangle3d
     {
-        public Plane Plane { get; }
-        public Point3d CornerA { get; }
-        public Point3d CornerB { get; }
-        public Rectangle3d(Plane plane, Point3d cornerA, Point3d cornerB) { Plane = plane; CornerA = cornerA; CornerB = cornerB; }
+        public Rectangle3d(Plane plane, Point3d cornerA, Point3d cornerB) { }
     }
 
     public class Polyline : List<Point3d>

@@ -107,6 +107,14 @@ namespace Libra.Tests
             return policy;
         }
 
+        /// <summary>The four anchors grown by the given steps of converge (binomial), stagnate and diverge.</summary>
+        public static (GH_Document Doc, ApplyTransformation Apply) Grown(int steps = 3)
+        {
+            var doc = NewDocument();
+            var construct = ConstructModel(doc, FourAnchors, FourLoads);
+            return (doc, Apply(doc, construct.Params.Output[0], steps, Policy(doc, -1, type: 1), Policy(doc, 0), Policy(doc, 1)));
+        }
+
         /// <summary>Apply Transformation on the model with the policies, run on, for the iterations given.</summary>
         public static ApplyTransformation Apply(GH_Document doc, IGH_Param model, int iterations, params GH_Component[] policies)
         {

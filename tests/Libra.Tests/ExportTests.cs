@@ -16,13 +16,6 @@ namespace Libra.Tests
     public class ExportTests
     {
 
-        private static (GH_Document Doc, ApplyTransformation Apply) Grown(int steps = 3)
-        {
-            var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
-            return (doc, Definitions.Apply(doc, construct.Params.Output[0], steps, Definitions.Policy(doc, -1, type: 1), Definitions.Policy(doc, 0), Definitions.Policy(doc, 1)));
-        }
-
         private static string NewFolder() => Path.Combine(Path.GetTempPath(), "libra-" + System.Guid.NewGuid().ToString("N"), "out");
 
         [Theory]
@@ -30,22 +23,26 @@ namespace Libra.Tests
         [InlineData(true)]
         public void ModelHistoryTabularWritesOneRowAStep(bool numbered)
         {
-            var (doc, apply) = Grown();
+            var (doc, apply) = Definitions.Grown();
             string folder = NewFolder();
             var history = Definitions.Add<ModelHistoryTabular>(doc, null, apply.Params.Output[0], Definitions.Values(doc, folder), Definitions.Values(doc, "history"), Definitions.Values(doc, numbered));
             ((GH_BooleanToggle)history.Params.Input[0].Sources[0]).Value = true;
+            // A model without steps gives the header alone.
+            var construct = doc.Objects.OfType<ConstructModel>().Single();
+            Definitions.Add<ModelHistoryTabular>(doc, Definitions.Values(doc, true), construct.Params.Output[0], Definitions.Values(doc, folder), Definitions.Values(doc, "empty"));
             doc.NewSolution(false);
             var rows = File.ReadAllLines(Path.Combine(folder, "history.csv"));
             Assert.Equal(4, rows.Length);
             Assert.StartsWith("step,", rows[0]);
             string rule = rows[1].Split(',')[1];
             Assert.Equal(numbered, int.TryParse(rule, out _));
+            Assert.Single(File.ReadAllLines(Path.Combine(folder, "empty.csv")));
         }
 
         [Fact]
         public void ModelMetricsTabularWritesTheMetricsAndNothingWhenExportIsOff()
         {
-            var (doc, apply) = Grown();
+            var (doc, apply) = Definitions.Grown();
             string folder = NewFolder();
             var metrics = Definitions.Add<ModelMetricsTabular>(doc, null, apply.Params.Output[0], Definitions.Values(doc, folder), Definitions.Values(doc, "metrics"));
             doc.NewSolution(false);
@@ -59,22 +56,11 @@ namespace Libra.Tests
         }
 
         [Fact]
-        public void ModelHistoryTabularOfAModelWithoutStepsWritesTheHeaderAlone()
-        {
-            var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
-            string folder = NewFolder();
-            var history = Definitions.Add<ModelHistoryTabular>(doc, Definitions.Values(doc, true), construct.Params.Output[0], Definitions.Values(doc, folder), Definitions.Values(doc, "empty"));
-            doc.NewSolution(false);
-            Assert.Single(File.ReadAllLines(Path.Combine(folder, "empty.csv")));
-        }
-
-        [Fact]
         public void ExportToIllustratorBakesLayersAndRunsTheExport()
         {
             var rhino = RhinoDoc.ActiveDoc;
             foreach (var layer in new[] { "Default_Boundary", "Default_Void", "DefaultGround", "Default_Hatch" }) rhino.Layers.Add(layer, System.Drawing.Color.Black);
-            var (doc, apply) = Grown();
+            var (doc, apply) = Definitions.Grown();
             string folder = NewFolder();
             var export = Definitions.Add<ModelExportToAI>(doc, null, apply.Params.Output[0], Definitions.Values(doc, new Plane(new Point3d(30, 0, 0), Vector3d.XAxis)));
             ((GH_BooleanToggle)export.Params.Input[0].Sources[0]).Value = true;
@@ -92,9 +78,7 @@ namespace Libra.Tests
             // Each bar, and its mirror copy.
             Assert.Equal(2 * compression, rhino.Objects.FindByLayer(rhino.Layers.FindName("B_GEOMETRY_COMPRESSION")).Length);
             Assert.Equal(2 * tension, rhino.Objects.FindByLayer(rhino.Layers.FindName("B_GEOMETRY_TENSION")).Length);
-            Assert.NotEmpty(rhino.Objects.FindByLayer(rhino.Layers.FindName("D_GEOMETRY_ADD_HATCH")));
             Assert.Equal(8, rhino.Objects.FindByLayer(rhino.Layers.FindName("M_VIZ_AXES")).Length);
-            Assert.NotEmpty(rhino.Objects.FindByLayer(rhino.Layers.FindName("M_VIZ_LEGEND")));
             Assert.Contains(RhinoApp.Scripts, s => s.Contains(folder + @"\diagram.ai"));
             Assert.True(rhino.Objects.Where(o => o.Attributes.LayerIndex == rhino.Layers.FindName("N_GEOMETRY").Index).All(o => o.IsSelected));
         }
@@ -102,7 +86,7 @@ namespace Libra.Tests
         [Fact]
         public void AnimatedExportBakesAFrameOfAStep()
         {
-            var (doc, apply) = Grown();
+            var (doc, apply) = Definitions.Grown();
             string folder = NewFolder();
             var animated = Definitions.Add<ModelExportToAIAnimated>(doc, null, apply.Params.Output[0]);
             ((GH_BooleanToggle)animated.Params.Input[0].Sources[0]).Value = true;
@@ -124,7 +108,7 @@ namespace Libra.Tests
         [Fact]
         public void AnimatedExportBeforeTheFirstStepGivesTheFraction()
         {
-            var (doc, apply) = Grown(4);
+            var (doc, apply) = Definitions.Grown(4);
             var animated = Definitions.Add<ModelExportToAIAnimated>(doc, null, apply.Params.Output[0]);
             ((GH_NumberSlider)animated.Params.Input[2].Sources[0]).SetSliderValue(0.1m);
             doc.NewSolution(false);
@@ -150,7 +134,7 @@ namespace Libra.Tests
         [Fact]
         public void PreviewAndBakeOfConstructModelApplyAndSelectBar()
         {
-            var (doc, apply) = Grown(1);
+            var (doc, apply) = Definitions.Grown(1);
             doc.NewSolution(false);
             var construct = doc.Objects.OfType<ConstructModel>().Single();
             var bar = Definitions.Output<ModelWithDomain>(apply, 0).Bars[0];

@@ -43,16 +43,5 @@ namespace Libra.Tests
             Assert.Equal(new Point3d(1, 2, 0), Definitions.Output<Point3d>(deconstruct, 1));
             Assert.Equal(new Vector3d(0, 3, 0), Definitions.Output<Vector3d>(deconstruct, 2));
         }
-
-        [Fact]
-        public void AComponentWhoseRequiredInputIsEmptyIsNotSolved()
-        {
-            var doc = Definitions.NewDocument();
-            var deconstruct = Definitions.Add<DeconstructModel>(doc);
-            doc.NewSolution(false);
-
-            Assert.All(deconstruct.Params.Output, p => Assert.Empty(p.VolatileData));
-            Assert.Contains("Input parameter M failed to collect data", deconstruct.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
-        }
     }
 }

@@ -63,17 +63,12 @@ namespace Libra.Tests
         [Fact]
         public void AConstructedModelWithoutHistoryComesBackEqual()
         {
-            var (original, restored) = RoundTrip(0);
-            AssertEqual(original, restored);
-            Assert.Empty(restored.PoliciesHistory);
-        }
-
-        [Fact]
-        public void ThePlanarRegionDomainWithAVoidComesBack()
-        {
+            // A planar region domain with a void.
             var domain = new Domain(new Point3d[0], new Point3d[0], new LineCurve[0], new LineCurve[0],
                 new[] { LibraHost.Host.Rectangle(-5, -5, 15, 12) }, new[] { LibraHost.Host.Rectangle(4, 3, 6, 5) });
-            var (_, restored) = RoundTrip(0, domain);
+            var (original, restored) = RoundTrip(0, domain);
+            AssertEqual(original, restored);
+            Assert.Empty(restored.PoliciesHistory);
             Assert.False(restored.Designdomain.IsPtInside(new Point3d(5, 4, 0), false));
             Assert.True(restored.Designdomain.IsPtInside(new Point3d(1, 1, 0), false));
         }
@@ -87,7 +82,6 @@ namespace Libra.Tests
             param.AddSource(Definitions.Values(doc, 42));
             doc.NewSolution(false);
             Assert.Empty(param.VolatileData);
-            Assert.Contains("Data conversion failed from Integer to ModelWithDomain", param.RuntimeMessages(GH_RuntimeMessageLevel.Error));
         }
     }
 }

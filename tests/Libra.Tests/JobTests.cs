@@ -20,12 +20,6 @@ namespace Libra.Tests
             return (doc, Definitions.ConstructModel(doc, Definitions.ThreeAnchors, Definitions.ThreeLoads).Params.Output[0]);
         }
 
-        private static (GH_Document Doc, IGH_Param Model) Grown()
-        {
-            var (doc, model) = Constructed();
-            return (doc, Definitions.Apply(doc, model, 2, Definitions.Policy(doc, -1, type: 1), Definitions.Policy(doc, 1)).Params.Output[0]);
-        }
-
         [Fact]
         public void DeconstructModelListsTheElements()
         {
@@ -53,9 +47,10 @@ namespace Libra.Tests
         [Fact]
         public void SelectBarFindsABarByNameAndRejectsAnUnknownName()
         {
-            var (doc, model) = Grown();
+            var (doc, apply) = Definitions.Grown();
+            var model = apply.Params.Output[0];
             doc.NewSolution(false);
-            Bar bar = Definitions.Output<ModelWithDomain>((GH_Component)doc.Objects.OfType<ApplyTransformation>().Single(), 0).Bars[0];
+            Bar bar = Definitions.Output<ModelWithDomain>(apply, 0).Bars[0];
             var byName = Definitions.Add<SelectBar>(doc, model, Definitions.Values(doc, bar.Name));
             var unknown = Definitions.Add<SelectBar>(doc, model, Definitions.Values(doc, "99-98"));
             doc.NewSolution(false);
@@ -67,11 +62,12 @@ namespace Libra.Tests
         [Fact]
         public void ModelGeometryGivesForcesBarsAndMirroredNodes()
         {
-            var (doc, model) = Grown();
+            var (doc, apply) = Definitions.Grown();
+            var model = apply.Params.Output[0];
             var plain = Definitions.Add<ModelGeometry>(doc, model);
             var mirrored = Definitions.Add<ModelGeometry>(doc, model, Definitions.Values(doc, new Plane(new Point3d(20, 0, 0), Vector3d.XAxis)));
             doc.NewSolution(false);
-            var grown = Definitions.Output<ModelWithDomain>((GH_Component)doc.Objects.OfType<ApplyTransformation>().Single(), 0);
+            var grown = Definitions.Output<ModelWithDomain>(apply, 0);
             int bars = plain.Params.Output[2].VolatileData.Count + plain.Params.Output[3].VolatileData.Count;
             Assert.Equal(grown.Bars.Length, bars);
             Assert.Equal(grown.Temp.Count, plain.Params.Output[1].VolatileData.Count);
@@ -81,7 +77,8 @@ namespace Libra.Tests
         [Fact]
         public void ModelTopologyGivesTheConnectivityOfBarsAndForces()
         {
-            var (doc, model) = Grown();
+            var (doc, apply) = Definitions.Grown();
+            var model = apply.Params.Output[0];
             var topology = Definitions.Add<ModelTopology>(doc, model);
             var matrix = Definitions.Add<ModelTopologyAsMatrix>(doc, model);
             doc.NewSolution(false);
@@ -95,10 +92,10 @@ namespace Libra.Tests
         [Fact]
         public void ModelMetricsCountsTheGrownModel()
         {
-            var (doc, model) = Grown();
-            var metrics = Definitions.Add<ModelMetrics>(doc, model);
+            var (doc, apply) = Definitions.Grown();
+            var metrics = Definitions.Add<ModelMetrics>(doc, apply.Params.Output[0]);
             doc.NewSolution(false);
-            var grown = Definitions.Output<ModelWithDomain>((GH_Component)doc.Objects.OfType<ApplyTransformation>().Single(), 0);
+            var grown = Definitions.Output<ModelWithDomain>(apply, 0);
             Assert.Equal(grown.Bars.Length, Definitions.Output<int>(metrics, 2));
             Assert.Equal(grown.Temp.Count, Definitions.Output<int>(metrics, 5));
             Assert.True(Definitions.Output<double>(metrics, 10) > 0);
@@ -121,9 +118,11 @@ namespace Libra.Tests
                 new Line(new Point3d(2, 3, 0), new Point3d(0, 0, 0)), new Line(new Point3d(2, 3, 0), new Point3d(2, 6, 0)) };
             var extract = Definitions.Add<ExtractGraphFromSegments>(doc, Definitions.Values(doc, segments.Cast<object>().ToArray()));
             doc.NewSolution(false);
-            Assert.Empty(extract.RuntimeMessages(GH_RuntimeMessageLevel.Error));
-            Assert.NotEmpty(extract.Params.Output[0].VolatileData);
-            Assert.NotEmpty(extract.Params.Output[2].VolatileData);
+            object[] Items(int output) => extract.Params.Output[output].VolatileData.Select(g => g.ScriptVariable()).ToArray();
+            // The triangle's three vertices and edges; the fourth segment is a force on its top vertex.
+            Assert.Equal(new object[] { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(2, 3, 0) }, Items(1));
+            Assert.Equal(new object[] { 0, 1, 1, 2, 2, 0, 2, -1 }, Items(0));
+            Assert.Equal(new object[] { 2, new Point3d(0, 3, 0) }, Items(2));
         }
 
         [Fact]

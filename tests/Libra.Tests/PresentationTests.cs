@@ -16,18 +16,10 @@ namespace Libra.Tests
     public class PresentationTests
     {
 
-        private static (GH_Document, ApplyTransformation) Grown()
-        {
-            var doc = Definitions.NewDocument();
-            var construct = Definitions.ConstructModel(doc, Definitions.ThreeAnchors, Definitions.ThreeLoads);
-            var apply = Definitions.Apply(doc, construct.Params.Output[0], 3, Definitions.Policy(doc, 1));
-            return (doc, apply);
-        }
-
         [Fact]
         public void SpiderGraphDrawsEightAxesAndALegend()
         {
-            var (doc, apply) = Grown();
+            var (doc, apply) = Definitions.Grown();
             var graph = Definitions.Add<ModelSpiderGraph>(doc, apply.Params.Output[0], Definitions.Values(doc, new Plane(new Point3d(100, 0, 0), Vector3d.ZAxis)),
                 Definitions.Values(doc, 1, 0, 0, 0, 0, 0, 0, 0), Definitions.Values(doc, 0.5));
             doc.NewSolution(false);

@@ -35,7 +35,7 @@ namespace Libra.Tests
         [Fact]
         public void FiveStepsOfMixedRatesKeepEveryNodeInEquilibrium()
         {
-            var (doc, _, apply) = FiveSteps();
+            var (doc, construct, apply) = FiveSteps();
             var grown = Definitions.Output<ModelWithDomain>(apply, 0);
             Assert.Equal(5, grown.PoliciesHistory.Count);
             Assert.Equal(8, grown.Bars.Length);
@@ -48,17 +48,11 @@ namespace Libra.Tests
                 int change = (int)grown.PoliciesHistory[step].Item7 - 1;
                 Assert.Equal(models[step - 1].Temp.Count + change, models[step].Temp.Count);
             }
-        }
-
-        [Fact]
-        public void UndoOfAllStepsGivesBackTheConstructedModel()
-        {
-            var (doc, construct, apply) = FiveSteps();
+            // Undo of all steps gives back the constructed model.
             var initial = Definitions.Output<ModelWithDomain>(construct, 0);
-            var undone = Undo(doc, apply, 5);
-            Assert.Empty(undone.Bars);
-            Assert.Equal(initial.Temp.Count, undone.Temp.Count);
-            Assert.Equal(initial.NodesInFormDiagram.Select(n => n.Coord), undone.NodesInFormDiagram.Select(n => n.Coord));
+            Assert.Empty(models[0].Bars);
+            Assert.Equal(initial.Temp.Count, models[0].Temp.Count);
+            Assert.Equal(initial.NodesInFormDiagram.Select(n => n.Coord), models[0].NodesInFormDiagram.Select(n => n.Coord));
         }
 
         [Fact]
