@@ -653,7 +653,7 @@ namespace Libra
             /// </summary>
             internal static Tuple<bool, LineCurve[], LineCurve[], Point3d[]> IntersectionSegmentRegion(LineCurve seg, Curve region)
             {
-                if (!IsCoplanar(seg, region))
+                if (!region.IsCoplanar(seg) || !IsPtOnPlane(seg.PointAtEnd, PlaneFromRegion(region)))
                 {
                     return new Tuple<bool, LineCurve[], LineCurve[], Point3d[]>(false, new LineCurve[0], new LineCurve[0], new Point3d[0]);
                 }
@@ -754,7 +754,7 @@ namespace Libra
                             Tuple<bool, Point3d[]> result = IntersectionLineRegion(line, crv);
                             if (result.Item1)
                             {
-                                if (result.Item2.Length == 1 && !ptsIn.Contains(result.Item2[0])) ptsIn.Add(result.Item2[0]);
+                                if (result.Item2.Length == 1) { if (!ptsIn.Contains(result.Item2[0])) ptsIn.Add(result.Item2[0]); }
                                 else
                                 {
                                     foreach (Point3d resultPt in result.Item2)
@@ -776,7 +776,7 @@ namespace Libra
                             Tuple<bool, Point3d[]> result = IntersectionLineRegion(line, crv);
                             if (result.Item1)
                             {
-                                if (result.Item2.Length == 1 && !ptsIn.Contains(result.Item2[0])) ptsOut.Add(result.Item2[0]);
+                                if (result.Item2.Length == 1) { if (!ptsOut.Contains(result.Item2[0])) ptsOut.Add(result.Item2[0]); }
                                 else
                                 {
                                     foreach (Point3d resultPt in result.Item2)
@@ -1058,13 +1058,19 @@ namespace Libra
                 {
                     double det = Determinant(outputPoints[outputPoints.Count - 2], outputPoints[outputPoints.Count - 1], inputPoints[i]);
                     // Left turns and near-collinear turns are kept. A clear right turn pops the
-                    // last hull point and retests the same input point.
+                    // last hull point and retests the same input point; with only the start and
+                    // one point left, the input point takes that point's place.
                     if (det > -Tolerance)
                     {
                         outputPoints.Add(inputPoints[i]);
                         i++;
                     }
                     else if (det < 0 && outputPoints.Count > 2) outputPoints.RemoveAt(outputPoints.Count - 1);
+                    else
+                    {
+                        outputPoints[1] = inputPoints[i];
+                        i++;
+                    }
                 }
                 outputPoints.Add(outputPoints[0]);
                 return outputPoints;

@@ -45,7 +45,7 @@ namespace Libra.Core
     public bool Remove(IEnumerable<V> vertices) {
       var ok = true;
       foreach (var v in vertices) {
-        ok = ok && Remove(v);
+        ok = Remove(v) && ok;
       }
       return ok;
     }
@@ -57,7 +57,7 @@ namespace Libra.Core
     public bool Remove(IEnumerable<E> edges) {
       var ok = true;
       foreach (var e in edges) {
-        ok = ok && Remove(e);
+        ok = Remove(e) && ok;
       }
       return ok;
     }

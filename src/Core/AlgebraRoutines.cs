@@ -103,12 +103,12 @@ namespace Libra.Core
         }
 
         /// <summary>
-        /// 7 to multiples of 5: remainder 2 &lt; 2.5, so the result is 5. 8 gives 10. For negative
-        /// x, % keeps the sign of x.
+        /// 7 to multiples of 5: remainder 2 &lt; 2.5, so the result is 5. 8 gives 10. The
+        /// remainder is taken upward from the multiple below x, so -8 gives -10 and -7 gives -5.
         /// </summary>
         public static double ClosestMultipleOf(this double x, double multiplicand)
         {
-            double remainder = x % multiplicand;
+            double remainder = (x % multiplicand + multiplicand) % multiplicand;
             if (remainder < multiplicand / 2)
                 return x - remainder;
             else return x + multiplicand - remainder;
@@ -124,11 +124,11 @@ namespace Libra.Core
 
         /// <summary>
         /// Not an extension method. For an exact multiple it still adds one step: 10 with 5 gives
-        /// 15.
+        /// 15, and -7 gives -5.
         /// </summary>
         public static double CeilingMultipleOf(double x, double multiplicand)
         {
-            return x - x % multiplicand + multiplicand;
+            return x - (x % multiplicand + multiplicand) % multiplicand + multiplicand;
         }
     }
 }

@@ -117,15 +117,13 @@ namespace Libra.Core
 
     public static bool Remove<T>(this List<T> list, IEnumerable<T> itemsToRemove) {
       var ok = true;
-      // Stops removing after the first failure because of the short-circuit, so items after a
-      // missing one stay in the list.
-      foreach (var item in itemsToRemove) ok = ok && list.Remove(item);
+      // Every item is tried; false tells that at least one was missing.
+      foreach (var item in itemsToRemove) ok = list.Remove(item) && ok;
       return ok;
     }
     public static bool Remove<T, U>(this Dictionary<T, U> dictionary, IEnumerable<T> keysToRemove) {
       var ok = true;
-      // Same short-circuit rule as above: keys after the first missing key are not removed.
-      foreach (var key in keysToRemove) ok = ok && dictionary.Remove(key);
+      foreach (var key in keysToRemove) ok = dictionary.Remove(key) && ok;
       return ok;
     }
 

@@ -171,9 +171,10 @@ namespace Libra.Core
             // http://stackoverflow.com/questions/19595112/good-gethashcode-overrides/25446398#25446398
             int hash = unchecked((int)2166136261);
             // Each step multiplies before XOR, so the order of X and Y matters, and (1,2) and
-            // (2,1) usually hash differently.
-            hash = hash * 16777619 ^ X.GetHashCode();
-            hash = hash * 16777619 ^ Y.GetHashCode();
+            // (2,1) usually hash differently. The values are rounded as Equals rounds them, so
+            // equal coordinates hash alike.
+            hash = hash * 16777619 ^ X.Round().GetHashCode();
+            hash = hash * 16777619 ^ Y.Round().GetHashCode();
             return hash;
         }
 

@@ -135,10 +135,11 @@ namespace Libra.Core
         {
             // http://stackoverflow.com/questions/19595112/good-gethashcode-overrides/25446398#25446398
             int hash = unchecked((int)2166136261);
-            // Mixing is order dependent, so permuting X, Y and Z usually changes the hash.
-            hash = hash * 16777619 ^ X.GetHashCode();
-            hash = hash * 16777619 ^ Y.GetHashCode();
-            hash = hash * 16777619 ^ Z.GetHashCode();
+            // Mixing is order dependent, so permuting X, Y and Z usually changes the hash. The
+            // values are rounded as Equals rounds them, so equal coordinates hash alike.
+            hash = hash * 16777619 ^ X.Round().GetHashCode();
+            hash = hash * 16777619 ^ Y.Round().GetHashCode();
+            hash = hash * 16777619 ^ Z.Round().GetHashCode();
             return hash;
         }
 

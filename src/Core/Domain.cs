@@ -434,10 +434,16 @@ namespace Libra.Core
                         int rndNumber = random.Next(0, SegmentsIn.Length);
                         ptRandom = CompGeometry.RandomPtOnSeg(SegmentsIn[rndNumber], random);
                     }
-                    else
+                    else if (FlatRegionsIn.Length != 0)
                     {
                         int rndNumber = random.Next(0, FlatRegionsIn.Length);
                         ptRandom = CompGeometry.RandomPtInFlatRegion(FlatRegionsIn[rndNumber], random);
+                    }
+                    else
+                    {
+                        // Several in-points or in-segments: one of them is drawn, then a point on it.
+                        int rndNumber = random.Next(0, PointsIn.Length + SegmentsIn.Length);
+                        ptRandom = rndNumber < PointsIn.Length ? PointsIn[rndNumber] : CompGeometry.RandomPtOnSeg(SegmentsIn[rndNumber - PointsIn.Length], random);
                     }
                 }
                 else

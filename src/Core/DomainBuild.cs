@@ -213,9 +213,9 @@ namespace Libra.Core
             Vector3d f1Xf2 = CompGeometry.VecCrossProd(f2, f1);
             double f1Xf2_mag = f1Xf2.Length;
 
-            // Zero for f2 x f1 means the forces are parallel. Zero for f2 x p means pt1 already
-            // lies on the line of force 2. In both cases there is no single meeting point.
-            if (f1Xp_mag == 0 || f1Xf2_mag == 0)
+            // Zero for f2 x f1 means the forces are parallel, with no single meeting point. Zero
+            // for f2 x p means pt1 already lies on the line of force 2, so the lines meet there.
+            if (f1Xf2_mag == 0)
             {
                 return false;
                 // no solution
@@ -229,7 +229,7 @@ namespace Libra.Core
                 // in place and the ratio needs the original lengths.
                 Vector3d translationVector = (f1Xp_mag / f1Xf2_mag) * f1;
 
-                if (f1Xp.Equals(f1Xf2))
+                if (CompGeometry.VecDotProd(f1Xp, f1Xf2) >= 0)
                 {
                     interPt = pt1 + translationVector;
                 }
@@ -462,14 +462,14 @@ namespace Libra.Core
                     // to get valid range of the user.
                     Random rando = new Random(tal);
                     alphaVal = TransformationHelper.RandomDoubleNumber(rando);
-                    vec1 = (pt2 - pt1) * alphaVal - f2;
+                    vec1 = (-(pt2 - pt1) * alphaVal) - f2;
                     EDomain = CompGeometry.IntersectionLineDomain(forceSet.DesignDomain, new Line(pt2, vec1));
                     tal++;
                 }
 
-                // The factor that was used is written back to the force set, so later steps see
-                // the changed N1.
-                forceSet.N1 = alphaVal;
+                // The factor that found the domain is written back to the force set, so later
+                // steps see the changed N1.
+                if (!EDomain.isEmpty) forceSet.N1 = alphaVal;
             }
 
             List<Curve> ValidSegments = new List<Curve>();

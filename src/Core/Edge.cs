@@ -131,11 +131,13 @@ namespace Libra.Core
         }
 
         /// <summary>
-        /// Access the length of the edge
+        /// Access the length of the edge in the rendering of the node type T, whatever WorkWith
+        /// holds; Node itself follows WorkWith.
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <returns></returns>
-        public double Length<T>() where T : Node => A.GraphCoord.DistanceTo(B.GraphCoord);
+        public double Length<T>() where T : Node => typeof(T) == typeof(NumericNode) ? TopoLength
+            : typeof(T) == typeof(AlphabeticNode) ? Force_a.GraphCoord.DistanceTo(Force_b.GraphCoord) : A.GraphCoord.DistanceTo(B.GraphCoord);
 
         /// <summary>
         /// Access the length of the edge in the force diagram space.

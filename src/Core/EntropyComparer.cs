@@ -41,7 +41,7 @@ namespace Libra.Core
                 }
             }
 
-            return 1;
+            return 0;
         }
     }
 

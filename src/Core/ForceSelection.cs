@@ -217,7 +217,7 @@ namespace Libra.Core
     {
       if (forceset.Type == ForceSetType.Binomial)
       {
-        return new ForceSet(forceset.Force2, forceset.Force1, forceset.Configuration);//flip forces
+        return new ForceSet(forceset.Force2, forceset.Force1, forceset.DesignDomain, forceset.Configuration);//flip forces
       }
       else return forceset;
     }

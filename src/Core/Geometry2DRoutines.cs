@@ -135,11 +135,11 @@ namespace Libra.Core
             // The degenerate-segment case below needs a valid line, so the orientation is checked
             // first.
             if(!IsWellDefinedOrientation(o)) throw new ArgumentException("The orientation of the line must be well-defined");
-            // If the segment is actually a point, then the intersection is bounded to be this one
-            if(pA == pB && IsPointOnLine(pA, p, o)) return new Coord2D[] { pA };
+            // If the segment is actually a point, then the intersection is bounded to be this one,
+            // or nothing when the point is off the line
+            if(pA == pB) return IsPointOnLine(pA, p, o) ? new Coord2D[] { pA } : new Coord2D[] { };
 
-            // The segment is extended to a full line. If pA equals pB and that point is off the
-            // line, the zero orientation makes this call throw.
+            // The segment is extended to a full line.
             var res = Get_LL_Intersection(p, o, pA, pB - pA);
 
             // A segment that is collinear with the line counts as parallel, so it yields an empty

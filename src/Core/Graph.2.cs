@@ -20,7 +20,7 @@ namespace Libra.Core
     public bool AddEdge(E edge) => Base_AddEdge(edge);
     public bool AddEdges(IEnumerable<E> edges) {
       var ok = true;
-      foreach (var edge in edges) ok = ok && AddEdge(edge);
+      foreach (var edge in edges) ok = AddEdge(edge) && ok;
       return ok;
     }
 

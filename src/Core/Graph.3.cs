@@ -143,10 +143,13 @@ namespace Libra.Core
         }
 
         /// <summary>
-        /// The edge is removed by reference after MergeVertices has already rewired the edges of B.
+        /// The edge leaves its ends' incident lists first, so MergeVertices does not rewire it into
+        /// a loop on A; it is then removed by reference.
         /// </summary>
         public void CollapseEdge (BasicEdge<V> edge)
         {
+            this.IncidentEdges(edge.A).Remove(edge);
+            this.IncidentEdges(edge.B).Remove(edge);
             this.MergeVertices(edge.A, edge.B);
             this.Remove(edge);
         }

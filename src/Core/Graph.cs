@@ -203,9 +203,10 @@ namespace Libra.Core
 
         internal List<List<int>> GetAllGraphCycles()
         {
-            // Arrays are sized by the edge count squared but indexed by vertex; 3 edges gives 9
-            // slots.
-            int count = Convert.ToInt32(Math.Pow(Edges.Length, 2));
+            // Arrays are indexed by vertex and cycle number. Each edge adds at most two vertices
+            // and one cycle, so (edges + 1) squared slots hold them: 3 edges give 16.
+            int count = Convert.ToInt32(Math.Pow(Edges.Length + 1, 2));
+            cyclenumber = 0;
 
             // Colour 1 means the vertex is on the current DFS path, and reaching such a vertex
             // closes a cycle.
@@ -293,8 +294,8 @@ namespace Libra.Core
         {
             List<List<int>> Cycs;
 
-            // Vertex indices are read from 1 up to the vertex count; mark[0] is never read.
-            for (int i = 1; i <= edges; i++)
+            // Vertex indices are read from 0 up to the vertex count.
+            for (int i = 0; i < edges; i++)
             {
                 if (mark[i] == 0)
                     continue;
@@ -343,9 +344,10 @@ namespace Libra.Core
                 V.Add(cycleIndices[i]);
             }
 
-            // If no neighbour of n0 is still in V, the loop makes no progress and never ends.
+            // If no neighbour of n0 is still in V, the walk stops there.
             while (V.Count > 0)
             {
+                int left = V.Count;
                 //Find anything connected to n0:
                 List<int> t0 = AdjacencyList.Vertices[n0];
 
@@ -362,6 +364,7 @@ namespace Libra.Core
                         break;
                     }
                 }
+                if (V.Count == left) break;
             }
             // The last vertex reached is appended once; the first is not repeated to close the
             // cycle.

@@ -69,8 +69,8 @@ namespace Libra.Core
                 foreach (var open_vertex in open_vertices)
                 {
                     var edge = graph.IncidentEdges(open_vertex).First();
-                    // The direction is always B minus A, whichever end is the leaf.
-                    forces.Add(new Tuple<int, Coord3D>(edge.OtherEnd(open_vertex), positions[edge.B] - positions[edge.A]));
+                    // The force on the neighbour points toward the leaf, whichever end it is.
+                    forces.Add(new Tuple<int, Coord3D>(edge.OtherEnd(open_vertex), positions[open_vertex] - positions[edge.OtherEnd(open_vertex)]));
                 }
                 // modifying graph & dictionary
                 graph.MergeVertices(open_vertices);

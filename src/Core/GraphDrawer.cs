@@ -26,7 +26,7 @@ namespace Libra.Core
 
             // Try to find a sequence of adjacent edges that form a cycle around the origin.
             // Insert the first arbitrary edge.
-            vertices = new Arrangement<V> { edges.ElementAt(0).A, edges.ElementAt(0).B };
+            vertices = new List<V> { edges.ElementAt(0).A, edges.ElementAt(0).B };
 
             sorted_edges.Add(edges.ElementAt(0));
             edges_todo.Remove(edges.ElementAt(0));
@@ -57,12 +57,12 @@ namespace Libra.Core
                     return false;
             }
 
-            // If the cycle is not a closed cycle return false.
-            if (new_vert != edges.Count + 1) return false;
+            // If the cycle is not a closed cycle return false: n edges close it at vertex n.
+            if (new_vert != edges.Count) return false;
 
-            // This only reassigns the local parameter, so the caller's list keeps its original
-            // order.
-            edges = sorted_edges;
+            // The caller's list takes the sorted order.
+            edges.Clear();
+            edges.AddRange(sorted_edges);
             return true;
         }
     }

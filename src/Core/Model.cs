@@ -88,7 +88,18 @@ namespace Libra.Core
                 Action<Model, BaseOperation> do_method, Action<Model, BaseOperation> undo_method, out BaseOperation operation)
             {
                 operation = new BaseOperation(name, do_method, undo_method);
+                DiscardRedoableSteps();
                 currentNode.AddChild(operation);
+            }
+
+            /// <summary>
+            /// A new step at the top level drops the undone steps, so redo cannot replay them over it.
+            /// </summary>
+            private void DiscardRedoableSteps()
+            {
+                if (currentOperationLevel != 0) return;
+                foreach (TreeNode<Operation> step in recordTree.GetChildren())
+                    if (step.Data.IsRedoable()) step.DepthFirstTraverse(operation => { operation.Status = OperationStatus.InactiveDiscarded; });
             }
 
             /// <summary>
@@ -103,6 +114,7 @@ namespace Libra.Core
 
                 // The new standard operation becomes the cursor, so base operations flagged until
                 // the matching FlagOperationEnd nest beneath it.
+                DiscardRedoableSteps();
                 currentNode = currentNode.AddChild(new StandardOperation(method_name, args_dict));
 
                 currentOperationLevel++;
@@ -297,8 +309,9 @@ namespace Libra.Core
                 List<Force> currentForces = new List<Force>();
                 List<Edge> currentEdges = new List<Edge>();
 
-                foreach (Operation op in recordTree.GetChildrenData())
+                foreach (TreeNode<Operation> step in recordTree.GetChildren())
                 {
+                    Operation op = step.Data;
                     if ( op.IsActive() )
                     {
                         // Matching is done on the operation name text, so renaming an operation
@@ -323,9 +336,13 @@ namespace Libra.Core
                             Force f = model.GetForce((int)op.Values["force_id"].Item1);
                             if (f != null) currentForces.Add(f);
                         } 
-                        else if (op.Name.Contains("Core_CreateEdge()"))
+                        else if (op.Name.Contains("Core_CreateEdge"))
+
                         {
-                            currentEdges.Add(model.GetEdge((int)op.Values["edge_id"].Item1));
+                            // The edge id is recorded by the base operation, which a standard
+                            // Core_CreateEdge step holds within.
+                            Operation created = step.DepthFirstSelection(record => record.IsBase() && record.Name == "Core_CreateEdge")[0];
+                            currentEdges.Add(model.GetEdge((int)created.Values["edge_id"].Item1));
                         }
                     }
                 }
@@ -1143,7 +1160,7 @@ namespace Libra.Core
         {
             RealNumericNode n = new RealNumericNode(
                 o.GetValue<int>("node_id"),
-                o.GetValue<Coord3D>("formCoord").ToPoint3d(),
+                o.GetValue<Rhino.Geometry.Point3d>("form_coord"),
                 o.GetValue<Coord2D>("graphCoord"))
             {
                 Name = o.GetValue<string>("node_name"),
@@ -1216,7 +1233,7 @@ namespace Libra.Core
         {
             AlphabeticNode n = new AlphabeticNode(
                 o.GetValue<int>("node_id"),
-                o.GetValue<Coord3D>("forceCoord").ToPoint3d(),
+                o.GetValue<Rhino.Geometry.Point3d>("force_coord"),
                 o.GetValue<Coord2D>("graphCoord") )
             {
                 Name = o.GetValue<string>("node_name"),
@@ -1375,6 +1392,7 @@ namespace Libra.Core
 
         private void Core_RemoveForce_Do(Model model, BaseOperation o)
         {
+            model.GetRealNumericNode(o.GetValue<int>("anchor_id")).connectedForces.Remove(o.GetValue<int>("force_id"));
             model.forces.Remove(o.GetValue<int>("force_id"));
         }
 
@@ -1390,6 +1408,7 @@ namespace Libra.Core
             };
 
             model.forces.Add(f);
+            an.connectedForces.Add(f);
         }
 
         protected Edge Core_CreateEdge(EdgeType type, NumericNode topo_a, NumericNode topo_b, AlphabeticNode force_a, AlphabeticNode force_b)
@@ -1522,14 +1541,41 @@ namespace Libra.Core
             operation.RecordInputValue("topo_b_id", edge.Topo_b.Id);
             operation.RecordInputValue("force_a_id", edge.Force_a.Id);
             operation.RecordInputValue("force_b_id", edge.Force_b.Id);
-            operation.RecordInputValue("form_element_id", edge.AssociatedFormElement.Id);
+            operation.RecordInputValue("form_element_id", edge.AssociatedFormElement?.Id ?? -1);
             operation.RecordInputValue("edge_side", edge.TopoEdgeSide);
             operation.Do(this);
         }
 
         private void Core_RemoveEdge_Do(Model model, BaseOperation o)
         {
+            Edge e = model.GetEdge(o.GetValue<int>("edge_id"));
+            // The edge leaves its nodes too; an adjacency goes only with the last edge that made it.
+            foreach (Node n in new Node[] { e.Topo_a, e.Topo_b, e.Force_a, e.Force_b }) n.incidentEdges.Remove(e);
+            if (!e.Topo_a.IncidentEdges.Any(i => i.Topo_a == e.Topo_b || i.Topo_b == e.Topo_b))
+            {
+                e.Topo_a.adjacentNodes.Remove(e.Topo_b);
+                e.Topo_b.adjacentNodes.Remove(e.Topo_a);
+            }
+            if (!e.Force_a.IncidentEdges.Any(i => i.Force_a == e.Force_b || i.Force_b == e.Force_b))
+            {
+                e.Force_a.adjacentNodes.Remove(e.Force_b);
+                e.Force_b.adjacentNodes.Remove(e.Force_a);
+            }
+            SortDualPolygons(e);
             model.edges.Remove(o.GetValue<int>("edge_id"));
+        }
+
+        /// <summary>
+        /// Orders the dual polygons of the edge's four nodes again, as Core_CreateEdge_Do does.
+        /// </summary>
+        private static void SortDualPolygons(Edge e)
+        {
+            Edge.WorkWith(typeof(AlphabeticNode));
+            e.Topo_a.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(e.Topo_a.incidentEdges);
+            e.Topo_b.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(e.Topo_b.incidentEdges);
+            Edge.WorkWith(typeof(NumericNode));
+            e.Force_a.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(e.Force_a.incidentEdges);
+            e.Force_b.dualPolygon_nodes = StorageUtil.SortCycle<Edge, Node>(e.Force_b.incidentEdges);
         }
 
         private void Core_RemoveEdge_Undo(Model model, BaseOperation o)
@@ -1551,6 +1597,18 @@ namespace Libra.Core
             };
 
             model.edges.Add(e);
+            foreach (Node n in new Node[] { topo_a, topo_b, force_a, force_b }) n.incidentEdges.Add(e);
+            if (!topo_a.adjacentNodes.Contains(topo_b))
+            {
+                topo_a.adjacentNodes.Add(topo_b);
+                topo_b.adjacentNodes.Add(topo_a);
+            }
+            if (!force_a.adjacentNodes.Contains(force_b))
+            {
+                force_a.adjacentNodes.Add(force_b);
+                force_b.adjacentNodes.Add(force_a);
+            }
+            SortDualPolygons(e);
         }
 
             protected void Core_ChangeAssociatedFormElement(Edge edge, FormElement barOrForce)
@@ -1838,10 +1896,11 @@ namespace Libra.Core
                 //make sure that force out of node update
                 foreach (Edge e in node.incidentEdges)
                 {
-                    // Only Bar_Double edges rename their bar, using the edge's default name.
+                    // Only Bar_Double edges rename their bar, with the bar's default name from
+                    // its form nodes.
                     if (e.EdgeType == EdgeType.Bar_Double)
                     {
-                        e.AssociatedFormElement.Name = model.GetNextDefaultName(e);
+                        e.AssociatedFormElement.Name = model.GetNextDefaultName(e.AssociatedFormElement);
                         model.bars.UpdateChangeOfName((Bar)e.AssociatedFormElement);
                     }
                 }
@@ -1859,7 +1918,7 @@ namespace Libra.Core
                 {
                     if (e.EdgeType == EdgeType.Bar_Double)
                     {
-                        e.AssociatedFormElement.Name = model.GetNextDefaultName(e);
+                        e.AssociatedFormElement.Name = model.GetNextDefaultName(e.AssociatedFormElement);
                         model.bars.UpdateChangeOfName((Bar)e.AssociatedFormElement);
                     }
                 }
@@ -2350,8 +2409,11 @@ namespace Libra.Core
                     center_force_B2 = center_force_B;
                 }
 
+                // The second force is the first one reversed, so its edge runs the other way.
                 Edge e1 = Core_CreateEdge(EdgeType.Force_Single, association_forceA_1, association_forceB_1, center_force_A2, center_force_B2);
-                Edge e2 = Core_CreateEdge(EdgeType.Force_Single, association_forceA_1, association_forceB_1, center_force_A2, center_force_B2);
+                Edge e2 = Core_CreateEdge(EdgeType.Force_Single, association_forceB_1, association_forceA_1, center_force_B2, center_force_A2);
+                Core_ChangeAssociatedFormElement(e1, force_1);
+                Core_ChangeAssociatedFormElement(e2, force_2);
             }
 
             // Edges are removed before the bar so no edge stays linked to the removed bar.

@@ -45,7 +45,7 @@ namespace Libra.Core
             ForcesHistory = new Dictionary<int, Coord3D[]>();
         }
 
-        public ModelWithDomain(Model m, Domain d, List<int> tempForces)
+        public ModelWithDomain(Model m, Domain d, List<int> tempForces) : base(m)
         {
             Designdomain = d;
             IsDesignDomainPlanar = d.isPlanar;
@@ -366,6 +366,24 @@ namespace Libra.Core
                 else if (forceSet.Point3.Coord.DistanceTo(pt4) < Tolerance)
                 {
                     if (d.Norm != 0) { AddSingleForce(d, p3); }
+                    if (m1.Norm != 0)
+                    {
+                        AddSingleEdgeBar(m1, p3, p1);
+                        rhinoBars.Add(new Rhino.Geometry.LineCurve(p3.Coord, p1.Coord));
+                        newRhinoBarCoords.Add(new RealNumericNode[] { p3, p1 });
+                    }
+                    if (m2.Norm != 0)
+                    {
+                        AddSingleEdgeBar(m2, p3, p2);
+                        rhinoBars.Add(new Rhino.Geometry.LineCurve(p3.Coord, p2.Coord));
+                        newRhinoBarCoords.Add(new RealNumericNode[] { p3, p2 });
+                    }
+                    int f1_id = forceSet.Force1.Id;
+                    if (Temp.Contains(f1_id)) { Temp.Remove(f1_id); }
+                    int f2_id = forceSet.Force2.Id;
+                    if (Temp.Contains(f2_id)) { Temp.Remove(f2_id); }
+                    Core_RemoveForce(forceSet.Force1);
+                    Core_RemoveForce(forceSet.Force2);
                 }
                 else
                 {

@@ -234,7 +234,7 @@ namespace Libra.Core
           if (model.Designdomain.IsPtReachable(forceSet.Point1.Coord, pt) && model.Designdomain.IsPtReachable(forceSet.Point2.Coord, pt)) { return true; }
 
         if (forceSet.Configuration == TopologicalConfiguration.Central)
-          if (model.Designdomain.IsPtReachable(forceSet.Point1.Coord, pt) && model.Designdomain.IsPtReachable(forceSet.Point3.Coord, pt)) { return true; }
+          if (model.Designdomain.IsPtReachable(forceSet.Point1.Coord, pt) && model.Designdomain.IsPtReachable(forceSet.Point2.Coord, pt) && model.Designdomain.IsPtReachable(forceSet.Point3.Coord, pt)) { return true; }
       }
       return false;
     }

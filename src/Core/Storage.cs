@@ -219,9 +219,12 @@ namespace Libra.Core
         public Storage<E> Select(List<int> elementIds)
         {
             Storage<E> result = new Storage<E>();
-            // An unknown Id yields default(E), which Add then dereferences.
+            // An unknown Id is skipped.
             foreach (int id in elementIds)
-                result.Add(this.GetById(id));
+            {
+                E element = this.GetById(id, out bool found);
+                if (found) result.Add(element);
+            }
 
             return result;
         }

@@ -295,7 +295,7 @@ namespace Libra.Core
         {
             if (value > 1)
                 W = 1;
-            else if (value < 0)
+            else if (value < 0 || double.IsNaN(value))
                 W = 0;
             else W = value;
         }
@@ -397,7 +397,7 @@ namespace Libra.Core
             unchecked // Overflow is fine, just wrap
             {
                 int hash = (int)2166136261;
-                hash = (hash * 16777619) ^ this.W.GetHashCode();
+                hash = (hash * 16777619) ^ this.W.Round().GetHashCode();
                 return hash;
             }
         }
@@ -523,12 +523,11 @@ namespace Libra.Core
         }
 
         /// <summary>
-        /// Evaluates B − A, the Weight minus the number. For 0.9 − Weight(0.2) this gives Weight(0)
-        /// after clamping, not 0.7.
+        /// Evaluates A − B, the number minus the Weight: 0.9 − Weight(0.2) gives Weight(0.7).
         /// </summary>
         public static Weight operator -(double A, Weight B)
         {
-            return B - A;
+            return new Weight(A - B.W);
         }
 
         public static Weight operator -(Weight A, int B)
@@ -538,7 +537,7 @@ namespace Libra.Core
 
         public static Weight operator -(int A, Weight B)
         {
-            return B - A;
+            return new Weight(A - B.W);
         }
 
         public static Weight operator -(Weight A, bool B)
@@ -548,7 +547,7 @@ namespace Libra.Core
 
         public static Weight operator -(bool A, Weight B)
         {
-            return B - A;
+            return new Weight((A ? 1 : 0) - B.W);
         }
 
         public static Weight operator *(Weight A, Weight B)
@@ -589,7 +588,8 @@ namespace Libra.Core
 
         public static Weight operator /(Weight A, Weight B)
         {
-            // A zero divisor with a positive dividend gives infinity, which clamps to 1.
+            // A zero divisor with a positive dividend gives infinity, which clamps to 1; zero by
+            // zero gives NaN, which clamps to 0.
             return new Weight(A.W / B.W);
         }
 

@@ -328,6 +328,8 @@ namespace Libra.Core
                 List<Curve> both = projectedVoidsUnion.ToList();
                 both.AddRange(voidsDifferenceRegion);
                 Curve[] voidsPollutionRegions = Curve.CreateBooleanUnion(both, d);
+                // Nothing left visible on either side leaves nothing to intersect.
+                if (visibleRegions.Length == 0 || voidsPollutionRegions.Length == 0) return new Curve[0];
                 // Only the first curve of each set enters the intersection. Any further visible or
                 // void-adjusted pieces are not part of the result.
                 Curve[] final = Curve.CreateBooleanIntersection(visibleRegions[0], voidsPollutionRegions[0], d);

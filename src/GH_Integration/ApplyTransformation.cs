@@ -94,7 +94,7 @@ namespace Libra.GH_Integration
             // parsed.
             if (GH_Converter.TryGetItem(DA, 1, out numOfIterations))
             {
-                if (numOfIterations >= -1)
+                if (numOfIterations >= 0)
                     iterations = numOfIterations.Value;
                 else
                 {
@@ -109,7 +109,7 @@ namespace Libra.GH_Integration
                     // A failed parse leaves 0, so text that is not a number runs zero iterations
                     // instead of raising an error.
                     int.TryParse(threadSamplingString, out int intNumiter);
-                    if (intNumiter >= -1)
+                    if (intNumiter >= 0)
                         iterations = intNumiter;
                     else
                     {

@@ -187,12 +187,12 @@ namespace Libra.GH_Integration
       base.Render(canvas, graphics, channel);
 
       // Mess with the palette:
-      if (channel == GH_CanvasChannel.Wires)
+      if (channel == GH_CanvasChannel.Objects)
       {
         GH_PaletteStyle old = GH_Skin.palette_normal_standard;
         GH_Skin.palette_normal_standard = new GH_PaletteStyle(Color.FromArgb(115, 173, 175),
             Color.Black, Color.Black);
-        // On the Wires channel the base draw has already run once above, and it runs again here
+        // On the Objects channel the base draw has already run once above, and it runs again here
         // with the swapped palette before the button is added on top.
         base.Render(canvas, graphics, channel);
         GH_Skin.palette_normal_standard = old;

@@ -47,13 +47,19 @@ namespace Libra.GH_Integration
             DA.GetDataList(1, vecs);
             DA.GetData(2, ref dom);
 
+            if (vecs.Count < pts.Count)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Each anchor node needs a force vector.");
+                return;
+            }
+
             List<int> anchorNodeIds = new List<int>();
             ModelWithDomain model = new ModelWithDomain(new Model(), dom, anchorNodeIds);
 
             for (int i = 0; i < pts.Count; i++)
             {
                 // The applied force vectors are negated, because the interim forces are the
-                // opposite of the applied ones. Each point needs a vector at the same index, and
+                // opposite of the applied ones. Each point takes the vector at the same index, and
                 // extra vectors are ignored.
                 Core.Force[] tmp = model.AddForce(new Coord3D(-vecs[i].X, -vecs[i].Y, -vecs[i].Z), new Coord3D(pts[i].X, pts[i].Y, pts[i].Z), true);
                 // The id of the first force returned for each point is recorded in input order, so

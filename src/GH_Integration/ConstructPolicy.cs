@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Grasshopper.Kernel;
 using Libra.Core;
@@ -153,10 +154,8 @@ namespace Libra.GH_Integration
                     {
                         int _val = 0;
                         int? _result;
-                        // Text that does not parse leaves _val at 0. It then passes the range
-                        // check and maps to index 0 instead of raising an error.
-                        int.TryParse((string)scrObj, out _val);
-                        _result = _val;
+                        // Text that does not parse gives no value, which fails the range check.
+                        _result = int.TryParse((string)scrObj, out _val) ? _val : (int?)null;
                         if (_result >= 0 && _result <= Enum.GetNames(typeof(NodePlacementRule)).Length - 1)
                         {
                             nodePlacements.Add(new NodePlacement(_result.RemapNodePlacementRule()));
@@ -180,9 +179,7 @@ namespace Libra.GH_Integration
                 nodePlacements.Add(new NodePlacement(NodePlacementRule.Random));
             }
 
-            // Items that are not ForceIndeterminacies are dropped with no substitute. An empty
-            // result makes forceIndsCount 0, and the later branches then fail or index past the
-            // end.
+            // Items that are not ForceIndeterminacies are not valid.
             List<GH_ObjectWrapper> fI = new List<GH_ObjectWrapper>();
             if (DA.GetDataList(3, fI))
             {
@@ -193,6 +190,11 @@ namespace Libra.GH_Integration
                     if (scrObj is ForceIndeterminacies)
                     {
                         forceIndeterminacies.Add(new ForceIndeterminacies((ForceIndeterminacies)scrObj));
+                    }
+                    else
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The force indeterminacies are not valid.");
+                        return;
                     }
                 }
             }
@@ -289,12 +291,16 @@ namespace Libra.GH_Integration
         /// Builds one policy per item of the longest list, counted by `maximum`, and takes item 0
         /// from every other list. For example, counts 1, 4, 1, 1 give 4 policies that share the
         /// first entropy rate, placement and indeterminacy. Only the longest list advances. If
-        /// another list is also longer than 1, its extra items are ignored, and any empty list
-        /// throws on index 0.
+        /// another list is also longer than 1, no policy is built and an error is reported.
         /// </summary>
         private List<Policy> GetPolicies(int entropies, int forceSelections, int nodePlacements, int forceIndeterminacies, List<EntropyRate> eR, List<ForceSetSelection> forceSelectionObjs, List<NodePlacement> nodePlacementObjs, List<ForceIndeterminacies> forceIndeterminaciesObjs)
         {
             List<Policy> policies = new List<Policy>();
+            if (new[] { entropies, forceSelections, nodePlacements, forceIndeterminacies }.Count(count => count > 1) > 1)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The number of entR, ForceS, NodeP and ForceI must be identical");
+                return policies;
+            }
 
             int maximum = 0;
             int bigger = 0;

@@ -223,11 +223,15 @@ namespace Libra.GH_Integration
             }
 
             // Counts are matched before pairing. A single flip is repeated for every rule, and a
-            // single rule is repeated for every flip. With no rule indices the loop never runs and
-            // an empty list is output.
+            // single rule is repeated for every flip; no flip at all is the default, false. With
+            // no rule indices the loop never runs and an empty list is output.
             if (flipOrder.Count == fRuleSets.Count)
             {
                 // this is fine; skip
+            }
+            else if (flipOrder.Count == 0)
+            {
+                flipOrder = Enumerable.Repeat(false, fRuleSets.Count).ToList();
             }
             else if (flipOrder.Count == 1 && fRuleSets.Count > 1)
             {
@@ -246,12 +250,14 @@ namespace Libra.GH_Integration
             var listFsets = new List<ForceSetSelection>();
             for (int i = 0; i < fRuleSets.Count; i++)
             {
-                // forceSrule keeps the last rule of the list. VariableParameterMaintenance reads
-                // it after the solve, so only the last rule decides whether input 4 is a point, a
-                // seed or nothing.
-                forceSrule = fRuleSets[i];
+                // forceSrule keeps the last point or random rule of the list, else the last rule.
+                // VariableParameterMaintenance reads it after the solve, so that rule decides
+                // whether input 4 is a point, a seed or nothing.
+                if (forceSrule != ForceSelectionRule.ProximityToUserSelectedPoint && forceSrule != ForceSelectionRule.Random
+                    || fRuleSets[i] == ForceSelectionRule.ProximityToUserSelectedPoint || fRuleSets[i] == ForceSelectionRule.Random)
+                    forceSrule = fRuleSets[i];
 
-                if (forceSrule == ForceSelectionRule.ProximityToUserSelectedPoint)
+                if (fRuleSets[i] == ForceSelectionRule.ProximityToUserSelectedPoint)
                 {
                     // A point rule adds a selection only when input 4 exists. On the solve where
                     // the input is still missing, this rule adds nothing to the output.
@@ -279,10 +285,7 @@ namespace Libra.GH_Integration
                 }
                 else
                 {
-                    // A plain rule is added only with exactly four inputs. While input 4 exists
-                    // for a point or seed, plain rules in the same list are left out.
-                    if (Params.Input.Count == 4)
-                        listFsets.Add(new ForceSetSelection(fRuleSets[i], type, config, flipOrder[i]));
+                    listFsets.Add(new ForceSetSelection(fRuleSets[i], type, config, flipOrder[i]));
                 }
             }
 

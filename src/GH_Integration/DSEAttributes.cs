@@ -76,6 +76,9 @@ namespace Libra.GH_Integration
 
 
                 format.Dispose();
+                font.Dispose();
+                path.Dispose();
+                pen.Dispose();
 
             }
             base.Render(canvas, graphics, channel);

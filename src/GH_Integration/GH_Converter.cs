@@ -96,7 +96,7 @@ namespace Libra.GH_Integration
             array = new T[0, 0];
             if (!DA.GetDataTree(paramID, out GH_Structure<IGH_Goo> GH_Tree)) return false;
             // Rejects ragged trees, where branches differ in length. An empty tree passes as 0 by
-            // -1, and new T[0, -1] then throws an overflow error.
+            // 0.
             if (!GH_Tree.IsArray2D<IGH_Goo>(out int rows, out int columns)) return false;
 
             array = new T[rows, columns];
@@ -132,9 +132,9 @@ namespace Libra.GH_Integration
                 foreach (Curve segment in curve.DuplicateSegments())
                     points.Add(segment.PointAtStart);
 
-                // Repeats the first point to close the sequence. On a valid curve with no
-                // segments, points is empty and points[0] throws.
-                if (duplicate) points.Add(points[0]);
+                // Repeats the first point to close the sequence; a curve with no segments has no
+                // point to repeat.
+                if (duplicate && points.Count > 0) points.Add(points[0]);
             }
             return points.ToArray();
         }
@@ -336,10 +336,9 @@ namespace Libra.GH_Integration
         public static bool IsArray2D<T>(this DataTree<T> tree, out int rows, out int columns)
         {
             // The column count is taken from the first branch, and every later branch must match
-            // it. With no branches, the result is true with 0 rows and columns = -1, which callers
-            // must not use as an array size.
+            // it. With no branches, the result is true with 0 rows and 0 columns.
             rows = tree.Branches.Count;
-            columns = -1;
+            columns = 0;
             if (rows > 0) columns = tree.Branches[0].Count;
             else return true;
 
@@ -369,9 +368,9 @@ namespace Libra.GH_Integration
         public static bool IsArray2D<T>(this GH_Structure<T> tree, out int rows, out int columns) where T : IGH_Goo
         {
             // Works the same way as the DataTree overload: the first branch sets the column count,
-            // and an empty tree reports true with 0 rows and columns = -1.
+            // and an empty tree reports true with 0 rows and 0 columns.
             rows = tree.Branches.Count;
-            columns = -1;
+            columns = 0;
             if (rows > 0) columns = tree.Branches[0].Count;
             else return true;
 
@@ -399,9 +398,9 @@ namespace Libra.GH_Integration
         /// <param name="tree"></param>
         public static T[,] ToArray2D<T>(this DataTree<T> tree)
         {
-            // The column count is fixed at 2, so any branch longer than two items raises an index
-            // error. The output has one row per branch.
-            T[,] array = new T[tree.Branches.Count, 2];
+            // One row per branch, as many columns as the longest branch; shorter rows keep
+            // default values at the end.
+            T[,] array = new T[tree.Branches.Count, tree.Branches.Select(branch => branch.Count).DefaultIfEmpty(0).Max()];
             for (int i = 0; i < tree.Branches.Count; i++)
             {
                 for (int j = 0; j < tree.Branches[i].Count; j++)
@@ -415,9 +414,8 @@ namespace Libra.GH_Integration
 
         public static int[,] ToArray2D(this GH_Structure<GH_Integer> tree)
         {
-            // The column count is fixed at 2, so any branch longer than two items raises an index
-            // error.
-            int[,] array = new int[tree.Branches.Count, 2];
+            // As many columns as the longest branch, as for a DataTree.
+            int[,] array = new int[tree.Branches.Count, tree.Branches.Select(branch => branch.Count).DefaultIfEmpty(0).Max()];
             for (int i = 0; i < tree.Branches.Count; i++)
                 for (int j = 0; j < tree.Branches[i].Count; j++)
                     array[i, j] = tree.Branches[i][j].Value;
@@ -427,9 +425,8 @@ namespace Libra.GH_Integration
 
         public static double[,] ToArray2D(this GH_Structure<GH_Number> tree)
         {
-            // The column count is fixed at 2, so any branch longer than two items raises an index
-            // error.
-            double[,] array = new double[tree.Branches.Count, 2];
+            // As many columns as the longest branch, as for a DataTree.
+            double[,] array = new double[tree.Branches.Count, tree.Branches.Select(branch => branch.Count).DefaultIfEmpty(0).Max()];
             for (int i = 0; i < tree.Branches.Count; i++)
                 for (int j = 0; j < tree.Branches[i].Count; j++)
                     array[i, j] = tree.Branches[i][j].Value;

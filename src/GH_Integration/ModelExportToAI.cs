@@ -385,9 +385,9 @@ namespace Libra.GH_Integration
                             attrList.Add(clone);
                         }
                         // Only the first curve of the union is baked. If the regions do not join,
-                        // the remaining pieces are dropped.
-                        var final = Rhino.Geometry.Curve.CreateBooleanUnion(attrList, Tolerance)[0];
-                        RhinoDoc.ActiveDoc.Objects.AddCurve(final, oa_bound);
+                        // the remaining pieces are dropped; without inner regions nothing is baked.
+                        var final = Rhino.Geometry.Curve.CreateBooleanUnion(attrList, Tolerance);
+                        if (final.Length > 0) RhinoDoc.ActiveDoc.Objects.AddCurve(final[0], oa_bound);
                         // outside regs
                         var attrList2 = new List<Rhino.Geometry.Curve>();
                         foreach (var reg in model.Designdomain.FlatRegionsOut)
@@ -472,6 +472,7 @@ namespace Libra.GH_Integration
                 foreach (var addPointIn in additionalDomain.PointsIn)
                 {
                     oa_add_void_seg.Name = "AddDomainPtIn_" + counter_pin;
+                    counter_pin++;
                     // Inner points reuse the inner-segment attributes, and outer points reuse the
                     // outer ones. Both are drawn as circles with the nodal radius.
                     RhinoDoc.ActiveDoc.Objects.AddCircle(new Rhino.Geometry.Circle(new Rhino.Geometry.Plane(addPointIn, camDir), arrowHeadSize), oa_add_void_seg);
@@ -480,6 +481,7 @@ namespace Libra.GH_Integration
                 foreach (var addPointOut in additionalDomain.PointsOut)
                 {
                     oa_add_void_reg.Name = "AddDomainPtOut_" + counter_pout;
+                    counter_pout++;
                     RhinoDoc.ActiveDoc.Objects.AddCircle(new Rhino.Geometry.Circle(new Rhino.Geometry.Plane(addPointOut, camDir), arrowHeadSize), oa_add_void_reg);
                 }
 

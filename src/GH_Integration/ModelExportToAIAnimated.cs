@@ -595,10 +595,10 @@ namespace Libra.GH_Integration
 
                                 // This finds where the bar meets the circle drawn around the
                                 // intermediate node, so a grown bar stops at the node's outline.
-                                // Only the first intersection is used, and it is read without a
-                                // count check.
+                                // Only the first intersection is used; without one the bar runs
+                                // to the node.
                                 var newCrSeg = Intersection.CurveCurve(intermedCircle.ToNurbsCurve(), segBar, Tolerance, Tolerance);
-                                var crPt = newCrSeg[0].PointA;
+                                var crPt = newCrSeg.Count > 0 ? newCrSeg[0].PointA : intermediateNode;
 
                                 Point3d paddedBarStartingPt = new Point3d();
 
@@ -606,12 +606,12 @@ namespace Libra.GH_Integration
                                 if (bar.Form_a.Coord.DistanceTo(intermediateNode) > Tolerance)
                                 {
                                     CurveIntersections circleCrv_forceOffset = Intersection.CurveCurve(new Circle(bar.Form_a.Coord, nodeDisplayRadius).ToNurbsCurve(), segBar, Tolerance, Tolerance);
-                                    paddedBarStartingPt = circleCrv_forceOffset[0].PointA;
+                                    paddedBarStartingPt = circleCrv_forceOffset.Count > 0 ? circleCrv_forceOffset[0].PointA : bar.Form_a.Coord;
                                 }
                                 else if (bar.Form_b.Coord.DistanceTo(intermediateNode) > Tolerance)
                                 {
                                     CurveIntersections circleCrv_forceOffset = Intersection.CurveCurve(new Circle(bar.Form_b.Coord, nodeDisplayRadius).ToNurbsCurve(), segBar, Tolerance, Tolerance);
-                                    paddedBarStartingPt = circleCrv_forceOffset[0].PointA;
+                                    paddedBarStartingPt = circleCrv_forceOffset.Count > 0 ? circleCrv_forceOffset[0].PointA : bar.Form_b.Coord;
                                 }
 
                                 var croppedSegment = new LineCurve(paddedBarStartingPt, crPt);

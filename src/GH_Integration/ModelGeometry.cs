@@ -136,11 +136,11 @@ namespace Libra.GH_Integration
             var NodesC = new List<Circle>();
 
             // Node circles face the camera of the active Rhino view, so they look like discs from
-            // the current viewpoint and need a recompute after the view turns.
+            // the current viewpoint and need a recompute after the view turns. With no view they
+            // lie in the world XY plane.
             RhinoView view = RhinoDoc.ActiveDoc.Views.ActiveView;
-            view.Redraw();
-            RhinoViewport viewport = view.ActiveViewport;
-            var camDir = viewport.CameraDirection;
+            view?.Redraw();
+            var camDir = view?.ActiveViewport.CameraDirection ?? Vector3d.ZAxis;
 
             if (nodeRadius > 0.0)
             {

@@ -54,7 +54,7 @@ namespace Libra.GH_Integration
 
             // Iterations are 1-based keys into PoliciesHistory; 1 to Count is treated as a
             // single-step query.
-            if (i>0 && i<=model.PoliciesHistory.Count)
+            if (i>0 && i<=model.PoliciesHistory?.Count)
             {
                 var tup = model.PoliciesHistory[i];
                 DA.SetData(0, tup.Item1);

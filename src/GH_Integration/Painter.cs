@@ -103,13 +103,15 @@ namespace Libra.GH_Integration
             {
                 args.Display.DrawArrowHead(t.Item1, t.Item2, t.Item3, t.Item4, t.Item5);
             }
+            // Labels draw in front of geometry; the depth mode is then given back for what the
+            // pipeline draws next.
+            var depthMode = args.Display.DepthMode;
             foreach (var t in Labels)
             {
-                // The depth mode is set before every dot and never restored, so all labels draw in
-                // front of geometry, and anything drawn after this loop would too.
                 args.Display.DepthMode = DepthMode.AlwaysInFront;
                 args.Display.DrawDot(t.Item1, t.Item2, t.Item3, t.Item4);
             }
+            args.Display.DepthMode = depthMode;
 
         }
         /// <summary>
@@ -311,8 +313,9 @@ namespace Libra.GH_Integration
                 crvs[i] = new LineCurve(edges[i].Force_a.Coord, edges[i].Force_b.Coord);
             }
             // CreateFromLines takes up to 100 sides per face with a 0.01 planarity tolerance, and
-            // may return null when the lines do not close a loop.
+            // returns null when the lines do not close a loop; there is no face then.
             var mesh = Mesh.CreateFromLines(crvs, 100, 0.01);
+            if (mesh == null) return;
             
             var txt = new TextEntity();
             var pos = edges[0].Force_a.Coord.ToCoord3D();
@@ -321,6 +324,7 @@ namespace Libra.GH_Integration
 
             var col = highlight ? Highlight_Color : Face_FillColor;
             mesh.VertexColors.Add(col);
+            Faces.Add(new Tuple<Mesh, Color>(mesh, col));
         }
         #endregion Node and Labels
         #endregion Low Level

@@ -81,6 +81,11 @@ namespace Libra.GH_Integration
                 {
                     // index for browsing
                     List<Force> allForces = model.ForceIdToObjects();
+                    if (allForces.Count == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The model holds no interim forces to select.");
+                        return;
+                    }
                     // The value is remapped from 0..1 to 0..Count-1 and then rounded. For example,
                     // with 5 forces, 0.5 maps to 2.0, which is index 2, and 0.6 maps to 2.4, which
                     // rounds to index 2. Convert.ToInt32 rounds halves to even, so with 4 forces,

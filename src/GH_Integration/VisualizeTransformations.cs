@@ -180,6 +180,10 @@ namespace Libra.GH_Integration {
 
             GH_Converter.TryGetItem(DA, 1, out int step);
             GH_Converter.TryGetItem(DA, 2, out double t_Param);
+            if (step > model.PoliciesHistory.Count) {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The step input exceeds the transformation steps.");
+                return;
+            }
 
             // The radius sets circle sizes, force offsets and bar trimming, so the solve stops
             // when it is missing.
@@ -210,9 +214,8 @@ namespace Libra.GH_Integration {
             // Keeps the replayed model tied to the same base model that the source model started
             // from.
             currModel.InitialModel = new ModelWithDomain(prevModel.InitialModel);
-            // Replays the recorded steps 1 through step on a copy of the initial model. Entry 0 of
-            // the histories is never applied, so step must stay below both PoliciesHistory.Count
-            // and ForcesHistory.Count.
+            // Replays the recorded steps 1 through step on a copy of the initial model. The
+            // histories are keyed from 1, so step may reach their count, as checked above.
             for (int i = 1; i < step + 1; i++) {
                 // if is last step
                 if (i == step && step != 0) {
@@ -268,9 +271,8 @@ namespace Libra.GH_Integration {
                 // Show nodes
                 foreach (RealNumericNode node in displayModel.NodesInFormDiagram) {
                     var circle = new Circle(node.Coord, rad);
-                    // A planar disk gives the node its filled face. Taking element [0] requires a
-                    // positive radius so that a brep is produced.
-                    _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(circle, Brep.CreatePlanarBreps(circle.ToNurbsCurve(), Tolerance)[0], Label_BorderColor, Brep_FillMaterial, Label_Thickness));
+                    // A planar disk gives the node its filled face; a zero radius gives none.
+                    _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(circle, Brep.CreatePlanarBreps(circle.ToNurbsCurve(), Tolerance)?.FirstOrDefault(), Label_BorderColor, Brep_FillMaterial, Label_Thickness));
                 }
 
                 // Show internal forces
@@ -295,7 +297,7 @@ namespace Libra.GH_Integration {
                     // Show nodes
                     foreach (RealNumericNode node in displayModel.NodesInFormDiagram) {
                         var circle = new Circle(node.Coord, rad);
-                        _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(circle, Brep.CreatePlanarBreps(circle.ToNurbsCurve(), Tolerance)[0], Label_BorderColor, Brep_FillMaterial, Label_Thickness));
+                        _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(circle, Brep.CreatePlanarBreps(circle.ToNurbsCurve(), Tolerance)?.FirstOrDefault(), Label_BorderColor, Brep_FillMaterial, Label_Thickness));
                     }
 
                     // Show internal forces
@@ -330,7 +332,7 @@ namespace Libra.GH_Integration {
                     var circle = new Circle(lastNode, rad);
                     for (int i = 0; i < currModel.NodesInFormDiagram.Length - 1; i++) {
                         var nodeCircle = new Circle(currModel.NodesInFormDiagram[i].Coord, rad);
-                        _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(nodeCircle, Brep.CreatePlanarBreps(nodeCircle.ToNurbsCurve(), Tolerance)[0], Label_BorderColor, Brep_FillMaterial, Label_Thickness));
+                        _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(nodeCircle, Brep.CreatePlanarBreps(nodeCircle.ToNurbsCurve(), Tolerance)?.FirstOrDefault(), Label_BorderColor, Brep_FillMaterial, Label_Thickness));
                     }
 
                     // Collects the far ends of the bars that meet the newest node. Internal forces
@@ -351,19 +353,19 @@ namespace Libra.GH_Integration {
                                 _ = overLapping.Add(bar.Form_b.Coord);
                             }
 
-                            // Takes the first crossing of the node circle with the bar. This needs
-                            // rad greater than 0 and smaller than the bar length, or the
-                            // intersection list is empty.
+                            // Takes the first crossing of the node circle with the bar. With rad
+                            // 0, or not smaller than the bar length, there is none, and the bar
+                            // runs to the node itself.
                             CurveIntersections intersection = Intersection.CurveCurve(circle.ToNurbsCurve(), curve, Tolerance, Tolerance);
 
-                            Point3d p_int = intersection[0].PointA;
+                            Point3d p_int = intersection.Count > 0 ? intersection[0].PointA : lastNode;
                             Point3d p_start = default;
                             if (bar.Form_a.Coord.DistanceTo(lastNode) > Tolerance) {
                                 CurveIntersections int_start = Intersection.CurveCurve((new Circle(bar.Form_a.Coord, rad)).ToNurbsCurve(), curve, Tolerance, Tolerance);
-                                p_start = int_start[0].PointA;
+                                p_start = int_start.Count > 0 ? int_start[0].PointA : bar.Form_a.Coord;
                             } else if (bar.Form_b.Coord.DistanceTo(lastNode) > Tolerance) {
                                 CurveIntersections int_start = Intersection.CurveCurve((new Circle(bar.Form_b.Coord, rad)).ToNurbsCurve(), curve, Tolerance, Tolerance);
-                                p_start = int_start[0].PointA;
+                                p_start = int_start.Count > 0 ? int_start[0].PointA : bar.Form_b.Coord;
                             }
 
                             var line = new LineCurve(p_start, p_int);
@@ -457,7 +459,7 @@ namespace Libra.GH_Integration {
                                     }
                                     // The newest node is added here, once for each internal force
                                     // anchored on it, so it appears only when such a force exists.
-                                    _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(circle, Brep.CreatePlanarBreps(circle.ToNurbsCurve(), Tolerance)[0], Label_BorderColor, Brep_FillMaterial, Label_Thickness));
+                                    _nodes.Add(new Tuple<Circle, Brep, Color, DisplayMaterial, int>(circle, Brep.CreatePlanarBreps(circle.ToNurbsCurve(), Tolerance)?.FirstOrDefault(), Label_BorderColor, Brep_FillMaterial, Label_Thickness));
                                 } else {
                                     continue;
                                 }
@@ -510,7 +512,7 @@ namespace Libra.GH_Integration {
             for (int i = 0; i < _nodes.Count; i++) {
                 Tuple<Circle, Brep, Color, DisplayMaterial, int> node = _nodes[i];
 
-                args.Display.DrawBrepShaded(node.Item2, node.Item4);
+                if (node.Item2 != null) args.Display.DrawBrepShaded(node.Item2, node.Item4);
                 // The outline is drawn in front after the shaded disk, so node borders stay
                 // visible over the bars.
                 args.Display.DepthMode = DepthMode.AlwaysInFront;

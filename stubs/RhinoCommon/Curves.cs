@@ -390,7 +390,7 @@ namespace Rhino.Geometry
         public Collections.BrepFaceList Faces { get; } = new Collections.BrepFaceList();
         public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance)
         {
-            if (inputLoop == null || !inputLoop.IsClosed || !inputLoop.IsPlanar(tolerance)) return null;
+            if (inputLoop == null || !inputLoop.IsClosed || !inputLoop.IsPlanar(tolerance) || inputLoop.FitPlane() == null) return null;
             var brep = new Brep();
             brep.Faces.Add(new BrepFace(inputLoop, inputLoop.FitPlane().Value));
             return new[] { brep };

@@ -84,6 +84,20 @@ namespace Libra.Tests
         }
 
         [Fact]
+        public void ExportToIllustratorMirrorsAModelWhoseDomainHasNoRegion()
+        {
+            var rhino = RhinoDoc.ActiveDoc;
+            foreach (var layer in new[] { "Default_Boundary", "Default_Void", "DefaultGround", "Default_Hatch" }) rhino.Layers.Add(layer, System.Drawing.Color.Black);
+            var doc = Definitions.NewDocument();
+            var line = new Domain(new Point3d[0], new Point3d[0], new[] { new LineCurve(new Point3d(-5, 4, 0), new Point3d(15, 4, 0)) }, new LineCurve[0], new Curve[0], new Curve[0]);
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads, line);
+            var export = Definitions.Add<ModelExportToAI>(doc, null, construct.Params.Output[0], Definitions.Values(doc, new Plane(new Point3d(30, 0, 0), Vector3d.XAxis)));
+            ((GH_BooleanToggle)export.Params.Input[0].Sources[0]).Value = true;
+            doc.NewSolution(false);
+            Assert.Empty(export.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
         public void AnimatedExportBakesAFrameOfAStep()
         {
             var (doc, apply) = Definitions.Grown();

@@ -42,6 +42,9 @@ namespace Libra.Tests
             Assert.Equal(new Vector3d(0, -1, 0), Definitions.Output<Vector3d>(last, 3));
             Assert.Equal(2, Definitions.Output<double>(last, 4));
             Assert.Contains("The identifier input is a double that is not comprised between 0 and 1", wrong.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            var none = Definitions.Add<SelectForce>(doc, Definitions.Values(doc, new ModelWithDomain()), Definitions.Values(doc, 0.5));
+            doc.NewSolution(false);
+            Assert.Contains("The model holds no interim forces to select.", none.RuntimeMessages(GH_RuntimeMessageLevel.Error));
         }
 
         [Fact]
@@ -108,6 +111,11 @@ namespace Libra.Tests
             var hull = Definitions.Add<ConvexHull2D>(doc, Definitions.Values(doc, new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(2, 1, 0), new Point3d(4, 4, 0), new Point3d(0, 4, 0)));
             doc.NewSolution(false);
             Assert.Equal(16, AreaMassProperties.Compute(Definitions.Output<Curve>(hull, 0)).Area, 9);
+            // (1, 0.0009) sorts first, by its nearness at an angle within the tolerance, but lies
+            // inside the triangle of the other three.
+            var nearTie = Definitions.Add<ConvexHull2D>(doc, Definitions.Values(doc, new Point3d(0, 0, 0), new Point3d(100, 0.01, 0), new Point3d(1, 0.0009, 0), new Point3d(50, 50, 0)));
+            doc.NewSolution(false);
+            Assert.Equal(2499.75, AreaMassProperties.Compute(Definitions.Output<Curve>(nearTie, 0)).Area, 6);
         }
 
         [Fact]
@@ -122,6 +130,11 @@ namespace Libra.Tests
             // The triangle's three vertices and edges; the fourth segment is a force on its top vertex.
             Assert.Equal(new object[] { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(2, 3, 0) }, Items(1));
             Assert.Equal(new object[] { 0, 1, 1, 2, 2, 0, 2, -1 }, Items(0));
+            Assert.Equal(new object[] { 2, new Point3d(0, 3, 0) }, Items(2));
+            // The force still points toward the leaf when the leaf is the segment's start.
+            extract.Params.Input[0].Sources.Clear();
+            extract.Params.Input[0].AddSource(Definitions.Values(doc, segments.Take(3).Cast<object>().Append(new Line(new Point3d(2, 6, 0), new Point3d(2, 3, 0))).ToArray()));
+            doc.NewSolution(false);
             Assert.Equal(new object[] { 2, new Point3d(0, 3, 0) }, Items(2));
         }
 
@@ -213,6 +226,35 @@ namespace Libra.Tests
             Assert.Equal(TopologicalConfiguration.Peripheral, result.forceS.topologicalConfiguration);
             Assert.Equal(0.3, result.nodeP.tParam);
             Assert.Equal(ForceIndeterminaciesRule.Random, result.forceI.forceIndeterminaciesRule);
+        }
+
+        [Fact]
+        public void ForceSelectionKeepsEveryRuleOfAMixedListAndTakesNoFlipAsFalse()
+        {
+            var doc = Definitions.NewDocument();
+            var pointThenPlain = Definitions.Add<ConstructRuleForceSelection>(doc, Definitions.Values(doc, 1, 2));
+            var plainThenRandom = Definitions.Add<ConstructRuleForceSelection>(doc, Definitions.Values(doc, 2, 0));
+            var noFlip = Definitions.Add<ConstructRuleForceSelection>(doc, Definitions.Values(doc, 2), null, null, Definitions.Values(doc));
+            doc.NewSolution(false);
+            doc.NewSolution(false);
+            Assert.Equal(new[] { ForceSelectionRule.ProximityToUserSelectedPoint, ForceSelectionRule.MinMagnitude },
+                pointThenPlain.Params.Output[0].VolatileData.Select(g => ((ForceSetSelection)g.ScriptVariable()).forceSelectionRule).ToArray());
+
+            Assert.Equal(2, plainThenRandom.Params.Output[0].VolatileData.Count);
+            Assert.False(Definitions.Output<ForceSetSelection>(noFlip, 0).flipForces);
+        }
+
+        [Fact]
+        public void PolicyRejectsIndeterminaciesOfAnotherTypeAndListsThatDoNotPair()
+        {
+            var doc = Definitions.NewDocument();
+            var wrongType = Definitions.Add<ConstructPolicy>(doc, Definitions.Values(doc, 0), Definitions.Values(doc, 0), Definitions.Values(doc, 0.0), Definitions.Values(doc, "rule"));
+            var forceI = Definitions.Policy(doc, 0).Params.Input[3].Sources[0];
+            var unpaired = Definitions.Add<ConstructPolicy>(doc, Definitions.Values(doc, 0), Definitions.Values(doc, 0, 0), Definitions.Values(doc, 0.0, 1.0, 0.0), forceI);
+
+            doc.NewSolution(false);
+            Assert.Contains("The force indeterminacies are not valid.", wrongType.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Assert.Contains("The number of entR, ForceS, NodeP and ForceI must be identical", unpaired.RuntimeMessages(GH_RuntimeMessageLevel.Error));
         }
     }
 }

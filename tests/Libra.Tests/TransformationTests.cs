@@ -131,6 +131,18 @@ namespace Libra.Tests
         }
 
         [Fact]
+        public void ANegativeIterationCountIsRejected()
+        {
+            var doc = Definitions.NewDocument();
+            var construct = Definitions.ConstructModel(doc, Definitions.FourAnchors, Definitions.FourLoads);
+            var apply = Definitions.Apply(doc, construct.Params.Output[0], 1, Definitions.Policy(doc, 1));
+            apply.Params.Input[1].Sources.Clear();
+            apply.Params.Input[1].AddSource(Definitions.Values(doc, -1));
+            doc.NewSolution(false);
+            Assert.Contains("The number of iterations is not valid.", apply.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
         public void ModelHistoryReadsOneStepAndAllSteps()
         {
             var (doc, _, apply) = FiveSteps();
@@ -168,6 +180,17 @@ namespace Libra.Tests
             visualize.DrawViewportWires(new GH_PreviewArgs(pipeline));
             Assert.Contains(pipeline.Drawn, d => d.Call == "DrawLine");
             Assert.Contains(pipeline.Drawn, d => d.Call == "DrawArrowHead");
+
+            // A step past the recorded ones is reported; a zero radius draws the step without discs.
+
+            ((GH_NumberSlider)visualize.Params.Input[1].Sources[0]).SetSliderValue(6);
+            doc.NewSolution(false);
+            Assert.Contains("The step input exceeds the transformation steps.", visualize.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            ((GH_NumberSlider)visualize.Params.Input[1].Sources[0]).SetSliderValue(3);
+            ((GH_NumberSlider)visualize.Params.Input[3].Sources[0]).SetSliderValue(0);
+
+            doc.NewSolution(false);
+            Assert.Empty(visualize.RuntimeMessages(GH_RuntimeMessageLevel.Error));
         }
     }
 }
