@@ -149,8 +149,7 @@ namespace Libra
             {
                 Point3d src = plane.Origin;
                 Vector3d normal = plane.Normal;
-                double[] outp = new double[4] { normal.X, normal.Y, normal.Z, - normal.X * src.X - normal.Y * src.Y - normal.Z * src.Z };
-                return outp;
+                return new double[4] { normal.X, normal.Y, normal.Z, - normal.X * src.X - normal.Y * src.Y - normal.Z * src.Z };
             }
 
             /// <summary>

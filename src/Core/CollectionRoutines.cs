@@ -22,7 +22,7 @@ namespace Libra.Core
     public static T GetInRange<T>(this IEnumerable<T> collection, double value = 0, double minBound = 0, double maxBound = 1) {
       // Maps value linearly onto an index; with 4 items on [0,1], value 0.6 gives Floor(2.4) = 2.
       // Equal bounds divide by zero.
-      var index = (int)(AlgebraRoutines.Floor((value - minBound) / (maxBound - minBound) * collection.Count()));
+      var index = AlgebraRoutines.Floor((value - minBound) / (maxBound - minBound) * collection.Count());
       // value == maxBound lands one past the end, so it is pulled back onto the last element;
       // values outside the bounds still throw.
       if (index == collection.Count()) index--;

@@ -155,13 +155,13 @@ namespace Libra.Core
         {
             // Ordering is by length only and compares norms exactly, without tolerance. (1,0,0)
             // and (0,1,0) compare as 0 even though == is false for them.
-            double TN = Norm;
-            double ON = other.Norm;
-            if (TN < ON)
+            double thisNorm = Norm;
+            double otherNorm = other.Norm;
+            if (thisNorm < otherNorm)
             {
                 return -1;
             }
-            else if (TN > ON)
+            else if (thisNorm > otherNorm)
             {
                 return 1;
             }

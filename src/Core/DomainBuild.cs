@@ -82,17 +82,16 @@ namespace Libra.Core
         /// An empty base returns empty. With no constraints the base is returned as the same
         /// instance. Otherwise each constraint narrows the running intersection in array order.
         /// </summary>
-        private static Domain FeasibilityDomain(Domain GraRuDomain, Domain[] ConstrainingDomains)
+        private static Domain FeasibilityDomain(Domain RuleDomain, Domain[] ConstrainingDomains)
         {
-            if (GraRuDomain.isEmpty) return new Domain();
-            if (ConstrainingDomains.Length == 0) return GraRuDomain;
+            if (RuleDomain.isEmpty) return new Domain();
+            if (ConstrainingDomains.Length == 0) return RuleDomain;
             else
             {
-                Domain tempDom = GraRuDomain;
+                Domain tempDom = RuleDomain;
                 foreach (var item in ConstrainingDomains)
                 {
-                    Domain currentTempDom = CompGeometry.IntersectionDomainDomain(tempDom, item);
-                    tempDom = currentTempDom;
+                    tempDom = CompGeometry.IntersectionDomainDomain(tempDom, item);
                 }
                 return tempDom;
             }
@@ -454,17 +453,17 @@ namespace Libra.Core
             Domain EDomain = CompGeometry.IntersectionLineDomain(forceSet.DesignDomain, new Line(pt2, vec1));
             if (EDomain.isEmpty)
             {
-                int tal = 0;
+                int attempt = 0;
                 double alphaVal = 0;
-                while (EDomain.isEmpty && tal < 20)
+                while (EDomain.isEmpty && attempt < 20)
                 {
                     // use a random number generator
                     // to get valid range of the user.
-                    Random rando = new Random(tal);
-                    alphaVal = TransformationHelper.RandomDoubleNumber(rando);
+                    Random random = new Random(attempt);
+                    alphaVal = TransformationHelper.RandomDoubleNumber(random);
                     vec1 = (-(pt2 - pt1) * alphaVal) - f2;
                     EDomain = CompGeometry.IntersectionLineDomain(forceSet.DesignDomain, new Line(pt2, vec1));
-                    tal++;
+                    attempt++;
                 }
 
                 // The factor that found the domain is written back to the force set, so later

@@ -67,16 +67,16 @@ namespace Libra.Core
         /// </summary>
         public static Dictionary<B, List<A>> Swap<A, B>(this IDictionary<A, IEnumerable<B>> AB_IncidenceList)
         {
-            var BA_Incidencelist = new Dictionary<B, List<A>>();
+            var BA_IncidenceList = new Dictionary<B, List<A>>();
 
             foreach (var keypair in AB_IncidenceList)
             foreach (var item in keypair.Value)
             {
-                if (!BA_Incidencelist.Keys.Contains(item)) BA_Incidencelist.Add(item, new List<A>());
-                if (!BA_Incidencelist[item].Contains(keypair.Key)) BA_Incidencelist[item].Add(keypair.Key);
+                if (!BA_IncidenceList.Keys.Contains(item)) BA_IncidenceList.Add(item, new List<A>());
+                if (!BA_IncidenceList[item].Contains(keypair.Key)) BA_IncidenceList[item].Add(keypair.Key);
             }
 
-            return BA_Incidencelist;
+            return BA_IncidenceList;
         }
 
         public static Dictionary<B, List<A>> Swap<A, B>(this IDictionary<A, List<B>> AB_IncidenceList)
@@ -90,7 +90,7 @@ namespace Libra.Core
         /// </summary>
         public static Dictionary<A, List<C>> Merge<A, B, C>(
             this IDictionary<A, IEnumerable<B>> AB_IncidenceList,
-            IDictionary<B, IEnumerable<C>> BC_IndidenceList)
+            IDictionary<B, IEnumerable<C>> BC_IncidenceList)
         {
             var AC_IncidenceList = new Dictionary<A, List<C>>();
 
@@ -99,7 +99,7 @@ namespace Libra.Core
                 if (!AC_IncidenceList.Keys.Contains(keypair.Key)) AC_IncidenceList.Add(keypair.Key, new List<C>());
 
                 foreach (var b in keypair.Value)
-                foreach (var c in BC_IndidenceList[b])
+                foreach (var c in BC_IncidenceList[b])
                     AC_IncidenceList[keypair.Key].Add(c);
 
                 // Several B items can lead to the same C, so the combined list is reduced to
@@ -111,10 +111,10 @@ namespace Libra.Core
         }
 
         public static Dictionary<A, List<C>> Merge<A, B, C>(
-            this IDictionary<A, List<B>> AB_IndidenceList,
+            this IDictionary<A, List<B>> AB_IncidenceList,
             IDictionary<B, List<C>> BC_IncidenceList)
         {
-            return AB_IndidenceList.Cast<A, List<B>, IEnumerable<B>>()
+            return AB_IncidenceList.Cast<A, List<B>, IEnumerable<B>>()
                 .Merge(BC_IncidenceList.Cast<B, List<C>, IEnumerable<C>>());
         }
 
@@ -127,9 +127,9 @@ namespace Libra.Core
             return AB_IncidenceList.Cast<A, List<B>, IEnumerable<B>>().ToAdjacencyList_AA();
         }
 
-        public static Dictionary<B, List<B>> ToAdjacencyList_BB<A, B>(this IDictionary<A, List<B>> AB_Incidencelist)
+        public static Dictionary<B, List<B>> ToAdjacencyList_BB<A, B>(this IDictionary<A, List<B>> AB_IncidenceList)
         {
-            return AB_Incidencelist.Cast<A, List<B>, IEnumerable<B>>().ToAdjacencyList_BB();
+            return AB_IncidenceList.Cast<A, List<B>, IEnumerable<B>>().ToAdjacencyList_BB();
         }
 
         #endregion

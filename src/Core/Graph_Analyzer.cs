@@ -132,8 +132,7 @@ namespace Libra.Core
 
         public static IEnumerable<Path<V, E>> AllPaths<V, E>(this IGraph<V, E> graph, V start_vertex, V end_vertex) where E : IEdge<V>
         {
-            var paths = new List<Path<V, E>>();
-            return paths;
+            return new List<Path<V, E>>();
         }
 
         public static bool LongestSpanningBranch<T>(this IEnumerable<IEdge<T>> edges, out T[] vertices)

@@ -412,7 +412,7 @@ namespace Libra.Core
 
             protected OperationValueType GetValueType<T>(string key)
             {
-                bool found = Values.TryGetValue(key, out Tuple<object, OperationValueType> value);
+                Values.TryGetValue(key, out Tuple<object, OperationValueType> value);
                 return value.Item2;
             }
 
@@ -590,7 +590,7 @@ namespace Libra.Core
             Recorder = new ModelRecorder();
 
             //upon creation, add the node at infinity which has the index 0            
-            VirtualNumericNode infinity_node = Core_CreateVirtualNumericNode();
+            Core_CreateVirtualNumericNode();
         }
 
         #region copyconstructor
@@ -806,11 +806,11 @@ namespace Libra.Core
         {
             get
             {
-                if (numericNodes.Contains(id)) return (Element)numericNodes[id];
-                else if (alphabeticNodes.Contains(id)) return (Element)alphabeticNodes[id];
-                else if (edges.Contains(id)) return (Element)edges[id];
-                else if (bars.Contains(id)) return (Element)bars[id];
-                else if (forces.Contains(id)) return (Element)forces[id];
+                if (numericNodes.Contains(id)) return numericNodes[id];
+                else if (alphabeticNodes.Contains(id)) return alphabeticNodes[id];
+                else if (edges.Contains(id)) return edges[id];
+                else if (bars.Contains(id)) return bars[id];
+                else if (forces.Contains(id)) return forces[id];
                 else return null;
             }
         }
@@ -820,13 +820,13 @@ namespace Libra.Core
         }
         public Node GetNode(int id)
         {
-            if (numericNodes.Contains(id)) return (Node)numericNodes[id];
-            else if (alphabeticNodes.Contains(id)) return (Node)alphabeticNodes[id];
+            if (numericNodes.Contains(id)) return numericNodes[id];
+            else if (alphabeticNodes.Contains(id)) return alphabeticNodes[id];
             else return null;
         }
         public NumericNode GetNumericNode(int id)
         {
-            return (NumericNode)numericNodes[id];
+            return numericNodes[id];
         }
         public VirtualNumericNode GetVirtualNumericNode(int id)
         {
@@ -838,19 +838,19 @@ namespace Libra.Core
         }
         public AlphabeticNode GetAlphabeticNode(int id)
         {
-            return (AlphabeticNode)alphabeticNodes[id];
+            return alphabeticNodes[id];
         }
         public Edge GetEdge(int id)
         {
-            return (Edge)edges[id];
+            return edges[id];
         }
         public Bar GetBar(int id)
         {
-            return (Bar)bars[id];
+            return bars[id];
         }
         public Force GetForce(int id)
         {
-            return (Force)forces[id];
+            return forces[id];
         }
         public FormElement GetFormElement(int id)
         {
@@ -1470,13 +1470,13 @@ namespace Libra.Core
             // Stored so undo removes the adjacency only when this edge created it.
             o.RecordValue("wereTopoNodesAlreadyAdjacent", alreadyAdjacent, OperationValueType.Private);
 
-            bool alreadyAlreadyAdjacent = force_a.adjacentNodes.Contains(force_b);
-            if (!alreadyAlreadyAdjacent)
+            bool forceNodesAlreadyAdjacent = force_a.adjacentNodes.Contains(force_b);
+            if (!forceNodesAlreadyAdjacent)
             {
                 force_a.adjacentNodes.Add(force_b);
                 force_b.adjacentNodes.Add(force_a);
             }
-            o.RecordValue("wereForceNodesAlreadyAdjacent", alreadyAlreadyAdjacent, OperationValueType.Private);
+            o.RecordValue("wereForceNodesAlreadyAdjacent", forceNodesAlreadyAdjacent, OperationValueType.Private);
 
             // Records edge_id again, the same value as above.
             o.RecordValue("edge_id", e.Id, OperationValueType.Private);
@@ -2178,7 +2178,7 @@ namespace Libra.Core
         {
             Recorder.FlagOperationStart("Core_RemoveAll");
 
-            foreach (NumericNode element in numericNodes) Core_Remove((NumericNode)element);
+            foreach (NumericNode element in numericNodes) Core_Remove(element);
             foreach (AlphabeticNode element in alphabeticNodes) Core_Remove(element);
             foreach (Edge element in edges) Core_Remove(element);
             foreach (Force element in forces) Core_Remove(element);

@@ -456,7 +456,7 @@ namespace Libra.Core
             AlphabeticNode anchor2Node = CreateAlphabeticNode(force);
             Force f = Core_CreateForce(anchor, isPushing);
             Temp.Add(f.Id);
-            Edge forcesEdge = Core_CreateEdge(EdgeType.Force_Single, anchor, NodeAtInfinity, useless, anchor2Node, f);
+            Core_CreateEdge(EdgeType.Force_Single, anchor, NodeAtInfinity, useless, anchor2Node, f);
 
             return f;
         }
@@ -472,7 +472,7 @@ namespace Libra.Core
             AlphabeticNode anchor2Node = CreateAlphabeticNode(force);
             Bar b = Core_CreateBar(anchor, anchor2);
             b.isInCompression = !force.IsDirectedLike(GH_Integration.GH_Converter.ToCoord3D(anchor2.Coord) - GH_Integration.GH_Converter.ToCoord3D(anchor.Coord));
-            Edge forcesEdge = Core_CreateEdge(EdgeType.Bar_Double, anchor, anchor2, useless, anchor2Node, b);
+            Core_CreateEdge(EdgeType.Bar_Double, anchor, anchor2, useless, anchor2Node, b);
 
             return b;
         }
@@ -500,13 +500,13 @@ namespace Libra.Core
                 foreach (Bar bar in Bars)
                 {
                     double qL = bar.ForceMagnitude;
-                    double longitud = bar.Length;
+                    double barLength = bar.Length;
                     // Example: bars with force 2 and length 3, plus force 1 and length 4, give 2*3
                     // + 1*4 = 10.
-                    compEnergy = compEnergy + qL * longitud;
+                    compEnergy = compEnergy + qL * barLength;
 
-                    if (longitud < min_bar_length) { min_bar_length = longitud; }
-                    if (longitud > max_bar_length) { max_bar_length = longitud; }
+                    if (barLength < min_bar_length) { min_bar_length = barLength; }
+                    if (barLength > max_bar_length) { max_bar_length = barLength; }
                     if (qL < min_force_magnitude) { min_force_magnitude = qL; }
                     if (qL > max_force_magnitude) { max_force_magnitude = qL; }
                 }
@@ -568,8 +568,8 @@ namespace Libra.Core
             AlphabeticNode anchor2Node = CreateAlphabeticNode(force);
             Force f1 = Core_CreateForce(anchor, isPushing);
             Force f2 = Core_CreateForce(anchor, isPushing);
-            Edge forcesEdge1 = Core_CreateEdge(EdgeType.Force_Single, anchor, NodeAtInfinity, useless, anchor2Node, f1);
-            Edge forcesEdge2 = Core_CreateEdge(EdgeType.Force_Single, NodeAtInfinity, anchor, anchor2Node, useless, f2);
+            Core_CreateEdge(EdgeType.Force_Single, anchor, NodeAtInfinity, useless, anchor2Node, f1);
+            Core_CreateEdge(EdgeType.Force_Single, NodeAtInfinity, anchor, anchor2Node, useless, f2);
 
             return new Force[] {f1,f2};
         }

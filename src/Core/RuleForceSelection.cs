@@ -2811,12 +2811,12 @@ namespace Libra.Core
         {
             // Ascending by score. Equal scores fall back to ForceSetComparer, so ties resolve the
             // same way on every run.
-            IOrderedEnumerable<KeyValuePair<ForceSet, double>> sortedDico = dictionary
+            IOrderedEnumerable<KeyValuePair<ForceSet, double>> sortedByScore = dictionary
                     .OrderBy(item => item.Value)
                     .ThenBy(item => item.Key, new ForceSetComparer());
 
             // Scores are discarded. Only the ranked order is returned.
-            return sortedDico.Select(kvp => kvp.Key).ToList();
+            return sortedByScore.Select(kvp => kvp.Key).ToList();
         }
 
         /// <summary>
@@ -2828,12 +2828,12 @@ namespace Libra.Core
         {
             // The score arrays are compared element by element. Example: [1, 9] ranks before [2,
             // 0].
-            IOrderedEnumerable<KeyValuePair<ForceSet, double[]>> sortedDico = dictionary
-                    .OrderBy(item => (IEnumerable<double>)item.Value, new SequenceComparerGeneric<double>(null))
+            IOrderedEnumerable<KeyValuePair<ForceSet, double[]>> sortedByScore = dictionary
+                    .OrderBy(item => item.Value, new SequenceComparerGeneric<double>(null))
                     .ThenBy(item => item.Key, new ForceSetComparer());
 
             // Scores are discarded. Only the ranked order is returned.
-            return sortedDico.Select(kvp => kvp.Key).ToList();
+            return sortedByScore.Select(kvp => kvp.Key).ToList();
         }
 
         /// <summary>
@@ -2875,23 +2875,23 @@ namespace Libra.Core
                 {
                     // Dictionary.Add throws if two sets compare equal as keys. Each input set must
                     // therefore be distinct under ForceSet equality.
-                    selectedDictionary.Add(item, Math.Round(item.Point1.Coord.DistanceTo(point), 4));
+                    selectedDictionary.Add(item, AlgebraRoutines.Round(item.Point1.Coord.DistanceTo(point)));
                 }
                 else if (item.Type == ForceSetType.Binomial)
                 {
                     // The primary key is the farther anchor, rounded to 4 decimals. The unrounded
                     // sum of distances then separates ties.
-                    double maxDistance = new[] {Math.Round(item.Point1.Coord.DistanceTo(point), 4),
-                                                Math.Round(item.Point2.Coord.DistanceTo(point), 4),}.Max();
+                    double maxDistance = new[] {AlgebraRoutines.Round(item.Point1.Coord.DistanceTo(point)),
+                                                AlgebraRoutines.Round(item.Point2.Coord.DistanceTo(point)),}.Max();
                     // Example: distances 3 and 5 give the score [5, 8].
                     double includedDistances = (item.Point1.Coord.DistanceTo(point) + item.Point2.Coord.DistanceTo(point));
                     selectedDictionaryComplex.Add(item, new double[] { maxDistance, includedDistances });
                 }
                 else if (item.Type == ForceSetType.Trinomial && !designdomain.isPlanar)
                 {
-                    double maxDistance = new[] {Math.Round(item.Point1.Coord.DistanceTo(point), 4),
-                                                Math.Round(item.Point2.Coord.DistanceTo(point), 4),
-                                                Math.Round(item.Point3.Coord.DistanceTo(point), 4),}.Max();
+                    double maxDistance = new[] {AlgebraRoutines.Round(item.Point1.Coord.DistanceTo(point)),
+                                                AlgebraRoutines.Round(item.Point2.Coord.DistanceTo(point)),
+                                                AlgebraRoutines.Round(item.Point3.Coord.DistanceTo(point)),}.Max();
                     double includedDistances = (item.Point1.Coord.DistanceTo(point) + item.Point2.Coord.DistanceTo(point) +
                                                 item.Point3.Coord.DistanceTo(point));
                     selectedDictionaryComplex.Add(item, new double[] { maxDistance, includedDistances });
@@ -2930,7 +2930,7 @@ namespace Libra.Core
                 {
                     // Monomials use the rounded point distance. Ties within 0.00005 are broken by
                     // the comparer.
-                    selectedDictionary.Add(item, Math.Round(item.Point1.Coord.DistanceTo(point), 4));
+                    selectedDictionary.Add(item, AlgebraRoutines.Round(item.Point1.Coord.DistanceTo(point)));
                 }
                 else if (item.Type == ForceSetType.Binomial)
                 {
@@ -2941,7 +2941,7 @@ namespace Libra.Core
                     // output can be shorter than the input.
                     if (area > CompGeometry.Tolerance)
                     {
-                        selectedDictionary.Add(item, Math.Round(area, 4));
+                        selectedDictionary.Add(item, AlgebraRoutines.Round(area));
                     }
                 }
                 else if (item.Type == ForceSetType.Trinomial && !designdomain.isPlanar)
@@ -2951,7 +2951,7 @@ namespace Libra.Core
                     double area = CompGeometry.AreaPolygon(new[] { item.Point1.Coord, item.Point2.Coord, item.Point3.Coord, point});
                     if (area > CompGeometry.Tolerance)
                     {
-                        selectedDictionary.Add(item, Math.Round(area, 4));
+                        selectedDictionary.Add(item, AlgebraRoutines.Round(area));
                     }
                 }
             }
@@ -3190,8 +3190,7 @@ namespace Libra.Core
                 {
                     // Uses the Force anchors rather than Point1/Point2. Monomials get no score and
                     // are dropped.
-                    selectedDictionary.Add(item, Math.Round(item.Force1.Anchor.Coord.DistanceTo(item.Force2.Anchor.Coord)
-                        , 4));
+                    selectedDictionary.Add(item, AlgebraRoutines.Round(item.Force1.Anchor.Coord.DistanceTo(item.Force2.Anchor.Coord)));
                 }
                 else if (item.Type == ForceSetType.Trinomial && !designdomain.isPlanar)
                 {
@@ -3202,7 +3201,7 @@ namespace Libra.Core
                                                                     item.Force3.Anchor.Coord});
                     if (area > CompGeometry.Tolerance)
                     {
-                        selectedDictionary.Add(item, Math.Round(area, 4));
+                        selectedDictionary.Add(item, AlgebraRoutines.Round(area));
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace Libra.Core
 
         public E Add(E obj)
         {
-            return Add(obj, out bool success);
+            return Add(obj, out _);
         }
 
 
@@ -104,7 +104,7 @@ namespace Libra.Core
 
         public void AddRange(IEnumerable<E> to_add)
         {
-            AddRange(to_add,out int successful_additions);
+            AddRange(to_add,out _);
         }
 
         public void AddRange(Storage<E> other)
@@ -189,7 +189,7 @@ namespace Libra.Core
 
         public Storage<E> GetByName(string elementName)
         {
-            return this.GetByName(elementName, out bool found);
+            return this.GetByName(elementName, out _);
         }
 
         public E GetById(int elementId, out bool found)
@@ -205,7 +205,7 @@ namespace Libra.Core
 
         public E GetById(int elementId)
         {
-            return this.GetById(elementId, out bool found);
+            return this.GetById(elementId, out _);
         }
 
 

@@ -147,8 +147,7 @@ namespace Libra.Core
                 plane.Flip();
             }
 
-            Tuple<Brep, Plane> output = new Tuple<Brep, Plane>(Brep.JoinBreps(breps, Tolerance)[0], plane);
-            return output;
+            return new Tuple<Brep, Plane>(Brep.JoinBreps(breps, Tolerance)[0], plane);
         }
 
         // singular volume, isovists the outer perimeter
@@ -271,7 +270,7 @@ namespace Libra.Core
                         {
                             // Reading Area throws when the area computation gives no result, as
                             // for a degenerate triangle. Such triangles are left out of the union.
-                            double desimpleArea = AreaMassProperties.Compute(simpleRegion).Area;
+                            _ = AreaMassProperties.Compute(simpleRegion).Area;
                             unionParts.Add(simpleRegion);
                         }
                         catch { }
