@@ -151,7 +151,7 @@ namespace Libra.Core
         }
 
         // singular volume, isovists the outer perimeter
-        private static Curve[] IsoVist2D_vXX(Curve masterArea, Curve[] voidPolygons, Point3d pt)
+        private static Curve[] IsoVist2DWithVoids(Curve masterArea, Curve[] voidPolygons, Point3d pt)
         {
             Tuple<Rectangle3d, double> polygonBB = CompGeometry.PolygonBoundingBoxProperties(masterArea);
             double d = Visibility.Tolerance;
@@ -356,12 +356,12 @@ namespace Libra.Core
         /// </summary>
         internal static Curve[] IsoVist2D(Curve masterArea, Point3d pt)
         {
-            return IsoVist2D_vXX(masterArea, new Curve[0], pt);
+            return IsoVist2DWithVoids(masterArea, new Curve[0], pt);
         }
 
         internal static Curve[] IsoVist2D(Curve masterArea, Curve[] voidPolygons, Point3d pt)
         {
-            return IsoVist2D_vXX(masterArea, voidPolygons, pt);
+            return IsoVist2DWithVoids(masterArea, voidPolygons, pt);
         }
     }
 }
