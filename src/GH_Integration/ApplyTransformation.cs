@@ -104,11 +104,11 @@ namespace Libra.GH_Integration
             }
             else
             {
-                if (GH_Converter.TryGetItem(DA, 1, out string threadSamplingString))
+                if (GH_Converter.TryGetItem(DA, 1, out string iterationsText))
                 {
                     // A failed parse leaves 0, so text that is not a number runs zero iterations
                     // instead of raising an error.
-                    int.TryParse(threadSamplingString, out int intNumiter);
+                    int.TryParse(iterationsText, out int intNumiter);
                     if (intNumiter >= 0)
                         iterations = intNumiter;
                     else
@@ -155,8 +155,7 @@ namespace Libra.GH_Integration
                 }
                 else if (policies.Count > iterations)
                 {
-                    var filteredPolicy = policies.GetRange(0, iterations.Value);
-                    policiesToImplement = filteredPolicy;
+                    policiesToImplement = policies.GetRange(0, iterations.Value);
                 }
 
                 foreach (Policy policy in policiesToImplement)

@@ -96,85 +96,77 @@ namespace Libra.GH_Integration
 
 
                 // Rule Force Selection
-                ConstructRuleForceSelection Cossrule_force_selection = new ConstructRuleForceSelection();
+                ConstructRuleForceSelection forceSelectionRule = new ConstructRuleForceSelection();
                 // Attributes must exist before the pivot is set; each component is offset from
                 // this component's input pivot.
-                Cossrule_force_selection.CreateAttributes();
-                Cossrule_force_selection.Attributes.Pivot = new PointF(PivotGH.X + 20f, PivotGH.Y + 120f);
-                GrasshopperDocument.AddObject(Cossrule_force_selection, false);
+                forceSelectionRule.CreateAttributes();
+                forceSelectionRule.Attributes.Pivot = new PointF(PivotGH.X + 20f, PivotGH.Y + 120f);
+                GrasshopperDocument.AddObject(forceSelectionRule, false);
 
                 // Rule Node Placement
-                ConstructNodePlacementRule Cosrule_nodeplacement = new ConstructNodePlacementRule();
-                Cosrule_nodeplacement.CreateAttributes();
-                Cosrule_nodeplacement.Attributes.Pivot = new PointF(PivotGH.X + 20f, PivotGH.Y + 245);
-                GrasshopperDocument.AddObject(Cosrule_nodeplacement, false);
+                ConstructNodePlacementRule nodePlacementRule = new ConstructNodePlacementRule();
+                nodePlacementRule.CreateAttributes();
+                nodePlacementRule.Attributes.Pivot = new PointF(PivotGH.X + 20f, PivotGH.Y + 245);
+                GrasshopperDocument.AddObject(nodePlacementRule, false);
 
 
 
-                // Rule on force lockation / indeterminacies
-                ConstructRuleForceIndeterminacies Cossrule_forcelocation = new ConstructRuleForceIndeterminacies();
-                Cossrule_forcelocation.CreateAttributes();
-                Cossrule_forcelocation.Attributes.Pivot = new PointF(PivotGH.X + 24f, PivotGH.Y + 355);
-                GrasshopperDocument.AddObject(Cossrule_forcelocation, false);
+                // Rule on force location / indeterminacies
+                ConstructRuleForceIndeterminacies forceIndeterminaciesRule = new ConstructRuleForceIndeterminacies();
+                forceIndeterminaciesRule.CreateAttributes();
+                forceIndeterminaciesRule.Attributes.Pivot = new PointF(PivotGH.X + 24f, PivotGH.Y + 355);
+                GrasshopperDocument.AddObject(forceIndeterminaciesRule, false);
 
                 // Transformation constraints
-                ConstructTransformationConstraints ConsTransformation = new ConstructTransformationConstraints();
-                ConsTransformation.CreateAttributes();
-                ConsTransformation.Attributes.Pivot = new PointF(PivotGH.X + 3f, PivotGH.Y + 465);
-                GrasshopperDocument.AddObject(ConsTransformation, false);
+                ConstructTransformationConstraints transformationConstraints = new ConstructTransformationConstraints();
+                transformationConstraints.CreateAttributes();
+                transformationConstraints.Attributes.Pivot = new PointF(PivotGH.X + 3f, PivotGH.Y + 465);
+                GrasshopperDocument.AddObject(transformationConstraints, false);
 
 
                 // Construct policy
-                ConstructPolicy Consconstrained_policy = new ConstructPolicy();
-                Consconstrained_policy.CreateAttributes();
-                Consconstrained_policy.Attributes.Pivot = new PointF(PivotGH.X + 480f, PivotGH.Y + 295);
-                GrasshopperDocument.AddObject(Consconstrained_policy, false);
+                ConstructPolicy policy = new ConstructPolicy();
+                policy.CreateAttributes();
+                policy.Attributes.Pivot = new PointF(PivotGH.X + 480f, PivotGH.Y + 295);
+                GrasshopperDocument.AddObject(policy, false);
 
                 // Inputs 1 to 3 of the policy are wired from the three rule outputs in this order;
                 // input 0 keeps its own value list, and the constraint stays unwired, since no
                 // policy input takes one.
-                Consconstrained_policy.Params.Input[1].AddSource(Cossrule_force_selection.Params.Output[0]);
-                Consconstrained_policy.Params.Input[2].AddSource(Cosrule_nodeplacement.Params.Output[0]);
-                Consconstrained_policy.Params.Input[3].AddSource(Cossrule_forcelocation.Params.Output[0]);
+                policy.Params.Input[1].AddSource(forceSelectionRule.Params.Output[0]);
+                policy.Params.Input[2].AddSource(nodePlacementRule.Params.Output[0]);
+                policy.Params.Input[3].AddSource(forceIndeterminaciesRule.Params.Output[0]);
 
 
                 // Apply transformation 
-                var consapplytransformation = new ApplyTransformation();
-                consapplytransformation.CreateAttributes();
-                consapplytransformation.Attributes.Pivot = new PointF(PivotGH.X + 850.0f, PivotGH.Y + 275);
-                GrasshopperDocument.AddObject(consapplytransformation, false);
+                var applyTransformation = new ApplyTransformation();
+                applyTransformation.CreateAttributes();
+                applyTransformation.Attributes.Pivot = new PointF(PivotGH.X + 850.0f, PivotGH.Y + 275);
+                GrasshopperDocument.AddObject(applyTransformation, false);
 
                 // Only the policy input (3) of ApplyTransformation is wired; it is also not added
                 // to the group.
-                consapplytransformation.Params.Input[3].AddSource(
-                    Consconstrained_policy.Params.Output[0]);
+                applyTransformation.Params.Input[3].AddSource(
+                    policy.Params.Output[0]);
 
                 // GH Group
                 var grouplist = new List<Guid>()
                 {
-                    Cossrule_force_selection.InstanceGuid,
-                    Cosrule_nodeplacement.InstanceGuid,
-                    Cossrule_forcelocation.InstanceGuid,
-                    ConsTransformation.InstanceGuid,
-                    Consconstrained_policy.InstanceGuid,
+                    forceSelectionRule.InstanceGuid,
+                    nodePlacementRule.InstanceGuid,
+                    forceIndeterminaciesRule.InstanceGuid,
+                    transformationConstraints.InstanceGuid,
+                    policy.InstanceGuid,
                 };
 
-                foreach (var param in Cossrule_force_selection.Params.Input)
+                foreach (var param in forceSelectionRule.Params.Input)
                 {
                     foreach (var source in param.Sources)
                     {
                         grouplist.Add(source.InstanceGuid);
                     }
                 }
-                foreach (var param in Cosrule_nodeplacement.Params.Input)
-                {
-                    foreach (var source in param.Sources)
-                    {
-                        grouplist.Add(source.InstanceGuid);
-                    }
-                }
-
-                foreach (var param in Cossrule_forcelocation.Params.Input)
+                foreach (var param in nodePlacementRule.Params.Input)
                 {
                     foreach (var source in param.Sources)
                     {
@@ -182,7 +174,7 @@ namespace Libra.GH_Integration
                     }
                 }
 
-                foreach (var param in ConsTransformation.Params.Input)
+                foreach (var param in forceIndeterminaciesRule.Params.Input)
                 {
                     foreach (var source in param.Sources)
                     {
@@ -190,7 +182,15 @@ namespace Libra.GH_Integration
                     }
                 }
 
-                foreach (var param in Consconstrained_policy.Params.Input)
+                foreach (var param in transformationConstraints.Params.Input)
+                {
+                    foreach (var source in param.Sources)
+                    {
+                        grouplist.Add(source.InstanceGuid);
+                    }
+                }
+
+                foreach (var param in policy.Params.Input)
                 {
                     foreach (var source in param.Sources)
                     {

@@ -155,7 +155,7 @@ namespace Libra.GH_Integration
                 {
                     if (GH_Converter.TryGetItem<int>(DA, 3, out int randomSeedValue) && GH_Converter.TryGetItem<double>(DA, 4, out double _minLength) && GH_Converter.TryGetItem<double>(DA, 5, out double _maxLength))
                     {
-                        nPs.Add(new NodePlacement((double)_tol, (double)randomSeedValue, _minLength, _maxLength));
+                        nPs.Add(new NodePlacement((double)_tol, randomSeedValue, _minLength, _maxLength));
                     }
                     else
                     {

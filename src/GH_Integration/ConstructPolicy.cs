@@ -155,7 +155,7 @@ namespace Libra.GH_Integration
                         int _val = 0;
                         int? _result;
                         // Text that does not parse gives no value, which fails the range check.
-                        _result = int.TryParse((string)scrObj, out _val) ? _val : (int?)null;
+                        _result = int.TryParse((string)scrObj, out _val) ? _val : null;
                         if (_result >= 0 && _result <= Enum.GetNames(typeof(NodePlacementRule)).Length - 1)
                         {
                             nodePlacements.Add(new NodePlacement(_result.RemapNodePlacementRule()));

@@ -86,7 +86,7 @@ namespace Libra.GH_Integration
                 }
                 else
                 {
-                    forceIrule = TransformationHelper.RemapForceIndeterminaciesRule((int?)id);
+                    forceIrule = TransformationHelper.RemapForceIndeterminaciesRule(id);
                 }
             }
             else if (DA.TryGetItem(0, out string name))
@@ -97,7 +97,7 @@ namespace Libra.GH_Integration
                 int.TryParse(name, out id2);
                     if(id2 >=0 && id2 <= Enum.GetNames(typeof(ForceIndeterminaciesRule)).Length - 1)
                 {
-                    forceIrule = TransformationHelper.RemapForceIndeterminaciesRule((int?)id2);
+                    forceIrule = TransformationHelper.RemapForceIndeterminaciesRule(id2);
                 }
                 else
                 {

@@ -41,13 +41,13 @@ namespace Libra.GH_Integration
                 GH_ValueList component = new GH_ValueList();
                 component.ListItems.Clear();
                 int i = 0;
-                foreach (string namez in Enum.GetNames(typeof(ForceSelectionRule)))
+                foreach (string name in Enum.GetNames(typeof(ForceSelectionRule)))
                 {
                     // Item values count 0, 1, 2… over the kept names only. They are positions in
                     // this list, not positions in ForceSelectionRule.
-                    if (namez.ToString() != "Undefined" && namez.ToString() != "UserSelectedSet" && namez.ToString() != "ClosestToBoundary" && namez.ToString() != "FurthestToBoundary")
+                    if (name != "Undefined" && name != "UserSelectedSet" && name != "ClosestToBoundary" && name != "FurthestToBoundary")
                     {
-                        component.ListItems.Add(new GH_ValueListItem(namez.ToString(), i.ToString()));
+                        component.ListItems.Add(new GH_ValueListItem(name, i.ToString()));
                         i++;
                     }
                 }
@@ -165,9 +165,9 @@ namespace Libra.GH_Integration
                     return;
                 }
             }
-            else if (GH_Converter.TryGetItem(DA, 1, out string gettypea))
+            else if (GH_Converter.TryGetItem(DA, 1, out string typeText))
             {
-                int.TryParse(gettypea, out gotType);
+                int.TryParse(typeText, out gotType);
                 if (gotType >= 0 && gotType <= Enum.GetNames(typeof(ForceSetType)).Length - 1)
                 {
                     type = Core.TransformationHelper.RemapForceSetType(gotType);
@@ -197,9 +197,9 @@ namespace Libra.GH_Integration
                     return;
                 }
             }
-            else if (GH_Converter.TryGetItem(DA, 2, out string gotconfa))
+            else if (GH_Converter.TryGetItem(DA, 2, out string configText))
             {
-                int.TryParse(gotconfa, out gotConfig);
+                int.TryParse(configText, out gotConfig);
                 if (gotConfig >= 0 && gotConfig <= Enum.GetNames(typeof(TopologicalConfiguration)).Length - 1)
                 {
                     config = Core.TransformationHelper.RemapTopologicalConfiguration(gotConfig);

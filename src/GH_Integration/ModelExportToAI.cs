@@ -632,19 +632,19 @@ namespace Libra.GH_Integration
                 }
 
                 // SELECT EVERYTHING
-                var stuff = new List<RhinoObject>();
+                var layerObjects = new List<RhinoObject>();
                 if (export)
                 {
                     // Every object on every layer is selected, because the export command writes
                     // the current selection.
                     foreach (var lyr in RhinoDoc.ActiveDoc.Layers)
                     {
-                        stuff.AddRange(RhinoDoc.ActiveDoc.Objects.FindByLayer(lyr));
+                        layerObjects.AddRange(RhinoDoc.ActiveDoc.Objects.FindByLayer(lyr));
                     }
 
-                    for (var i = 0; i < stuff.Count; i++)
+                    for (var i = 0; i < layerObjects.Count; i++)
                     {
-                        stuff[i].Select(true);
+                        layerObjects[i].Select(true);
                     }
 
                     string path = exportPath + @"\" + fileName + ".ai";

@@ -225,7 +225,7 @@ namespace Libra.GH_Integration
             Core.ModelWithDomain savedModel = new Core.ModelWithDomain();
 
             // With no step to replay, the snapshot is simply the initial state.
-            if (integerStep == 0) savedModel = new Core.ModelWithDomain(modelStepd) as Core.ModelWithDomain;
+            if (integerStep == 0) savedModel = new Core.ModelWithDomain(modelStepd);
 
             // InitialModel is given its own copy so the replay below works on modelStepd's own
             // initial state rather than the one held by modelCopy.
@@ -344,7 +344,7 @@ namespace Libra.GH_Integration
                     // depending on the frame.
                     if (!modelStepd.Temp.Contains(force.Id))
                     {
-                        Point3d srtingPoint;
+                        Point3d startingPoint;
                         Point3d endPoint;
 
                         // A pulling force starts at the node circle's edge and points outward. A
@@ -353,19 +353,19 @@ namespace Libra.GH_Integration
                         // Magnitude × forceDisplayScale.
                         if (!force.IsPushing)
                         {
-                            srtingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
+                            startingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
                             endPoint = force.Anchor.Coord + (force.Direction) * (force.Magnitude*forceDisplayScale+nodeDisplayRadius);
                         }
                         else
                         {
-                            srtingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
+                            startingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                             endPoint = force.Anchor.Coord - force.Direction * nodeDisplayRadius;
                         }
 
                         // Each object gets a numbered name from a running index so exported
                         // objects can be told apart.
                         attrsF_exter.Name = "Force_" + indexForce;//need to set name in this way to avoid naming issues
-                        RhinoDoc.ActiveDoc.Objects.AddLine(srtingPoint, endPoint, attrsF_exter);
+                        RhinoDoc.ActiveDoc.Objects.AddLine(startingPoint, endPoint, attrsF_exter);
                         // The counter is advanced for both the shaft and the head, so they take
                         // alternating numbers. For example, the first force gives Force_0 and
                         // ArrowHead_1.
@@ -422,22 +422,22 @@ namespace Libra.GH_Integration
                     {
                         if (savedModel.Temp.Contains(force.Id))
                         {
-                            Point3d srtingPoint;
+                            Point3d startingPoint;
                             Point3d endPoint;
 
                             if (!force.IsPushing)
                             {
-                                srtingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
+                                startingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
                                 endPoint = force.Anchor.Coord + (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                             }
                             else
                             {
-                                srtingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
+                                startingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                 endPoint = force.Anchor.Coord - force.Direction * nodeDisplayRadius;
                             }
 
                             attrsF_inter.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                            RhinoDoc.ActiveDoc.Objects.AddLine(srtingPoint, endPoint, attrsF_inter);
+                            RhinoDoc.ActiveDoc.Objects.AddLine(startingPoint, endPoint, attrsF_inter);
                             indexForce_int++;
 
                             Point3d v_0 = endPoint;
@@ -488,25 +488,25 @@ namespace Libra.GH_Integration
                         {
                             if (savedModel.Temp.Contains(force.Id))
                             {
-                                Point3d srtingPoint;
+                                Point3d startingPoint;
                                 Point3d endPoint;
                                 Point3d forceStartingPt;
 
                                 if (!force.IsPushing)
                                 {
-                                    srtingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
+                                    startingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
                                     endPoint = force.Anchor.Coord + (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                     forceStartingPt = endPoint;
                                 }
                                 else
                                 {
-                                    srtingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
+                                    startingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                     endPoint = force.Anchor.Coord - force.Direction * nodeDisplayRadius;
                                     forceStartingPt = endPoint;
                                 }
 
                                 attrsF_inter.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                                RhinoDoc.ActiveDoc.Objects.AddLine(srtingPoint, endPoint, attrsF_inter);
+                                RhinoDoc.ActiveDoc.Objects.AddLine(startingPoint, endPoint, attrsF_inter);
                                 indexForce_int++;
 
                                 Point3d v_0 = forceStartingPt;
@@ -616,7 +616,7 @@ namespace Libra.GH_Integration
 
                                 var croppedSegment = new LineCurve(paddedBarStartingPt, crPt);
 
-                                Point3d stempd_t;
+                                Point3d growingEnd;
 
                                 // Bar growth is remapped so a bar reaches the node circle at fd =
                                 // 0.95 instead of 1.0. For example, fd = 0.475 places the growing
@@ -624,17 +624,17 @@ namespace Libra.GH_Integration
                                 // drawn full length to the circle.
                                 if (fd <= 0.95)
                                 {
-                                    stempd_t = croppedSegment.PointAtNormalizedLength(fd / 0.95);
+                                    growingEnd = croppedSegment.PointAtNormalizedLength(fd / 0.95);
                                 }
                                 else
                                 {
-                                    stempd_t = crPt;
+                                    growingEnd = crPt;
                                 }
 
                                 if (bar.isInCompression)
                                 {
                                     attrsB_comp.Name = "CompressionBar_" + indexB_c;
-                                    RhinoDoc.ActiveDoc.Objects.AddLine(paddedBarStartingPt, stempd_t, attrsB_comp);
+                                    RhinoDoc.ActiveDoc.Objects.AddLine(paddedBarStartingPt, growingEnd, attrsB_comp);
                                     indexB_c++;
 
                                     // While the bar is still growing, a force arrow of length
@@ -653,11 +653,11 @@ namespace Libra.GH_Integration
                                         directionDistPt.Unitize();
 
                                         attrsF_plnLine.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                                        RhinoDoc.ActiveDoc.Objects.AddLine(new Point3d(stempd_t.X - directionDistPt.X * bar.ForceMagnitude*forceDisplayScale, stempd_t.Y - directionDistPt.Y * bar.ForceMagnitude * forceDisplayScale, stempd_t.Z - directionDistPt.Z * bar.ForceMagnitude * forceDisplayScale), stempd_t, 
+                                        RhinoDoc.ActiveDoc.Objects.AddLine(new Point3d(growingEnd.X - directionDistPt.X * bar.ForceMagnitude*forceDisplayScale, growingEnd.Y - directionDistPt.Y * bar.ForceMagnitude * forceDisplayScale, growingEnd.Z - directionDistPt.Z * bar.ForceMagnitude * forceDisplayScale), growingEnd, 
                                             attrsF_plnLine);
                                         indexForce_int++;
 
-                                        compTipPt = stempd_t;
+                                        compTipPt = growingEnd;
 
                                         //    draw arrowhead's tip
                                         //    shift the node by some value
@@ -681,7 +681,7 @@ namespace Libra.GH_Integration
                                 else
                                 {
                                     attrsB_tens.Name = "TensionBar_" + indexB_t;
-                                    RhinoDoc.ActiveDoc.Objects.AddLine(paddedBarStartingPt, stempd_t, attrsB_tens);
+                                    RhinoDoc.ActiveDoc.Objects.AddLine(paddedBarStartingPt, growingEnd, attrsB_tens);
                                     indexB_t++;
 
                                     if (fd < 0.95)
@@ -696,13 +696,13 @@ namespace Libra.GH_Integration
                                         directionDistPt.Unitize();
 
                                         attrsF_plnLine.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                                        RhinoDoc.ActiveDoc.Objects.AddLine(stempd_t, new Point3d(stempd_t.X + directionDistPt.X * bar.ForceMagnitude * forceDisplayScale, stempd_t.Y + directionDistPt.Y * bar.ForceMagnitude * forceDisplayScale, stempd_t.Z + directionDistPt.Z * bar.ForceMagnitude * forceDisplayScale), attrsF_plnLine);
+                                        RhinoDoc.ActiveDoc.Objects.AddLine(growingEnd, new Point3d(growingEnd.X + directionDistPt.X * bar.ForceMagnitude * forceDisplayScale, growingEnd.Y + directionDistPt.Y * bar.ForceMagnitude * forceDisplayScale, growingEnd.Z + directionDistPt.Z * bar.ForceMagnitude * forceDisplayScale), attrsF_plnLine);
                                         indexForce_int++;
 
                                         // The head must sit at the end of the shaft just drawn,
                                         // not at the bar tip, because for tension the shaft leads
                                         // away from the tip.
-                                        tenTipPt = stempd_t + directionDistPt * bar.ForceMagnitude * forceDisplayScale;
+                                        tenTipPt = growingEnd + directionDistPt * bar.ForceMagnitude * forceDisplayScale;
 
                                         //    draw arrowhead's tip
                                         //    shift the node by some value
@@ -729,19 +729,19 @@ namespace Libra.GH_Integration
                                 // Non-animated bars are trimmed by the node radius at each end.
                                 // For example, a bar of length 10 with radius 0.25 is drawn from
                                 // 0.25 to 9.75 along its curve.
-                                Point3d linetParam = segBar.PointAtLength(nodeDisplayRadius);
-                                Point3d linetParam_end = segBar.PointAtLength(bar.Length - nodeDisplayRadius);
+                                Point3d lineStart = segBar.PointAtLength(nodeDisplayRadius);
+                                Point3d lineEnd = segBar.PointAtLength(bar.Length - nodeDisplayRadius);
 
                                 if (bar.isInCompression)
                                 {
                                     attrsB_comp.Name = "CompressionBar_" + indexB_c;
-                                    RhinoDoc.ActiveDoc.Objects.AddLine(linetParam, linetParam_end, attrsB_comp);
+                                    RhinoDoc.ActiveDoc.Objects.AddLine(lineStart, lineEnd, attrsB_comp);
                                     indexB_c++;
                                 }
                                 else
                                 {
                                     attrsB_tens.Name = "TensionBar_" + indexB_t;
-                                    RhinoDoc.ActiveDoc.Objects.AddLine(linetParam, linetParam_end, attrsB_tens);
+                                    RhinoDoc.ActiveDoc.Objects.AddLine(lineStart, lineEnd, attrsB_tens);
                                     indexB_t++;
                                 }
                             }
@@ -755,22 +755,22 @@ namespace Libra.GH_Integration
                             // on the internal layer.
                             if (modelStepd.Temp.Contains(force.Id) && barIds_hash.Contains(force.Anchor.Coord))
                             {
-                                Point3d srtingPoint;
+                                Point3d startingPoint;
                                 Point3d endPoint;
                                 Point3d forceStartingPt=new Point3d();
                                 if (!force.IsPushing)
                                 {
-                                    srtingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
+                                    startingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
                                     endPoint = force.Anchor.Coord + (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                 }
                                 else
                                 {
-                                    srtingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
+                                    startingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                     endPoint = force.Anchor.Coord - force.Direction * nodeDisplayRadius;
                                 }
 
                                 attrsF_plnLine.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                                RhinoDoc.ActiveDoc.Objects.AddLine(srtingPoint, endPoint, attrsF_plnLine);
+                                RhinoDoc.ActiveDoc.Objects.AddLine(startingPoint, endPoint, attrsF_plnLine);
                                 indexForce_int++;
 
                                 forceStartingPt = endPoint;
@@ -801,25 +801,25 @@ namespace Libra.GH_Integration
                             {
                                 if (force.Anchor.Coord.DistanceTo(intermediateNode) > Tolerance)
                                 {
-                                    Point3d srtingPoint;
+                                    Point3d startingPoint;
                                     Point3d endPoint;
                                     Point3d forceStartingPt;
 
                                     if (!force.IsPushing)
                                     {
-                                        srtingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
+                                        startingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
                                         endPoint = force.Anchor.Coord + (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                         forceStartingPt = endPoint;
                                     }
                                     else
                                     {
-                                        srtingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
+                                        startingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                         endPoint = force.Anchor.Coord - force.Direction * nodeDisplayRadius;
                                         forceStartingPt = endPoint;
                                     }
 
                                     attrsF_inter.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                                    RhinoDoc.ActiveDoc.Objects.AddLine(srtingPoint, endPoint, attrsF_inter);
+                                    RhinoDoc.ActiveDoc.Objects.AddLine(startingPoint, endPoint, attrsF_inter);
                                     indexForce_int++;
 
                                     Point3d v_0 = forceStartingPt;
@@ -851,25 +851,25 @@ namespace Libra.GH_Integration
                                     // of 0.95 or more. Before that, it is skipped.
                                     if (fd >= 0.95)
                                     {
-                                        Point3d srtingPoint;
+                                        Point3d startingPoint;
                                         Point3d endPoint;
                                         Point3d forceStartingPt;
 
                                         if (!force.IsPushing)
                                         {
-                                            srtingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
+                                            startingPoint = force.Anchor.Coord + force.Direction * nodeDisplayRadius;
                                             endPoint = force.Anchor.Coord + (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                             forceStartingPt = endPoint;
                                         }
                                         else
                                         {
-                                            srtingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
+                                            startingPoint = force.Anchor.Coord - (force.Direction) * (force.Magnitude * forceDisplayScale + nodeDisplayRadius);
                                             endPoint = force.Anchor.Coord - force.Direction * nodeDisplayRadius;
                                             forceStartingPt = endPoint;
                                         }
 
                                         attrsF_inter.Name = "Force_" + indexForce_int;//need to set name in this way to avoid naming issues
-                                        RhinoDoc.ActiveDoc.Objects.AddLine(srtingPoint, endPoint, attrsF_inter);
+                                        RhinoDoc.ActiveDoc.Objects.AddLine(startingPoint, endPoint, attrsF_inter);
                                         indexForce_int++;
 
                                         Point3d v_0 = forceStartingPt;

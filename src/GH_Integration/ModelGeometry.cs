@@ -125,12 +125,12 @@ namespace Libra.GH_Integration
             var ForcesExt = t.Item1;
             var ForcesInt = t.Item2;
 
-            // Item3 of this tuple is not used here; Item1 holds the tension bars and Item2 the
-            // compression bars.
-            var qq = model.GetNodesBars();
-            var BarsTens = qq.Item1;
-            var BarsComp = qq.Item2;
-            var NodesP = qq.Item4;
+            // Item3 of this tuple is not used here; Item1 holds the compression bars and Item2 the
+            // tension bars.
+            var nodesBars = model.GetNodesBars();
+            var BarsComp = nodesBars.Item1;
+            var BarsTens = nodesBars.Item2;
+            var NodesP = nodesBars.Item4;
 
 
             var NodesC = new List<Circle>();
@@ -155,8 +155,8 @@ namespace Libra.GH_Integration
                 // appended, so every output holds twice its unmirrored count.
                 var fExt = new List<Curve>(ForcesExt);
                 var fInt = new List<Curve>(ForcesInt);
-                var bTens = new List<Curve>(BarsTens);
                 var bComp = new List<Curve>(BarsComp);
+                var bTens = new List<Curve>(BarsTens);
                 var nP = new List<Point3d>(NodesP);
 
                 var mirroredPlane = CompGeometry.PlaneAsEquation(mirrorPlane);
@@ -172,14 +172,14 @@ namespace Libra.GH_Integration
                     fInt.Add(new LineCurve(CompGeometry.MirrorPt(curve.PointAtStart, mirroredPlane), CompGeometry.MirrorPt(curve.PointAtEnd, mirroredPlane)));
                 }
 
-                foreach (Curve curve in BarsTens)
-                {
-                    bTens.Add(new LineCurve(CompGeometry.MirrorPt(curve.PointAtStart, mirroredPlane), CompGeometry.MirrorPt(curve.PointAtEnd, mirroredPlane)));
-                }
-
                 foreach (Curve curve in BarsComp)
                 {
                     bComp.Add(new LineCurve(CompGeometry.MirrorPt(curve.PointAtStart, mirroredPlane), CompGeometry.MirrorPt(curve.PointAtEnd, mirroredPlane)));
+                }
+
+                foreach (Curve curve in BarsTens)
+                {
+                    bTens.Add(new LineCurve(CompGeometry.MirrorPt(curve.PointAtStart, mirroredPlane), CompGeometry.MirrorPt(curve.PointAtEnd, mirroredPlane)));
                 }
 
 
@@ -202,8 +202,8 @@ namespace Libra.GH_Integration
 
                 DA.SetDataList(0, fExt);
                 DA.SetDataList(1, fInt);
-                DA.SetDataList(2, bTens);
-                DA.SetDataList(3, bComp);
+                DA.SetDataList(2, bComp);
+                DA.SetDataList(3, bTens);
                 if (nodeRadius >0.0) 
                     DA.SetDataList(4, NodesCC);
                 else
@@ -213,8 +213,8 @@ namespace Libra.GH_Integration
             {
                 DA.SetDataList(0, ForcesExt);
                 DA.SetDataList(1, ForcesInt);
-                DA.SetDataList(2, BarsTens);
-                DA.SetDataList(3, BarsComp);
+                DA.SetDataList(2, BarsComp);
+                DA.SetDataList(3, BarsTens);
                 if (nodeRadius > 0.0)
                     DA.SetDataList(4, NodesC);
                 else

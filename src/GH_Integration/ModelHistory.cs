@@ -71,11 +71,11 @@ namespace Libra.GH_Integration
             else
             {
                 var forceSelects = new List<ForceSetSelection>();
-                var nodePlacemens = new List<NodePlacement>();
+                var nodePlacements = new List<NodePlacement>();
                 var forceInd = new List<ForceIndeterminacies>();
                 var forceSets = new List<ForceSet>();
                 var points = new List<Point3d>();
-                var entrophyRates = new List<EntropyRate>();
+                var entropyRates = new List<EntropyRate>();
                 var mags = new List<double[]>();
                 var forces = new List<Coord3D[]>();
 
@@ -85,20 +85,20 @@ namespace Libra.GH_Integration
                     {
                         var tup = model.PoliciesHistory[iter];
                         forceSelects.Add(tup.Item1);
-                        nodePlacemens.Add(tup.Item2);
+                        nodePlacements.Add(tup.Item2);
                         forceInd.Add(tup.Item3);
                         forceSets.Add(tup.Item4);
                         points.Add(tup.Item5);
-                        entrophyRates.Add(tup.Item7);
+                        entropyRates.Add(tup.Item7);
                         mags.Add(tup.Item3.force_magnitudes);
                         // Assumes that ForcesHistory holds every key present in PoliciesHistory.
                         forces.Add(model.ForcesHistory[iter]);
                     }
 
                 DA.SetDataList(0, forceSelects);
-                DA.SetDataList(1, nodePlacemens);
+                DA.SetDataList(1, nodePlacements);
                 DA.SetDataList(2, forceInd);
-                DA.SetDataList(3, entrophyRates);
+                DA.SetDataList(3, entropyRates);
                 DA.SetDataList(4, forceSets);
                 DA.SetDataList(5, points);
                 // Each iteration's array becomes one branch of the tree, in key enumeration order.

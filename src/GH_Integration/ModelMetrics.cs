@@ -49,28 +49,28 @@ namespace Libra.GH_Integration
             // The tuple is flattened into one double array: [0] bars, [1] nodes, [2]
             // intersections, [3] static action, [4] and [5] min and max bar length, [6] and [7]
             // min and max force, [8] area or volume.
-            var trg = new[] { (double)tup.Item1, (double)tup.Item2, (double)tup.Item3,
+            var values = new[] { tup.Item1, tup.Item2, tup.Item3,
                 tup.Item4, tup.Item5[0], tup.Item5[1], tup.Item6[0], tup.Item6[1], tup.Item7};
 
-            var fin = "Model summary: \n# of bars: " + trg[0] +
-                      "\n# of nodes: " + trg[1] + "\n# of bar intersections: " + trg[2] +
+            var fin = "Model summary: \n# of bars: " + values[0] +
+                      "\n# of nodes: " + values[1] + "\n# of bar intersections: " + values[2] +
                       "\n# of interim forces: " + model.Temp.Count +
-                      "\nbar lengths: [" + trg[4] + ", " + trg[5] + "]" +
-                      "\nforce magnitude: [" + trg[6] + ", " + trg[7] + "]";
+                      "\nbar lengths: [" + values[4] + ", " + values[5] + "]" +
+                      "\nforce magnitude: [" + values[6] + ", " + values[7] + "]";
 
             DA.SetData(0, fin);
-            DA.SetData(1, trg[3]);
+            DA.SetData(1, values[3]);
             // The counts were cast to double, so these integer outputs receive doubles and rely on
             // Grasshopper converting them, for example 12.0 becomes 12.
-            DA.SetData(2, trg[0]);
-            DA.SetData(3, trg[1]);
-            DA.SetData(4, trg[2]);
+            DA.SetData(2, values[0]);
+            DA.SetData(3, values[1]);
+            DA.SetData(4, values[2]);
             DA.SetData(5, model.Temp.Count);
-            DA.SetData(6, trg[4]);
-            DA.SetData(7, trg[5]);
-            DA.SetData(8, trg[6]);
-            DA.SetData(9, trg[7]);
-            DA.SetData(10, trg[8]);
+            DA.SetData(6, values[4]);
+            DA.SetData(7, values[5]);
+            DA.SetData(8, values[6]);
+            DA.SetData(9, values[7]);
+            DA.SetData(10, values[8]);
         }
 
         public override GH_Exposure Exposure => GH_Exposure.quarternary;

@@ -71,8 +71,8 @@ namespace Libra.GH_Integration
             // Each line of the file is one step of the history and is replayed in file order.
             var history = File.ReadAllLines(file);
 
-            int lenght = history.Length;
-            for (int i = 0; i < lenght; i++)
+            int length = history.Length;
+            for (int i = 0; i < length; i++)
             {
 
                 var line = history[i];

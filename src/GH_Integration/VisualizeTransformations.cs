@@ -380,10 +380,10 @@ namespace Libra.GH_Integration {
                                 end = p_int;
                             }
 
-                            var lineCutted = new Line(p_start, end);
+                            var trimmedLine = new Line(p_start, end);
 
                             if (bar.isInCompression) {
-                                _barsC.Add(new Tuple<Line, Color, int>(lineCutted, Compression_Color, Compression_Thickness));
+                                _barsC.Add(new Tuple<Line, Color, int>(trimmedLine, Compression_Color, Compression_Thickness));
                                 // Arrows on the growing bar are shown only while it is still
                                 // growing. From 0.95 on they are not added.
                                 if (t_Param < 0.95) {
@@ -400,7 +400,7 @@ namespace Libra.GH_Integration {
                                     _forcesInt.Add(new Tuple<Point3d, Point3d, Vector3d, Color, int, double, double>(startPoint, end, direction, ForceInt_Color, forcesThickness, arrowSize, 0));
                                 }
                             } else {
-                                _barsT.Add(new Tuple<Line, Color, int>(lineCutted, Tension_Color, Tension_Thickness));
+                                _barsT.Add(new Tuple<Line, Color, int>(trimmedLine, Tension_Color, Tension_Thickness));
                                 if (t_Param < 0.95) {
                                     Point3d point = curve.PointAtLength(rad);
                                     // A tension arrow starts at the tip and points back towards
